@@ -1,0 +1,74 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public static class UIExtensions
+{
+	public static void InvokeUnscaled(this MonoBehaviour behaviour, string methodName, float time)
+	{
+		behaviour.StartCoroutine(_InvokeUnscaled(behaviour,methodName, time));
+	}
+	static IEnumerator _InvokeUnscaled(MonoBehaviour behaviour, string methodName, float time)
+	{
+		// Unscaled waiting lets the call fire while Time.timeScale is 0, for example in a pause
+		// menu.
+		yield return WaitForUnscaledSeconds.Wait(time);
+		behaviour.Invoke(methodName,0);
+	}
+	public static IEnumerator FadeCanvasGroup(this CanvasRenderer rend, float targetAlpha, float time)
+	{
+		float start = rend.GetAlpha();
+		float t = 0;
+		while(t < time)
+		{
+			// MoveTowards caps t at time, so the last step lands exactly on targetAlpha and the
+			// loop ends.
+			t = Mathf.MoveTowards(t,time,Time.deltaTime);
+			rend.SetAlpha(Mathf.Lerp(start,targetAlpha,t/time));
+			yield return null;
+		}
+	}
+	public static IEnumerator Fade(this CanvasGroup rend, float targetAlpha, float time)
+	{
+		if(rend == null)
+		{
+			yield break;
+		}
+		float start = rend.alpha;
+		float t = 0;
+		while(t < time)
+		{
+			t = Mathf.MoveTowards(t,time,Time.deltaTime);
+			// The group can be destroyed mid-fade. The yield sits inside this check, so after
+			// destruction t keeps advancing within the same frame until the loop ends.
+			if(rend != null)
+			{
+				rend.alpha = Mathf.Lerp(start,targetAlpha,t/time);
+				yield return null;
+			}
+		}
+	}
+	public static IEnumerator FadeUnscaled(this CanvasGroup rend, float targetAlpha, float time)
+	{
+		float start = rend.alpha;
+		float t = 0;
+		while(t < time)
+		{
+			// Unscaled delta lets the fade progress while the game is paused.
+			t = Mathf.MoveTowards(t,time,Time.unscaledDeltaTime);
+			rend.alpha = Mathf.Lerp(start,targetAlpha,t/time);
+			yield return null;
+		}
+	}
+	
+	public static float GetAlpha(this SpriteRenderer rend)
+	{
+		return rend.color.a;
+	}
+	public static void SetAlpha(this SpriteRenderer rend, float alpha)
+	{
+		Color col = rend.color;
+		col.a = alpha;
+		rend.color = col;
+	}
+}
