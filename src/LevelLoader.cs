@@ -86,7 +86,7 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         DontDestroyOnLoad(gameObject);
     }
 
-    public Coroutine LoadLevel(string sceneName, string spawnPoint, LevelLoadSequence loadSequence)
+    public Coroutine LoadLevel(string sceneName, string spawnPoint, LevelLoadSequence loadSequence = null)
     {
         // Only the most recent load is kept for StopCurrentLoad.
         _currentLoad = StartCoroutine(LoadSceneSequence(sceneName, spawnPoint, loadSequence));

@@ -33,14 +33,14 @@ public abstract class SingletonDatabase<T> : SingletonAsset, IDatabase<T> where 
 	/// <summary>
 	/// Both name and id lists follow entry order, so index i matches GetEntryAt(i).
 	/// </summary>
-	public List<string> GetEntryNames() {
+	public string[] GetEntryNames() {
 		List<string> ret = new List<string>();
 
 		foreach (var obj in _entries) {
 			ret.Add(obj.name);
 		}
 
-		return ret;
+		return ret.ToArray();
 	}
 	public List<string> GetEntryIDs() {
 		List<string> ret = new List<string>();

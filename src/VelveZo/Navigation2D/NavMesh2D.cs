@@ -113,6 +113,7 @@ namespace VelveZo.Navigation2D
 
             return SampleMovementFromPosition(posData, Vector3.zero, surfaceTypeAllowed, projectionDir, allowRecurse);
         }
+        public NavMeshPositionData SamplePosition(Vector3 sourcePos) { return SamplePosition(sourcePos, NavMeshSurfaceType.Any, Vector3.down); }
 
         public NavMeshPositionData SampleMovementFromPosition(NavMeshPositionData oldPosData, Vector3 movement, NavMeshSurfaceType surfaceTypeAllowed, Vector3 projectionDir, bool allowRecurse = true, bool allowAdjust = true)
         {

@@ -174,7 +174,7 @@ namespace VelveZo.NightScript {
         /// matches.
         /// </summary>
         public bool RunFromEntryPoint (string entryKey) {
-            foreach (var node in graph) {
+            foreach (GraphNode node in graph) {
                 if (typeof(CustomEntryNodeContent).IsAssignableFrom(node.content.GetType()) && ((CustomEntryNodeContent)node.content).entryKey == entryKey) {
                     RunFromNode(node);
                     return true;
@@ -184,7 +184,7 @@ namespace VelveZo.NightScript {
         }
 
         public bool RunFromTriggerType (TriggerState type) {
-            foreach (var node in graph) {
+            foreach (GraphNode node in graph) {
                 if (typeof(OnTriggerTypeEntryNodeContent).IsAssignableFrom(node.content.GetType()) && ((OnTriggerTypeEntryNodeContent)node.content).entryType == (int)type) {
                     RunFromNode(node);
                     return true;

@@ -1,0 +1,76 @@
+// Stand-in for the Unity engine (UnityEngine): Application, Screen and Cursor, set by the host.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, Switch = 32 }
+    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
+
+    public static class Application
+    {
+        static string s_PersistentDataPath;
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android;
+        public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
+        public static string version { get; internal set; } = "1.0";
+        public static string productName { get; internal set; } = "Game";
+        public static string companyName { get; internal set; } = "";
+        public static string unityVersion => "5.6.0f3";
+        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+        public static string dataPath => AppContext.BaseDirectory;
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (s_PersistentDataPath == null) s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-data");
+                Directory.CreateDirectory(s_PersistentDataPath);
+                return s_PersistentDataPath;
+            }
+            internal set => s_PersistentDataPath = value;
+        }
+        /// <summary>Every address OpenURL was asked to open.</summary>
+        internal static readonly List<string> s_OpenedURLs = new List<string>();
+        internal static bool s_QuitRequested;
+        public static void OpenURL(string url) { s_OpenedURLs.Add(url); Debug.Log("OpenURL: " + url); }
+        public static void Quit()
+        {
+            if (s_QuitRequested) return;
+            s_QuitRequested = true;
+            Engine.Broadcast("OnApplicationQuit");
+        }
+    }
+
+    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
+
+    public static class Screen
+    {
+        public static int width { get; internal set; } = 1080;
+        public static int height { get; internal set; } = 1920;
+        public static float dpi { get; internal set; } = 326f;
+        public static bool fullScreen { get; set; } = true;
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution[] resolutions { get; internal set; } =
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+        };
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
+        public static int sleepTimeout { get; set; }
+    }
+
+    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+    }
+}

@@ -1,0 +1,96 @@
+// Stand-in for the Unity engine (UnityEngine): Ray, Plane and RaycastHit geometry types. Own code written from the game's callers.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>Half-line from an origin; the direction is always stored normalized.</summary>
+    public struct Ray
+    {
+        private Vector3 m_Origin;
+        private Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+
+        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
+        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+
+        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+
+        public override string ToString() => ToString("F1");
+        public string ToString(string format) => "Origin: " + m_Origin.ToString(format) + ", Dir: " + m_Direction.ToString(format);
+    }
+
+    /// <summary>
+    /// Infinite plane: the points p with Dot(normal, p) + distance == 0. The normal is unit length and
+    /// 'distance' is the signed distance from the plane to the origin measured along the normal.
+    /// </summary>
+    public struct Plane
+    {
+        private Vector3 m_Normal;
+        private float m_Distance;
+
+        public Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            m_Normal = inNormal.normalized;
+            m_Distance = -Vector3.Dot(m_Normal, inPoint);
+        }
+        public Plane(Vector3 inNormal, float d)
+        {
+            m_Normal = inNormal.normalized;
+            m_Distance = d;
+        }
+        /// <summary>Plane through a, b, c; the normal is Cross(b - a, c - a), i.e. the front side sees them clockwise.</summary>
+        public Plane(Vector3 a, Vector3 b, Vector3 c)
+        {
+            m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
+            m_Distance = -Vector3.Dot(m_Normal, a);
+        }
+
+        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
+        public float distance { get => m_Distance; set => m_Distance = value; }
+        public Plane flipped => new Plane(-m_Normal, -m_Distance);
+
+        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
+        public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
+        public void Flip() { m_Normal = -m_Normal; m_Distance = -m_Distance; }
+
+        /// <summary>Signed distance: positive on the side the normal points to.</summary>
+        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
+        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
+        public bool SameSide(Vector3 a, Vector3 b)
+        {
+            float da = GetDistanceToPoint(a), db = GetDistanceToPoint(b);
+            return (da > 0f && db > 0f) || (da <= 0f && db <= 0f);
+        }
+        public Vector3 ClosestPointOnPlane(Vector3 point) => point - m_Normal * GetDistanceToPoint(point);
+
+        /// <summary>
+        /// Distance along the ray to the plane. False when the ray is parallel (enter = 0) or when the
+        /// plane is behind the origin (enter is then the negative distance).
+        /// </summary>
+        public bool Raycast(Ray ray, out float enter)
+        {
+            float vdot = Vector3.Dot(ray.direction, m_Normal);
+            float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+            if (Mathf.Approximately(vdot, 0f))
+            {
+                enter = 0f;
+                return false;
+            }
+            enter = ndot / vdot;
+            return enter > 0f;
+        }
+
+        public override string ToString() => ToString("F1");
+        public string ToString(string format) => "(normal:" + m_Normal.ToString(format) + ", distance:" + VecFmt.F(m_Distance, format) + ")";
+    }
+
+    /// <summary>Result of a physics raycast.</summary>
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+    }
+}
