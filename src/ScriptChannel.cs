@@ -106,7 +106,9 @@ public class ScriptChannel : MonoBehaviour {
 	private List<Script> _currentScriptsRunning = new List<Script>();
 	
 	private void Awake () {
-		
+		var state = ScriptChannelManager.main.RetrieveBookmark(SceneManager.GetActiveScene().name, gameObject.name);
+		var obj = string.IsNullOrEmpty(state.scriptObject) ? null : GameObject.Find(state.scriptObject);
+		if (obj != null) { _bookmarkedScript = obj.GetComponent<Script>(); _bookmarkedEntry = state.entryPoint; }
 	}
 
 	private void Update () {

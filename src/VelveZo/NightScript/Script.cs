@@ -261,7 +261,7 @@ namespace VelveZo.NightScript {
             RegisterOnChannel();
 
             // Get rid of dead threads
-            _currentThreads.Clear();
+            if (!isBusy) _currentThreads.Clear();
 
             _scriptState = ScriptState.Running;
 
@@ -416,7 +416,7 @@ namespace VelveZo.NightScript {
 
         private void TryFinishScript () {
             // Finish when all threads complete and node queue is empty
-            if (_currentThreads.Count == 0 && _nodeQueue.Count == 0 && _scriptState != ScriptState.Paused) {
+            if (_currentThreads.Count == 0 && _nodeQueue.Count == 0 && _scriptState != ScriptState.Paused && _scriptState != ScriptState.Idle) {
                 _scriptState = ScriptState.Idle;
                 if (_runningScripts.Contains(this)) _runningScripts.Remove(this);
                 if (debug) Debug.Log("successfully finished script " + gameObject.name);

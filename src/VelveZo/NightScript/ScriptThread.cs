@@ -19,6 +19,7 @@ namespace VelveZo.NightScript {
         public event ThreadDelegate onThreadComplete;
 
         private Coroutine _coroutine;
+        private Coroutine _commandCoroutine;
 
         public ScriptThread (Script script, ScriptCommandNodeContent nodeContent) {
             _scriptRef = script;
@@ -68,6 +69,7 @@ namespace VelveZo.NightScript {
             // onThreadComplete is not raised after this, so the caller must drop the thread
             // itself.
             if (_coroutine != null) _scriptRef.StopCoroutine(_coroutine);
+            if (_commandCoroutine != null) { _scriptRef.StopCoroutine(_commandCoroutine); _commandCoroutine = null; if (FlipperGameManager.main != null) FlipperGameManager.main.RemoveScriptState(scriptRef, nodeContentRef.nodeRef.id); }
         }
 
         public void SoftStop () {
@@ -85,10 +87,11 @@ namespace VelveZo.NightScript {
             // An IEnumerator result runs as a nested coroutine that the thread waits for. Only
             // results of any other type are stored on the return port.
             if (returnVal != null && returnVal is System.Collections.IEnumerator) {
-                FlipperGameManager.main.SetScriptState(scriptRef, nodeContentRef.nodeRef.id);
-                var cr = _scriptRef.StartCoroutine((System.Collections.IEnumerator)returnVal);
+                if (FlipperGameManager.main != null) FlipperGameManager.main.SetScriptState(scriptRef, nodeContentRef.nodeRef.id);
+                var cr = _commandCoroutine = _scriptRef.StartCoroutine((System.Collections.IEnumerator)returnVal);
                 yield return cr;
-                FlipperGameManager.main.RemoveScriptState(scriptRef, nodeContentRef.nodeRef.id);
+                _commandCoroutine = null;
+                if (FlipperGameManager.main != null) FlipperGameManager.main.RemoveScriptState(scriptRef, nodeContentRef.nodeRef.id);
             }
             else if (_nodeContentRef.returnPort != null) {
                 _nodeContentRef.returnPort.SetStoredValue(returnVal);

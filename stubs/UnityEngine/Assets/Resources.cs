@@ -81,6 +81,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (var list in s_Cache.Values) foreach (var o in list) if (!ReferenceEquals(o, null)) o.m_Destroyed = true; // a new session: old assets are gone
             s_Cache.Clear();
             UnityJson.Reset();
         }

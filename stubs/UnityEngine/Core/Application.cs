@@ -54,7 +54,7 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1080;
         public static int height { get; internal set; } = 1920;
-        public static float dpi { get; internal set; } = 326f;
+        public static float dpi { get; internal set; } = 401f;
         public static bool fullScreen { get; set; } = true;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions { get; internal set; } =

@@ -309,6 +309,7 @@ namespace UnityEngine
         {
             foreach (var r in s_Roots.ToArray()) DestroyHierarchy(r);
             s_Roots.Clear(); s_Destroys.Clear(); s_Deferred.Clear(); s_Started.Clear();
+            foreach (var so in s_ScriptableObjects) so.m_Destroyed = true;
             s_ScriptableObjects.Clear(); s_Exceptions.Clear(); s_GuiLines.Clear();
             s_BuildingPrefab = 0; s_BuildingScene = null;
             Coroutines.Reset();

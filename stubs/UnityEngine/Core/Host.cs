@@ -115,6 +115,7 @@ namespace UnityEngine
             Engine.Reset();
             SceneManager.s_Registered.Clear();
             SceneManager.Reset();
+            foreach (var p in s_Prefabs.Values) p.m_Destroyed = true;
             s_PrefabBuilders.Clear(); s_Prefabs.Clear();
             Time.Reset(); Input.Reset();
             Application.s_QuitRequested = false; Application.s_OpenedURLs.Clear();

@@ -178,7 +178,13 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
         {
-            foreach (var f in SerializationRules.Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map));
+            foreach (var f in SerializationRules.Fields(src.GetType()))
+            {
+                object v = f.GetValue(src), d = f.GetValue(dst);
+                // Like Unity's serializer, a [Serializable] class instance already in the field (made by an initializer or constructor) is written into, not replaced.
+                if (v != null && d != null && d != v && d.GetType() == v.GetType() && !(v is IList) && !v.GetType().IsValueType && SerializationRules.IsPlainSerializable(v.GetType())) CopyFields(v, d, map);
+                else f.SetValue(dst, CopyValue(v, f.FieldType, map));
+            }
         }
 
         /// <summary>A serialized value as Unity's serializer copies it: objects by (remapped) reference, everything else by value.</summary>
