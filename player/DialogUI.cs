@@ -1,10 +1,173 @@
-// The host's part: see Scenes.cs.
+// The host's part: see Scenes.cs. Subtitle, dialogue box, choice menu, main canvas, speaker and thought bubbles,
+// tutorial prompt, debug menu and settings UI.
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static partial class DialogUI
 {
     public static void Register()
     {
+        Host.RegisterPrefab("Prefabs/Subtitle", Subtitle);
+        Host.RegisterPrefab("Prefabs/DialogueBox", () => { var b = Root("DialogueBox", true).AddComponent<DialogueBox>(); b.text = Label(b.gameObject, "Text"); return b.gameObject; });
+        Host.RegisterPrefab("Prefabs/TalkSelection", Choice);
+        Host.RegisterPrefab("Prefabs/MainCanvas", () => { var go = Root("MainCanvas", true); go.AddComponent<MainCanvas>(); return go; });
+        Host.RegisterPrefab("Prefabs/SpeakerBubble", Bubble);
+        Host.RegisterPrefab("Prefabs/ThoughtBubble", Thought);
+        Host.RegisterPrefab("Prefabs/TutorialPrompt", Tutorial);
+        Host.RegisterPrefab("Prefabs/DebugMenu", DebugUI);
+        Host.RegisterPrefab("Prefabs/Settings", Settings);
+    }
 
+    static GameObject Go(string name, GameObject parent = null)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+    static GameObject Root(string name, bool scaler = false, bool world = false)
+    {
+        var go = Go(name);
+        var canvas = go.AddComponent<Canvas>();
+        if (world) canvas.renderMode = RenderMode.WorldSpace;
+        if (scaler) go.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1280, 720);
+        return go;
+    }
+    static Text Label(GameObject parent, string name, string text = "") { var t = Go(name, parent).AddComponent<Text>(); t.text = text; return t; }
+    static Image Picture(GameObject parent, string name) => Go(name, parent).AddComponent<Image>();
+    static Animator Anim(GameObject go, params string[] triggers)
+    {
+        var a = go.AddComponent<Animator>();
+        a.AddState("Idle");
+        foreach (var t in triggers) a.AddParameter(t, AnimatorControllerParameterType.Trigger);
+        return a;
+    }
+
+    static AudioSource Sound(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        var a = go.AddComponent<AudioSource>();
+        a.playOnAwake = false;
+        a.clip = Resources.Load<AudioClip>("Audio/Placeholder");
+        go.AddComponent<UISound>();
+        return a;
+    }
+
+    static GameObject Subtitle()
+    {
+        var go = Root("Subtitle");
+        go.AddComponent<CanvasGroup>();
+        go.AddComponent<Subtitle>().text = Label(go, "Text");
+        return go;
+    }
+
+    static GameObject Choice()
+    {
+        var go = Root("TalkSelection", false, true);
+        go.AddComponent<CanvasGroup>();
+        var sel = go.AddComponent<TalkSelection>();
+        sel.leftButton = Option(go, "Left", new Vector3(-80, 0, 0), new Vector3(-40, 0, 0));
+        sel.rightButton = Option(go, "Right", new Vector3(80, 0, 0), new Vector3(40, 0, 0));
+        sel.topButton = Option(go, "Top", new Vector3(0, 80, 0), new Vector3(0, 40, 0));
+        return go;
+    }
+    static TalkOption Option(GameObject parent, string name, Vector3 pos, Vector3 pushed)
+    {
+        var go = Go(name, parent);
+        go.transform.localPosition = pos;
+        Anim(go, "start");
+        var o = go.AddComponent<TalkOption>();
+        o.pushedOutOffset = pushed;
+        o.buttonImage = Picture(go, "Button");
+        o.background = Picture(go, "Background");
+        o.background.gameObject.AddComponent<CanvasGroup>();
+        o.optionText = Label(go, "Text");
+        return o;
+    }
+
+    static GameObject Bubble()
+    {
+        var go = Root("SpeakerBubble", false, true);
+        Anim(go, "close");
+        go.AddComponent<SpeakerBubble>().bubbleImage = Picture(go, "Bubble");
+        return go;
+    }
+
+    static GameObject Thought()
+    {
+        var go = Root("ThoughtBubble", false, true);
+        var t = go.AddComponent<ThoughtBubble>();
+        t.bubbleImage1 = Picture(go, "Bubble1");
+        t.bubbleImage2 = Picture(go, "Bubble2");
+        t.bubbleImage3 = Picture(go, "Bubble3");
+        t.characterImage = Picture(go, "Character");
+        return go;
+    }
+
+    static GameObject Tutorial()
+    {
+        var go = Root("TutorialPrompt", false, true);
+        go.AddComponent<CanvasGroup>();
+        var a = go.AddComponent<Animator>();
+        a.AddState("Hidden");
+        foreach (var s in new[] { "Jump_Keyboard", "Jump_Pad", "Interact_Keyboard", "Interact_Pad" }) a.AddState(s);
+        a.AddParameter("on", AnimatorControllerParameterType.Bool);
+        return go;
+    }
+
+    // The debug menu: its items' labels, the flag list (one toggle per bool variable) and the save profiles.
+    static GameObject DebugUI()
+    {
+        var go = Root("DebugMenu", true);
+        go.AddComponent<DebugMenu>();
+        var flags = Go("Flags", go).AddComponent<PopulateFlagUI>();
+        var flag = Go("Flag", flags.gameObject);
+        flag.AddComponent<Text>();
+        var toggle = flag.AddComponent<Toggle>();
+        flags.first = flag.AddComponent<FlagToggle>();
+        Host.AddPersistentListener(toggle.onValueChanged, flags.first, "OnToggle");
+        var profiles = Go("Profiles", go).AddComponent<PopulateProfileUI>();
+        var profile = Go("Profile", profiles.gameObject);
+        profile.AddComponent<Text>();
+        profiles.first = profile.AddComponent<LoadProfileButton>();
+        Host.AddPersistentListener(profile.AddComponent<Button>().onClick, profiles.first, "Activate");
+        return go;
+    }
+
+    // The settings panel (a menu group with its own event system): subtitles, windowed mode and the resolution slider
+    // with its apply button, which has button sounds.
+    static GameObject Settings()
+    {
+        var go = Root("Settings", true);
+        go.AddComponent<EventSystem>();
+        var input = go.AddComponent<UIInputModule>();
+        input.horizontalAxis = "Horizontal"; input.verticalAxis = "Vertical"; input.submitButton = "Submit"; input.cancelButton = "Cancel";
+        go.AddComponent<KillAllOtherEventSystems>();
+        go.AddComponent<CanvasGroup>();
+        var group = go.AddComponent<UIGroup>();
+        var subs = Go("Subtitles", go);
+        var st = subs.AddComponent<SettingToggle>();
+        st.settingName = "subtitles_on";
+        Host.AddPersistentListener(subs.AddComponent<Toggle>().onValueChanged, st, "SetSetting");
+        var win = Go("Windowed", go);
+        var wt = win.AddComponent<WindowedToggle>();
+        Host.AddPersistentListener(win.AddComponent<Toggle>().onValueChanged, wt, "SetWindowed");
+        var res = Go("Resolution", go);
+        var slider = res.AddComponent<Slider>();
+        slider.wholeNumbers = true;
+        var rs = res.AddComponent<ResolutionSetting>();
+        rs.resolutionText = Label(go, "ResolutionText");
+        rs.applyText = Label(go, "ApplyText");
+        Host.AddPersistentListener(slider.onValueChanged, rs, "SetSetting");
+        var apply = Go("Apply", go).AddComponent<Button>();
+        Label(apply.gameObject, "Text", "Apply");
+        group.defaultButton = apply.gameObject;
+        var sounds = apply.gameObject.AddComponent<ButtonAudio>();
+        sounds.onSubmit = Sound(apply.gameObject, "Submit");
+        sounds.onCancel = Sound(apply.gameObject, "Cancel");
+        sounds.onSelect = Sound(apply.gameObject, "Select");
+        Host.AddPersistentListener(apply.onClick, rs, "ApplySetting");
+        return go;
     }
 }

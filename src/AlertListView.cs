@@ -35,8 +35,8 @@ public class AlertListView : MonoBehaviour, IBeginDragHandler, IEventSystemHandl
         }
         alerts.Clear();
         
-        // Walks the log backwards so the latest entry is instantiated first.
-        for (int i = log.messages.Count - 1; i >= 0; i--)
+        // AddMessage puts each row on top, so walking the log forwards leaves the latest first.
+        for (int i = 0; i < log.messages.Count; i++)
         {
             RecordedAlert alert = log.messages[i];
             AddMessage(alert.header, alert.message, alert.timestamp);
@@ -51,6 +51,7 @@ public class AlertListView : MonoBehaviour, IBeginDragHandler, IEventSystemHandl
         newView.Setup(hdr.ToUpper(), msg, Utilities.TimeSince(time));
         RectTransform rtf = newView.GetComponent<RectTransform>();
         rtf.SetParent(gameObject.transform);
+        rtf.SetAsFirstSibling();
         rtf.localScale = Vector3.one;
         alerts.Add(newView);
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// An attachment shown on a chat bubble, in the gallery or in the reply picker. A tap previews it;
@@ -36,5 +37,39 @@ public class AttachmentButton : MonoBehaviour, IPointerClickHandler
         {
             manager.OnAttachmentPressed(this);
         }
+    }
+
+    /// <summary>
+    /// Shows the entry with this id: its image on the button's Image, its name on the label.
+    /// </summary>
+    public void SetAttachment(AttachmentType type, string id)
+    {
+        attachmentType = type;
+        this.id = id;
+        DatabaseEntry entry = GetEntry(type, id);
+        Image image = GetComponent<Image>();
+        if (image != null)
+        {
+            image.sprite = GetImage(entry);
+        }
+        Text label = GetComponentInChildren<Text>(true);
+        if (label != null && entry != null)
+        {
+            label.text = entry.name;
+        }
+    }
+
+    public static DatabaseEntry GetEntry(AttachmentType type, string id)
+    {
+        if (type == AttachmentType.Photo) return PhotoDatabase.main.GetEntry(id);
+        if (type == AttachmentType.Video) return VideoDatabase.main.GetEntry(id);
+        return AudioDatabase.main.GetEntry(id);
+    }
+
+    public static Sprite GetImage(DatabaseEntry entry)
+    {
+        if (entry is PhotoEntry) return ((PhotoEntry)entry).image;
+        if (entry is VideoEntry) return ((VideoEntry)entry).previewImage;
+        return null;
     }
 }

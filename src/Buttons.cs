@@ -30,6 +30,7 @@ public class Buttons : MonoBehaviour {
 		// The chat view reads the same list objects as the save data.
 		ChatLog.userLog = ChatLog.character.saveData.charUserLog;
 		ChatLog.cpuLog = ChatLog.character.saveData.charCpuLog;
+		ChatLog.hasUserChanged = ChatLog.hasCpuChanged = true;
 		manager.messaging.SetActive (true);
 		manager.contacts.SetActive (false);
 	}

@@ -19,6 +19,11 @@ public class CharacterPersistance : ISaveable
     static Dictionary<string, CharacterLocation> characterPositions = new Dictionary<string, CharacterLocation>();
     static CharacterPersistance _main;
 
+    public CharacterPersistance()
+    {
+        SaveUtility.RegisterSaveable("CharacterPersistance", this);
+    }
+
     public static CharacterPersistance main
     {
         get

@@ -20,6 +20,16 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public Text contactsText;
 
+    [SerializeField] private ScrollRect scrollRect;
+    [SerializeField] private ChatMessageView bubblePrefab;
+    [SerializeField] private TextingIndicatorView typingPrefab;
+    [SerializeField] private Timestamp timestampPrefab;
+
+    private string _thread = null;
+    private int _shown = 0;
+    private string _typing = string.Empty;
+    private TextingIndicatorView _typingView = null;
+
     /// <summary>
     /// Counts the thread as unread in the game state, so the mark survives a restart.
     /// </summary>
@@ -58,7 +68,7 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public void SetToTablet()
     {
-        throw new NotImplementedException("ChatViewManager.SetToTablet: issue 5");
+        FlipperGameManager.main.AdjustScreenSizes();
     }
 
     /// <summary>
@@ -66,7 +76,8 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public void OnEnterScreen(string thread)
     {
-        throw new NotImplementedException("ChatViewManager.OnEnterScreen: issue 5");
+        _thread = thread;
+        UpdateHeader();
     }
 
     /// <summary>
@@ -74,7 +85,66 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public void RefreshContent()
     {
-        throw new NotImplementedException("ChatViewManager.RefreshContent: issue 5");
+        foreach (Transform child in scrollRect.content)
+        {
+            Destroy(child.gameObject);
+        }
+        _shown = 0;
+        _typing = string.Empty;
+        _typingView = null;
+        ShowNewMessages();
+    }
+
+    void Update()
+    {
+        if (_thread != null)
+        {
+            ShowNewMessages();
+        }
+    }
+
+    /// <summary>
+    /// Adds the log's messages not shown yet, with a timestamp before any that comes an hour or more
+    /// after the one before it, and keeps the typing indicator below the last bubble.
+    /// </summary>
+    void ShowNewMessages()
+    {
+        CharacterChatLog log = FlipperGameManager.main.GetControllerForCharacter(_thread).log;
+        if (log.messages.Count < _shown)
+        {
+            RefreshContent();
+            return;
+        }
+        bool added = _shown < log.messages.Count;
+        for (; _shown < log.messages.Count; _shown++)
+        {
+            RecordedChatMessage message = log.messages[_shown];
+            if (_shown == 0 || (message.timestamp - log.messages[_shown - 1].timestamp).TotalHours >= 1)
+            {
+                Timestamp stamp = Instantiate(timestampPrefab);
+                stamp.transform.SetParent(scrollRect.content, false);
+                stamp.SetText(message.timestamp.ToString("ddd h:mm tt"));
+            }
+            ChatMessageView bubble = Instantiate(bubblePrefab);
+            bubble.transform.SetParent(scrollRect.content, false);
+            bubble.Setup(message.message, message.character, message.timestamp.ToString("h:mm tt"), message.isPlayer, message.isGroup);
+        }
+        if (added || log.typingCharacter != _typing)
+        {
+            if (_typingView != null)
+            {
+                Destroy(_typingView.gameObject);
+                _typingView = null;
+            }
+            _typing = log.typingCharacter;
+            if (!string.IsNullOrEmpty(_typing))
+            {
+                _typingView = Instantiate(typingPrefab);
+                _typingView.transform.SetParent(scrollRect.content, false);
+                _typingView.Setup(_typing != _thread, _typing);
+            }
+            SnapToBottom();
+        }
     }
 
     /// <summary>
@@ -82,7 +152,8 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public void UpdateMessagesButtonText()
     {
-        throw new NotImplementedException("ChatViewManager.UpdateMessagesButtonText: issue 5");
+        int unread = FlipperGameManager.main.gameState.unreadMessageNames.Count;
+        contactsText.text = unread > 0 ? "Messages (" + unread + ")" : "Messages";
     }
 
     /// <summary>
@@ -90,7 +161,7 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public void SnapToBottom()
     {
-        throw new NotImplementedException("ChatViewManager.SnapToBottom: issue 5");
+        scrollRect.verticalNormalizedPosition = 0f;
     }
 
     /// <summary>
@@ -98,6 +169,6 @@ public class ChatViewManager : MonoBehaviour
     /// </summary>
     public void OnExitScreen()
     {
-        throw new NotImplementedException("ChatViewManager.OnExitScreen: issue 5");
+        _thread = null;
     }
 }

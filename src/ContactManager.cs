@@ -16,6 +16,11 @@ public class ContactManager : MonoBehaviour {
 				charComponent.ClearStats();
 			}
 		}
+		contacts.Clear();
+		foreach (GameObject go in Resources.LoadAll<GameObject>("Flipper/Characters")) {
+			contacts.Add(go.GetComponent<CharacterInfo>());
+		}
+		hasChanges = true;
 	}
 
 	// Update is called once per frame

@@ -6,5 +6,6 @@ using InControl;
 /// </summary>
 public static class ControllerVibration {
     public static void SetVibration(float amt) {
+        InputManager.ActiveDevice.Vibrate(amt);
     }
 }

@@ -28,6 +28,7 @@ public class DebugMenu : SingletonBehaviour
 		{
 			GameObject go = new GameObject("Debug - " + _debugItems[i].label);
 			RectTransform rt = go.AddComponent<RectTransform>();
+			rt.SetParent(transform, false);
 			Text txt = go.AddComponent<Text>();
 			txt.text = _debugItems[i].label;
 			txt.fontSize = 28;

@@ -436,6 +436,7 @@ public class DialogGen : MonoBehaviour
 		
 		var paramChar = qn.command.GetParameter("character") as StringParameter;
 		paramChar.stringValue = CharacterName;
+		(qn.command.GetParameter("thread") as StringParameter).stringValue = CharacterName;
 
 		GraphNode node = new GraphNode(s.graph, qn);
 		node.position = nextPos;
@@ -460,7 +461,7 @@ public class DialogGen : MonoBehaviour
 		ScriptCommandNodeContent cn = new ScriptCommandNodeContent();
 		cn.InitWithCommand("QueueChoiceAndWait", s.serializedObjects);
 
-		var paramChar = cn.command.GetParameter("character") as StringParameter;
+		var paramChar = cn.command.GetParameter("thread") as StringParameter;
 		paramChar.stringValue = CharacterName;
 
 		GraphNode node = new GraphNode(s.graph, cn);

@@ -163,6 +163,7 @@ public class DialogScriptGen : MonoBehaviour
         //Create First Node
         if (dsl.character.Contains("1"))
         {
+            if (currentBranches.Count > 0 && previousNode != currentChoiceNode) currentBranches.Add(previousNode);
             content = new ScriptCommandNodeContent();
             content.InitWithCommand("QueueChoiceAndWait", script.serializedObjects);
 
@@ -183,6 +184,7 @@ public class DialogScriptGen : MonoBehaviour
         else if (dsl.character.Contains("2"))
         {
             //Create Second Node
+            if (previousNode != currentChoiceNode) currentBranches.Add(previousNode);
             content = currentChoiceNode.content as ScriptCommandNodeContent;
 
             StringParameter dialogB = content.command.GetParameter("choice2") as StringParameter;
@@ -199,6 +201,7 @@ public class DialogScriptGen : MonoBehaviour
         else if (dsl.character.Contains("3"))
         {
             //Create Third Node
+            if (previousNode != currentChoiceNode) currentBranches.Add(previousNode);
             content = currentChoiceNode.content as ScriptCommandNodeContent;
 
             StringParameter dialogC = content.command.GetParameter("choice3") as StringParameter;

@@ -4,13 +4,19 @@ using UnityEngine;
 public class FadeParticle : MonoBehaviour
 {
     private float _current = 1f;
+    ParticleSystem _particles;
+    float _fullRate;
 
     void Awake()
     {
+        _particles = GetComponent<ParticleSystem>();
+        _fullRate = _particles.emission.rateOverTimeMultiplier;
     }
 
     public void SetEmission(float percent)
     {
+        var emission = _particles.emission;
+        emission.rateOverTimeMultiplier = _fullRate * percent;
     }
 
     /// <summary>

@@ -704,7 +704,7 @@ public class FlipperGameManager : MonoBehaviour
 		
 		// A message counts as unread only when its thread is not open. The sound and badges fire
 		// only if the thread was not already unread.
-		if (_currentCharacterController == null || thread != _currentCharacterController.threadName)
+		if (_currentCharacterController == null || thread != _currentCharacterController.threadName || _currentScreen != messagingScreen)
 		{
 			//add a notification
 			if (!gameState.unreadMessageNames.Contains(thread))

@@ -336,6 +336,7 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         {
             Debug.Log("SPAWN NOT FOUND: " + _savedSpawnPoint);
         }
+        CharacterPersistance.SpawnPersistantCharacters();
         // Delayed triggers run whether or not a player was spawned.
         DelayedStartTrigger.TriggerAll();
     }

@@ -73,7 +73,7 @@ public class MatchTargetAnimState : StateMachineBehaviour
         {
             // A timing entry whose prefab equals the animator's Actor overrides defaults; the last
             // match wins.
-            Actor actor = CharacterDatabase.main.GetEntry(matchTiming.characterID).actorPrefab;
+            Actor actor = CharacterDatabase.main.GetEntry(matchTiming.characterID).runtimeActor;
             if (actor != null)
             {
                 if (actor == animator.GetComponent<Actor>() &&

@@ -300,12 +300,15 @@ public class NonPlayerCharacter : Actor {
         _isMoving = true;
         _useWaypoints = false;
         _aiType = NavigationAIType.Destination;
+        _currentDestination = pos;
         _minDist = 1;
         _maxDist = 2;
 
         _navigator.ClearPath();
         ClearMovementBuffer();
         _navigator.SetPathFromTo(agentRef.currentPosData, agentRef.navMesh.SamplePosition(pos));
+        if (!dontpersist)
+            CharacterPersistance.main.SetPersistance(this);
     }
 
     public void SetFollow(Transform obj, float close = 2, float far = 4)

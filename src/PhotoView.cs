@@ -7,6 +7,9 @@ using System;
 /// </summary>
 public class PhotoView : MonoBehaviour
 {
+    [SerializeField] private Transform content;
+    [SerializeField] private AttachmentButton itemPrefab;
+
     public bool hasUnreadAttachments
     {
         set
@@ -28,7 +31,10 @@ public class PhotoView : MonoBehaviour
     /// </summary>
     public void ClearView()
     {
-        throw new NotImplementedException("PhotoView.ClearView: issue 5");
+        foreach (Transform child in content)
+        {
+            Destroy(child.gameObject);
+        }
     }
 
     /// <summary>
@@ -36,7 +42,7 @@ public class PhotoView : MonoBehaviour
     /// </summary>
     public void AddToView(string id)
     {
-        throw new NotImplementedException("PhotoView.AddToView: issue 5");
+        Add(AttachmentButton.AttachmentType.Photo, id);
     }
 
     /// <summary>
@@ -44,7 +50,7 @@ public class PhotoView : MonoBehaviour
     /// </summary>
     public void AddAudioToView(string id)
     {
-        throw new NotImplementedException("PhotoView.AddAudioToView: issue 5");
+        Add(AttachmentButton.AttachmentType.Audio, id);
     }
 
     /// <summary>
@@ -52,6 +58,13 @@ public class PhotoView : MonoBehaviour
     /// </summary>
     public void AddVideoToView(string id)
     {
-        throw new NotImplementedException("PhotoView.AddVideoToView: issue 5");
+        Add(AttachmentButton.AttachmentType.Video, id);
+    }
+
+    void Add(AttachmentButton.AttachmentType type, string id)
+    {
+        AttachmentButton item = Instantiate(itemPrefab);
+        item.transform.SetParent(content, false);
+        item.SetAttachment(type, id);
     }
 }

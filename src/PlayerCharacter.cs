@@ -392,12 +392,14 @@ public class PlayerCharacter : NonPlayerCharacter {
     }
 
     public void TurnOnRadio() {
+        actualRadio.SetActive(true);
     }
 
     private void FinishRadioOn() {
     }
 
     public void TurnOffRadio() {
+        actualRadio.SetActive(false);
     }
 
     private void FinishRadioOff()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System;
 
 /// <summary>
@@ -12,6 +13,9 @@ public class PreviewScreen : MonoBehaviour
     [HideInInspector]
     public AttachmentButton button;
 
+    [SerializeField] private Image image;
+    [SerializeField] private Text nameText;
+
     private bool _isShowing = false;
 
     public bool isShowing { get { return _isShowing; } }
@@ -21,11 +25,16 @@ public class PreviewScreen : MonoBehaviour
     /// </summary>
     public void Show(AttachmentButton.AttachmentType type, string id)
     {
-        throw new NotImplementedException("PreviewScreen.Show: issue 5");
+        DatabaseEntry entry = AttachmentButton.GetEntry(type, id);
+        image.sprite = AttachmentButton.GetImage(entry);
+        nameText.text = entry != null ? entry.name : id;
+        gameObject.SetActive(true);
+        _isShowing = true;
     }
 
     public void Hide()
     {
-        throw new NotImplementedException("PreviewScreen.Hide: issue 5");
+        gameObject.SetActive(false);
+        _isShowing = false;
     }
 }

@@ -80,6 +80,7 @@ public class SaveUtility
     /// </summary>
     public static List<string> GetProfileNames()
     {
+        TouchDirectory();
         List<string> filenames = new List<string>();
         string[] files = Directory.GetFiles(saveDirectory);
         foreach (var filePath in files)

@@ -44,7 +44,7 @@ public class Spawner : MonoBehaviour
 			CleanSpawnRecords();
 			if (_spawnedObjects.Count > 0)
 			{
-				return _spawnedObjects[0];
+				return _spawnedObjects[_spawnedObjects.Count - 1];
 			}
 			return null;
 		}

@@ -428,6 +428,7 @@ public static class StaticScriptCommands {
     [CommandCategory("Animation")]
     public static void SetTrigger(Animator animator, string trigger, int animIndex = 0) {
         if(animator == null) return;
+        animator.SetInteger("AnimIndex", animIndex);
         animator.SetTrigger(trigger);
     }
 

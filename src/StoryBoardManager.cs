@@ -13,6 +13,14 @@ public class StoryBoardManager : MonoBehaviour
     private int _scanAdvancedTo = -1;
 
     /// <summary>
+    /// The intro opens on the first storyboard.
+    /// </summary>
+    void Start()
+    {
+        boards[0].OnEnter();
+    }
+
+    /// <summary>
     /// Leaves the current storyboard for the next one.
     /// </summary>
     public void UpdateSlide()

@@ -168,6 +168,10 @@ public class Trigger : MonoBehaviour
 				{
 					GlobalVariableManager.main.SetFlag(conditionalFlag, false);
 				}
+				else if (triggerFrequency == TriggerFrequency.OncePerSave && TriggerDatabase.main.GetEntry(_triggerID) != null)
+				{
+					TriggerDatabase.main.GetEntry(_triggerID).SetUsed();
+				}
 			}
 
 			if (triggerable != null)

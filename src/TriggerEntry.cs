@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Holds the used state for a save; it changes only through SetUsed and Reset.
 /// </summary>
+[System.Serializable]
 public class TriggerEntry : DatabaseEntry
 {
 	bool _used;

@@ -65,6 +65,11 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
         public static int sleepTimeout { get; set; }
+
+#pragma warning disable CA2255 // a new world starts on the default device
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init() => Host.s_ResetHooks.Add(() => { width = 1080; height = 1920; dpi = 401f; fullScreen = true; });
+#pragma warning restore CA2255
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

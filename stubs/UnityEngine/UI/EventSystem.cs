@@ -256,8 +256,8 @@ namespace UnityEngine.EventSystems
         protected EventSystem() { }
 
         /// <summary>
-        /// The event system that takes input: the most recently enabled one, or the one last assigned here. Assigning one
-        /// that is not enabled changes nothing; when the current one is disabled the one before it takes over.
+        /// The event system that takes input: the first enabled one, or the one last assigned here. Assigning one that is
+        /// not enabled changes nothing; when the current one is disabled the next one takes over.
         /// </summary>
         public static EventSystem current
         {
@@ -323,8 +323,7 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable()
         {
             base.OnEnable();
-            s_Systems.Remove(this);
-            s_Systems.Insert(0, this);
+            if (!s_Systems.Contains(this)) s_Systems.Add(this);
             UpdateModules();
         }
 

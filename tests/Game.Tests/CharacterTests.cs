@@ -1,0 +1,343 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using VelveZo.Navigation2D;
+using Xunit;
+
+public class CharacterTests : World
+{
+    const string PlayerID = "100000001", CompanionID = "100000002";
+    PlayerCharacter player;
+    NonPlayerCharacter companion;
+
+    void Level()
+    {
+        Host.SetScreen(1920, 1080, 96);
+        Host.LoadScene("Level1");
+        Host.Frame();
+        LevelLoader.main.BeginScene();
+        Host.Frame();
+        player = PlayerCharacter.main;
+        companion = Host.Find("Level/Companion").GetComponent<NonPlayerCharacter>();
+    }
+    static Transform Locator(float x, float z, Vector3 forward)
+    {
+        var t = new GameObject("Locator").transform;
+        t.position = new Vector3(x, 0, z);
+        t.forward = forward;
+        return t;
+    }
+    static void Run(System.Collections.IEnumerator command) => YieldHelper.StartCoroutine(command);
+    static Animator Anim(Component c) => c.GetComponent<Animator>();
+    static bool In(Component c, string state, int layer = 0) => Anim(c).GetCurrentAnimatorStateInfo(layer).IsName(state);
+
+    [Fact]
+    public void C1_Nav_mesh_loads_samples_paths_and_switches_types()
+    {
+        Level();
+        var nav = Object.FindObjectOfType<NavMesh2D>();
+        Assert.Equal(17, nav.nodeCount);
+        Assert.Equal(12, nav.faceCount);
+        Assert.Equal(0f, nav.SamplePosition(new Vector3(3, 1, 1)).position.y, 2);
+        var navigator = new NavMesh2DNavigator(nav);
+        navigator.SetPathFromTo(nav.SamplePosition(new Vector3(1, 0, 1)), nav.SamplePosition(new Vector3(11, 0, 1)));
+        Assert.True(navigator.isPathSet);
+        var gate = Object.FindObjectOfType<NavMeshTypeSwitch>();
+        StaticScriptCommands.SetNavType(gate, NavMeshSurfaceType.Blocked);
+        StaticScriptCommands.SetNavJumpType(gate, 5, 6);
+        Assert.Equal(NavMeshSurfaceType.Blocked, gate.construct.surfaceType);
+        Assert.Equal(5, gate.construct.transitionAnimationIndexIn);
+    }
+
+    [Fact]
+    public void C2_MoveCharacterTo_walks_on_the_mesh_stops_and_turns()
+    {
+        Level();
+        StaticScriptCommands.SetCharMaxSpeed(CompanionID, 4);
+        Run(StaticScriptCommands.MoveCharacterTo(CompanionID, Locator(10, 1, Vector3.left)));
+        Host.Frame();
+        Assert.True(companion.isMoving);
+        Host.Run(6f);
+        Assert.False(companion.isMoving);
+        Assert.InRange((companion.transform.position - new Vector3(10, 0, 1)).magnitude, 0f, 2f);
+        Assert.Equal(0f, companion.transform.position.y, 2);
+        Assert.True(Vector3.Dot(companion.transform.forward, Vector3.left) > 0.9f);
+        Assert.InRange(companion.transform.localScale.x, 0.8f, 0.99f);
+    }
+
+    [Fact]
+    public void C3_Companion_follows_the_player_and_walks_ahead()
+    {
+        Level();
+        StaticScriptCommands.NPCFollow(CompanionID, player, false, 3);
+        Host.KeyDown(KeyCode.D);
+        Host.Run(1.2f);
+        Host.KeyUp(KeyCode.D);
+        Host.Run(4f);
+        float gap = (player.transform.position - companion.transform.position).magnitude;
+        Assert.True(player.transform.position.x > 6);
+        Assert.InRange(gap, 1f, 4.5f);
+        StaticScriptCommands.SetNPCWalkAhead(CompanionID, player, Locator(11, 1, Vector3.right), 4, false);
+        player.transform.position = new Vector3(1, 0, 1);
+        player.agentRef.Place(player.transform.position, NavMeshSurfaceType.Any);
+        Host.Run(4f);
+        Assert.InRange(companion.transform.position.x - player.transform.position.x, 2f, 6f);
+    }
+
+    [Fact]
+    public void C4_Player_climbs_with_interact_held_jumps_the_gap_and_turns()
+    {
+        Level();
+        player.agentRef.Place(new Vector3(9, 0, 1.5f), NavMeshSurfaceType.Any);
+        Host.KeyDown(KeyCode.Space); Host.KeyDown(KeyCode.W);
+        Host.Run(1f);
+        Assert.True(Anim(player).GetBool("Climb"));
+        Host.Run(3f);
+        Host.KeyUp(KeyCode.Space); Host.KeyUp(KeyCode.W);
+        Host.Run(1f);
+        Assert.True(In(player, "Locomotion"));
+        Assert.Equal(3f, player.transform.position.y, 1);
+        Assert.InRange(player.transform.position.z, 2f, 4f);
+
+        player.agentRef.Place(new Vector3(10, 0, 0.3f), NavMeshSurfaceType.Any);
+        Host.Frame();
+        Host.KeyDown(KeyCode.D);
+        Host.Run(1.5f);
+        Host.KeyUp(KeyCode.D);
+        Host.Run(1f);
+        Assert.True(player.transform.position.x > 15f);
+        Assert.Equal(0.8f, player.transform.localScale.x, 2);
+
+        player.agentRef.Place(new Vector3(-1, 0, 2), NavMeshSurfaceType.Any);
+        Host.KeyDown(KeyCode.LeftArrow); Host.Run(0.8f); Host.KeyUp(KeyCode.LeftArrow);
+        Host.KeyDown(KeyCode.RightArrow); Host.Run(0.2f);
+        Assert.True(In(player, "TurnAround"));
+        Host.Run(0.6f);
+        Assert.True(player.transform.forward.x > 0.9f && In(player, "Locomotion"));
+    }
+
+    [Fact]
+    public void C5_Character_commands_find_spawn_place_face_look_and_prop()
+    {
+        Level();
+        Assert.Same(companion, StaticScriptCommands.GetCharacter(CompanionID));
+        Assert.Equal("Head", StaticScriptCommands.GetCharacterBodyPart(CompanionID).name);
+        StaticScriptCommands.DespawnCharacter(CompanionID);
+        Host.Frame();
+        Assert.Null(StaticScriptCommands.GetCharacter(CompanionID));
+        StaticScriptCommands.SpawnCharacter(CompanionID, Locator(5, 1, Vector3.right));
+        var spawned = (NonPlayerCharacter)StaticScriptCommands.GetCharacter(CompanionID);
+        Assert.Equal(0f, (new Vector3(5, 0, 1) - spawned.transform.position).magnitude, 2);
+        StaticScriptCommands.TeleportCharacter(spawned, Locator(8, 0.5f, Vector3.back));
+        Host.Frame();
+        Assert.Equal(8f, spawned.transform.position.x, 2);
+        StaticScriptCommands.SetCharacterDirection(CompanionID, Locator(4, 0.5f, Vector3.left));
+        StaticScriptCommands.SetCharMaxSpeed(CompanionID, 3);
+        Assert.Equal(3f, spawned.curMaxSpeed);
+        StaticScriptCommands.LockAutoLook(CompanionID, true);
+        StaticScriptCommands.LookAt(CompanionID, player.transform.Find("Head"));
+        StaticScriptCommands.EnableProp(CompanionID, "Phone");
+        Host.Run(2f);
+        Assert.True(Vector3.Dot(spawned.transform.forward, Vector3.left) > 0.9f);
+        var look = Host.AnimatorLookAt(Anim(spawned));
+        Assert.True(look.weight > 0f);
+        Assert.True(StaticScriptCommands.GetProp(CompanionID, "Phone").activeSelf);
+        Assert.Equal(0f, spawned.GetComponent<CharacterProps>().characterRenderer.material.GetFloat("_Flat"));
+        StaticScriptCommands.EnableProp(CompanionID, "Phone", false);
+        Assert.Equal(1f, spawned.GetComponent<CharacterProps>().characterRenderer.material.GetFloat("_Flat"));
+    }
+
+    [Fact]
+    public void C6_Animation_commands_reach_states_and_their_behaviours()
+    {
+        Level();
+        StaticScriptCommands.TriggerCharacter(CompanionID, "Action", 1);
+        Host.Run(0.5f);
+        Assert.True(In(companion, "Action"));
+        Assert.Equal(1, Anim(companion).GetInteger("AnimIndex"));
+        Assert.True(companion.transform.Find("Phone").gameObject.activeSelf);
+        Assert.Single(Host.Objects(), o => o.name == "Spark(Clone)");
+        Assert.Equal(1f, Anim(companion).GetLayerWeight(1));
+        Host.Run(1f);
+        Assert.True(In(companion, "Locomotion"));
+        StaticScriptCommands.SetTrigger(Anim(companion), "Sit", 2);
+        Host.Frame();
+        Assert.Equal(2, Anim(companion).GetInteger("AnimIndex"));
+        Assert.True(In(companion, "Sit"));
+        Run(StaticScriptCommands.AnimateCharacter(CompanionID, "UpperBody", "Wave", 0f));
+        Host.Run(0.5f);
+        Assert.True(In(companion, "Wave", 1) && In(companion, "Locomotion"));
+        StaticScriptCommands.TriggerCharacter(CompanionID, "Leave");
+        Host.Run(1f);
+        Assert.Null(StaticScriptCommands.GetCharacter(CompanionID));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void C7_Keys_move_the_player_inside_the_frame_and_fast_forward()
+    {
+        Level();
+        Host.KeyDown(KeyCode.LeftArrow);
+        Host.Run(2f);
+        Host.KeyUp(KeyCode.LeftArrow);
+        Assert.InRange(player.transform.position.x, -0.1f, 1f);
+        Assert.True(MathExtensions.Get2DBounds(Camera.main).Contains(player.transform.position));
+        Host.KeyDown(KeyCode.RightArrow);
+        Host.Run(1f);
+        Host.KeyUp(KeyCode.RightArrow);
+        Assert.True(player.transform.position.x > 4f);
+        Host.Key(KeyCode.LeftShift);
+        Assert.True(player.actualRadio.activeSelf);
+        var sign = new GameObject("Sign").AddComponent<Interactable>();
+        sign.buttonPromptPrefab = Host.Prefab("Prefabs/ButtonPrompt").GetComponent<ButtonPrompt>();
+        sign.transform.position = player.transform.position + Vector3.right;
+        int examined = 0;
+        Interactable.onExamined += () => examined++;
+        Host.Run(0.2f);
+        Host.Key(KeyCode.Space);
+        Assert.Equal(1, examined);
+        Assert.False(player.actualRadio.activeSelf);
+        var choice = player.InitiateChoice("Yes", "No", "");
+        Host.Run(1f);
+        Host.Key(KeyCode.JoystickButton2);
+        Assert.Equal(SelectedChoice.Left, choice.selected);
+        Host.KeyDown(KeyCode.RightBracket); Host.Frame(); Host.Frame();
+        Assert.Equal(5f, Time.timeScale);
+        Host.KeyUp(KeyCode.RightBracket); Host.Frame(); Host.Frame();
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void C8_Pause_freezes_time_and_resume_restores_it()
+    {
+        Level();
+        Host.Key(KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(AudioListener.pause);
+        var menu = Object.FindObjectOfType<PauseMenu>();
+        Assert.NotNull(menu);
+        menu.OnResume();
+        Host.Run(1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(AudioListener.pause);
+        Assert.Null(Object.FindObjectOfType<PauseMenu>());
+    }
+
+    [Fact]
+    public void C9_A_pad_press_switches_to_controller_mode_and_glyphs()
+    {
+        Level();
+        var glyph = new GameObject("Glyph").AddComponent<Image>().gameObject.AddComponent<ControllerButtonSprite>();
+        Host.Frame();
+        Assert.Equal("KeySpace", glyph.GetComponent<Image>().sprite.name);
+        ControlMode changed = ControlMode.KeyboardMouse;
+        ControlModeManager.main.onModeChanged += m => changed = m;
+        Host.KeyDown(KeyCode.JoystickButton0); Host.Frame(); Host.KeyUp(KeyCode.JoystickButton0); Host.Frame();
+        Assert.Equal(ControlMode.Controller, changed);
+        Assert.False(Cursor.visible);
+        glyph.enabled = false; glyph.enabled = true;
+        Assert.Equal("Xbox360A", glyph.GetComponent<Image>().sprite.name);
+    }
+
+    [Fact]
+    public void C10_Party_is_saved_and_sent_NPCs_come_back_when_their_scene_begins()
+    {
+        Level();
+        Party.ClearParty();
+        var toggle = new GameObject("Toggle").AddComponent<Toggle>();
+        var member = toggle.gameObject.AddComponent<PartyMemberToggle>();
+        member.characterID = CompanionID;
+        Host.AddPersistentListener(toggle.onValueChanged, member, "OnToggle");
+        Host.Frame();
+        Host.Tap(toggle.gameObject);
+        Assert.True(Party.IsInParty(CompanionID));
+        companion.SetDestination(new Vector3(9, 0, 1));
+        SaveUtility.SaveGameAs("p1");
+        Party.ClearParty();
+        SaveUtility.LoadGame("p1");
+        Assert.True(Party.IsInParty(CompanionID) && toggle.isOn);
+        Host.LoadScene("Level1");
+        Host.Frame();
+        LevelLoader.main.BeginScene();
+        companion = (NonPlayerCharacter)StaticScriptCommands.GetCharacter(CompanionID);
+        Assert.Equal(9f, companion.transform.position.x, 1);
+        CharacterPersistance.main.ResetState();
+    }
+
+    [Fact]
+    public void C11_Scene_helpers_spawn_follow_glow_react_to_the_mouse_and_drive_particles()
+    {
+        Level();
+        var spawner = new GameObject("Spawner").AddComponent<Spawner>();
+        spawner.spawnPrefab = Host.Prefab("Prefabs/Spark");
+        spawner.maxSimultaneousSpawns = 2;
+        spawner.spawnSchedule = Spawner.SpawnSchedule.ExplicitAny;
+        spawner.Spawn(); spawner.Spawn();
+        Assert.Same(Host.Objects().Last(o => o.name == "Spark(Clone)"), spawner.lastSpawnedObject);
+        var spark = spawner.lastSpawnedObject;
+        StaticScriptCommands.ActivateObject(spark, false);
+        Assert.False(StaticScriptCommands.IsObjectActive(spark));
+        StaticScriptCommands.ActivateObject(spark);
+        StaticScriptCommands.PlayParticle(spark.GetComponent<ParticleSystem>());
+        Run(StaticScriptCommands.FadeParticle(spark.GetComponent<FadeParticle>(), 0.5f, 0.5f));
+        Host.Run(1f);
+        Assert.Equal(5f, spark.GetComponent<ParticleSystem>().emission.rateOverTimeMultiplier);
+        StaticScriptCommands.StopParticle(spark.GetComponent<ParticleSystem>());
+        Assert.False(spark.GetComponent<ParticleSystem>().isPlaying);
+
+        var box = new GameObject("Box").AddComponent<BoxCollider>();
+        box.transform.position = new Vector3(5, 1, 0);
+        var mouse = box.gameObject.AddComponent<MouseEvents>();
+        var light = box.gameObject.AddComponent<Light>();
+        box.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Glow"));
+        var glow = box.gameObject.AddComponent<GlowingObject>();
+        Host.AddPersistentListener(mouse.onHoverStart, light, "set_enabled", false);
+        Host.AddPersistentListener(mouse.onClickUp, glow, "set_intensity", 3f);
+        Host.Frame();
+        Host.MousePosition(Camera.main.WorldToScreenPoint(box.transform.position));
+        Host.Frame();
+        Assert.False(light.enabled);
+        Host.Key(KeyCode.Mouse0);
+        Assert.Equal(3f, glow.intensity);
+        Run(StaticScriptCommands.FadeGlowingObject(glow, 1f, 0.5f));
+        Host.Run(1f);
+        Assert.Equal(1f, box.GetComponent<MeshRenderer>().material.GetFloat("_Intensity"));
+        Host.AddPersistentListener(mouse.onHoverEnd, light, "set_enabled", true);
+        StaticScriptCommands.EnableCollider(box, false);
+        Host.Frame();
+        Assert.True(light.enabled);
+        var follower = new GameObject("Follower").AddComponent<FollowObject>();
+        follower.obj = companion.transform;
+        follower.offset = Vector3.up;
+        Host.Frame();
+        Assert.Equal(companion.transform.position + Vector3.up, follower.transform.position);
+    }
+}
+
+public class CharacterRuleTests : World
+{
+    [Fact]
+    public void Alt_timings_and_persistence_follow_the_scene_actor()
+    {
+        Host.LoadScene("Level1");
+        Host.Frame();
+        LevelLoader.main.BeginScene();
+        var companion = (NonPlayerCharacter)StaticScriptCommands.GetCharacter("100000002");
+        var anim = companion.GetComponent<Animator>();
+        foreach (var m in anim.GetBehaviours<MatchTargetAnimState>())
+            m.altTimings.Add(new MatchTargetAnimState.MatchTiming { characterID = "100000002", matchSet = 0.9f, matchStart = 0.9f, matchEnd = 1f, clipLength = 1f });
+        var target = new GameObject("Target").transform;
+        target.position = new Vector3(4, 0, 1);
+        StaticScriptCommands.SetMatchLocation("100000002", target);
+        anim.Play("Jump");
+        PlayerCharacter.main.GetComponent<Animator>().Play("Jump");
+        Host.Run(0.3f);
+        Assert.False(anim.isMatchingTarget);
+        Assert.True(PlayerCharacter.main.GetComponent<Animator>().isMatchingTarget);
+
+        companion.SetDestination(new Vector3(5, 0, 1), true);
+        Assert.DoesNotContain("100000002", CharacterPersistance.main.SaveStateToJSON());
+        companion.SetDestination(new Vector3(5, 0, 1));
+        Assert.Contains("100000002", CharacterPersistance.main.SaveStateToJSON());
+    }
+}
