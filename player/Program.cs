@@ -17,7 +17,7 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Reads the device commands: tap, key, type, wait, show, quit.</summary>
+    /// <summary>Reads the device commands: tap, hold, key, type, wait, show, quit.</summary>
     public static void Run(TextReader input, TextWriter output)
     {
         string line;
@@ -32,6 +32,13 @@ public static class Program
             {
                 case "tap":
                     if (!Host.Tap(arg)) output.WriteLine("nothing to tap at " + arg);
+                    Host.Frame();
+                    break;
+                case "hold": // hold <object path> <seconds>: press, keep the finger down, release
+                    int last = arg.LastIndexOf(' ');
+                    if (last < 0 || !Host.PointerDown(arg.Substring(0, last))) { output.WriteLine("nothing to hold at " + arg); break; }
+                    Host.Run(float.Parse(arg.Substring(last + 1), CultureInfo.InvariantCulture));
+                    Host.PointerUp();
                     Host.Frame();
                     break;
                 case "key":
@@ -51,7 +58,7 @@ public static class Program
                     Application.Quit();
                     break;
                 default:
-                    output.WriteLine("commands: tap <object path>, key <KeyCode>, type <text>, wait <seconds>, show, quit");
+                    output.WriteLine("commands: tap <object path>, hold <object path> <seconds>, key <KeyCode>, type <text>, wait <seconds>, show, quit");
                     break;
             }
         }

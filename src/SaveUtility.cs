@@ -75,7 +75,7 @@ public class SaveUtility
     }
 
     /// <summary>
-    /// The save directory must exist, since Directory.GetFiles throws otherwise. Every file in it
+    /// Creates the save directory first, since Directory.GetFiles throws otherwise. Every file in it
     /// becomes a profile name, whatever its extension.
     /// </summary>
     public static List<string> GetProfileNames()

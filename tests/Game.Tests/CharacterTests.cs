@@ -145,6 +145,18 @@ public class CharacterTests : World
         Assert.Equal(0f, spawned.GetComponent<CharacterProps>().characterRenderer.material.GetFloat("_Flat"));
         StaticScriptCommands.EnableProp(CompanionID, "Phone", false);
         Assert.Equal(1f, spawned.GetComponent<CharacterProps>().characterRenderer.material.GetFloat("_Flat"));
+        StaticScriptCommands.CloneProp(CompanionID, "Phone");
+        Assert.Contains(Host.Objects(), o => o.name == "Phone(Clone)" && o.transform.parent == null);
+        StaticScriptCommands.SetCharacterLayer(CompanionID, "Front");
+        Assert.Equal("Front", spawned.GetComponent<CharacterProps>().characterRenderer.sortingLayerName);
+        var car = Locator(12, 1, Vector3.forward);
+        StaticScriptCommands.ParentCharacterTo(CompanionID, car);
+        car.position += Vector3.left;
+        Host.Run(0.2f);
+        Assert.Same(car, spawned.transform.parent);
+        StaticScriptCommands.UnparentCharacter(CompanionID);
+        Host.Frame();
+        Assert.True(spawned.transform.parent == null && spawned.agentRef.enabled);
     }
 
     [Fact]
@@ -164,6 +176,9 @@ public class CharacterTests : World
         Host.Frame();
         Assert.Equal(2, Anim(companion).GetInteger("AnimIndex"));
         Assert.True(In(companion, "Sit"));
+        Run(StaticScriptCommands.MatchAnimation(CompanionID, Locator(5, 1, Vector3.right), AvatarTarget.Root, 0f, 0.5f));
+        Host.Run(0.6f);
+        Assert.Equal(5f, companion.transform.position.x, 1);
         Run(StaticScriptCommands.AnimateCharacter(CompanionID, "UpperBody", "Wave", 0f));
         Host.Run(0.5f);
         Assert.True(In(companion, "Wave", 1) && In(companion, "Locomotion"));
