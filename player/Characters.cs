@@ -38,8 +38,8 @@ public static partial class Characters
         set?.Invoke(b);
         return b;
     }
-    static DriveAnimationOnNavMesh.Nav2DProbe Probe(S type, Vector3 offset, bool button, bool forward) =>
-        new DriveAnimationOnNavMesh.Nav2DProbe { surfaceType = type, offset = offset, aiOffset = offset, requireButtonPress = button, requireForward = forward };
+    static DriveAnimationOnNavMesh.Nav2DProbe Probe(S type, Vector3 offset, bool button) =>
+        new DriveAnimationOnNavMesh.Nav2DProbe { surfaceType = type, offset = offset, aiOffset = offset, requireButtonPress = button };
 
     static GameObject Character<T>(string name, string actorName, string tag, Color color) where T : NonPlayerCharacter
     {
@@ -81,16 +81,16 @@ public static partial class Characters
         anim.AddState("Locomotion", 0, 1f, true, State<DriveAnimationOnNavMesh>(d =>
         {
             d.viableSurface = S.Normal;
-            d.probes.Add(Probe(S.Climb, new Vector3(0, 0, 0.5f), true, false));
-            d.probes.Add(Probe(S.RootAnimation, new Vector3(0, 0, 0.6f), false, false));
-            d.probes.Add(Probe(S.AIOnly, new Vector3(0, 0, 0.5f), false, false));
+            d.probes.Add(Probe(S.Climb, new Vector3(0, 0, 0.5f), true));
+            d.probes.Add(Probe(S.RootAnimation, new Vector3(0, 0, 0.6f), false));
+            d.probes.Add(Probe(S.AIOnly, new Vector3(0, 0, 0.5f), false));
         }), State<OcassionallyTriggerState>(o => o.maxVariation = 2), State<CapLookAtInfluenceState>(c => c.cap = 1f));
         anim.SetRootMotion("Locomotion", blend);
         anim.AddState("ClimbIn", 0, 0.5f, false, State<SetMatchTargetPosition>(t => { t.offset = new Vector3(0, 0.3f, 0.6f); t.viableSurface = S.Climb; }), State<MatchTargetAnimState>(m => { m.viableSurface = S.Climb; m.targetSurface = S.Climb; m.matchEnd = 0.9f; m.rotationMatchWeight = 1f; m.projectionDir = Vector3.zero; }));
         anim.AddState("Climb", 0, 1f, true, State<DriveAnimationOnNavMesh>(d =>
         {
             d.viableSurface = S.Climb; d.controlRotation = false; d.enableShadow = false;
-            d.probes.Add(Probe(S.Normal, new Vector3(0, 0.6f, 0.5f), false, false));
+            d.probes.Add(Probe(S.Normal, new Vector3(0, 0.6f, 0.5f), false));
         }), State<SetClimbingRotation>());
         anim.SetRootMotion("Climb", blend);
         anim.AddState("ClimbOut", 0, 0.5f, false, State<MatchTargetAnimState>(m => { m.targetSurface = S.Normal; m.matchEnd = 0.8f; m.tweenStart = 0.85f; }));
@@ -127,7 +127,7 @@ public static partial class Characters
         return go;
     }
 
-    // ---- the level: a nav mesh of ground, a climb wall with a ledge, a jump gap (root animation) and an AI-only strip
+    // ---- the level: a nav mesh of ground, a climb wall with a ledge, a jump gap (root animation), an AI-only strip, a path
     static readonly float[,] Nodes =
     {
         { 0, 0, 0, 1 }, { 6, 0, 0, 1 }, { 0, 0, 2, 1 }, { 6, 0, 2, 1 }, { 12, 0, 0, 0.8f }, { 12, 0, 2, 0.8f }, // 0-5 ground
@@ -140,7 +140,7 @@ public static partial class Characters
         { 0, 1, 2, 0 }, { 1, 3, 2, 0 }, { 1, 4, 3, 0 }, { 4, 5, 3, 0 }, { 3, 5, 6, 1 }, { 5, 7, 6, 1 },
         { 6, 7, 8, 0 }, { 7, 9, 8, 0 }, { 10, 12, 11, 0 }, { 12, 13, 11, 0 }, { 14, 15, 0, 3 }, { 15, 1, 0, 3 },
     };
-    static readonly int[,] JumpLinks = { { 4, 10 }, { 5, 11 }, { 2, 16 } };
+    static readonly int[,] Links = { { 4, 10 }, { 5, 11 }, { 2, 16 } };
 
     /// <summary>The level's nav mesh (with its type switch), waypoints and the companion, under levelRoot.</summary>
     public static void BuildLevel(GameObject levelRoot)
@@ -164,8 +164,8 @@ public static partial class Characters
             }
             faces.Add(Json(("nodeIndex1", n[0]), ("nodeIndex2", n[1]), ("nodeIndex3", n[2]), ("surfaceType", Faces[f, 3]), ("animIn", 1), ("animOut", 2)));
         }
-        for (int j = 0; j < JumpLinks.GetLength(0); j++)
-            links.Add(Json(("nodeIndex1", JumpLinks[j, 0]), ("nodeIndex2", JumpLinks[j, 1]), ("nodeLinkType", (int)(j < 2 ? S.RootAnimation : S.Normal)), ("animUp", 3), ("animDown", 4)));
+        for (int j = 0; j < Links.GetLength(0); j++)
+            links.Add(Json(("nodeIndex1", Links[j, 0]), ("nodeIndex2", Links[j, 1]), ("nodeLinkType", (int)(j < 2 ? S.RootAnimation : S.Normal)), ("animUp", 3), ("animDown", 4)));
         JsonUtility.FromJsonOverwrite("{\"_serializedNodes\":" + List(nodes) + ",\"_serializedLinks\":" + List(links) + ",\"_serializedFaces\":" + List(faces) + "}", nav);
 
         var gate = navGo.AddComponent<NavMeshTypeSwitch>();

@@ -82,6 +82,8 @@ public class CharacterTests : World
         player.agentRef.Place(player.transform.position, NavMeshSurfaceType.Any);
         Host.Run(4f);
         Assert.InRange(companion.transform.position.x - player.transform.position.x, 2f, 6f);
+        StaticScriptCommands.StopNPCFollow(companion);
+        Assert.False(companion.isMoving);
     }
 
     [Fact]
@@ -92,10 +94,11 @@ public class CharacterTests : World
         Host.KeyDown(KeyCode.Space); Host.KeyDown(KeyCode.W);
         Host.Run(1f);
         Assert.True(Anim(player).GetBool("Climb"));
+        Assert.False(player.transform.Find("Shadow").gameObject.activeSelf);
         Host.Run(3f);
         Host.KeyUp(KeyCode.Space); Host.KeyUp(KeyCode.W);
         Host.Run(1f);
-        Assert.True(In(player, "Locomotion"));
+        Assert.True(In(player, "Locomotion") && player.transform.Find("Shadow").gameObject.activeSelf);
         Assert.Equal(3f, player.transform.position.y, 1);
         Assert.InRange(player.transform.position.z, 2f, 4f);
 
