@@ -102,7 +102,8 @@ public static partial class Characters
             State<PlaySoundOnState>(p => p.clip = Resources.Load<AudioClip>("Audio/Placeholder")),
             State<SpawnPrefabState>(p => { p.prefab = Host.Prefab("Prefabs/Spark"); p.delay = 0.2f; }),
             State<SetLayerInfluenceState>(l => l.layer = "UpperBody"), State<CapLookAtInfluenceState>(c => c.cap = 0.1f));
-        anim.AddState("Idle2", 0, 1f, false, State<RandomIdleAnimState>(r => r.idleAnimStates.Add("Locomotion")));
+        anim.AddState("Idle2", 0, 1f, false, State<RandomIdleAnimState>(r => r.idleAnimStates.Add("Stretch")));
+        anim.AddState("Stretch", 0, 0.5f, false);
         anim.AddState("Leave", 0, 0.5f, false, State<DestroyOnExitState>());
         anim.AddState("Gone", 0, 1f, true);
         anim.AddLayer("UpperBody", 0f);
@@ -120,9 +121,9 @@ public static partial class Characters
         anim.AddTransition("ClimbOut", "Locomotion", null, 0, 0f, 1f);
         anim.AddTransition("Locomotion", "Jump", "AnimTransition");
         anim.AddTransition("Locomotion", "TurnAround", "TurnAround");
-        anim.AddTransition("Locomotion", "Idle2", "PersistentAction");
+        anim.AddTransition("Locomotion", "Idle2", "PersistentAction").Less("InputSpeed", 0.1f);
         foreach (var s in new[] { "Action", "Sit", "Leave" }) anim.AddTransition(null, s, s);
-        foreach (var s in new[] { "Jump", "TurnAround", "Idle2", "Action", "Sit" }) anim.AddTransition(s, "Locomotion", null, 0, 0f, 1f);
+        foreach (var s in new[] { "Jump", "TurnAround", "Idle2", "Stretch", "Action", "Sit" }) anim.AddTransition(s, "Locomotion", null, 0, 0f, 1f);
         anim.AddTransition("Leave", "Gone", null, 0, 0f, 1f);
         return go;
     }

@@ -136,7 +136,7 @@ public static partial class DialogUI
     }
 
     // The settings panel (a menu group with its own event system): subtitles, windowed mode and the resolution slider
-    // with its apply button, which has button sounds.
+    // with its apply button, which has button sounds; laid out top to bottom for pad navigation.
     static GameObject Settings()
     {
         var go = Root("Settings", true);
@@ -168,6 +168,7 @@ public static partial class DialogUI
         sounds.onCancel = Sound(apply.gameObject, "Cancel");
         sounds.onSelect = Sound(apply.gameObject, "Select");
         Host.AddPersistentListener(apply.onClick, rs, "ApplySetting");
+        subs.transform.localPosition = new Vector3(0, 240); win.transform.localPosition = new Vector3(0, 120); apply.transform.localPosition = new Vector3(0, -120);
         return go;
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using VelveZo.Navigation2D;
+using VelveZo.NightScript;
 using Xunit;
 
 public class CharacterTests : World
@@ -30,6 +31,11 @@ public class CharacterTests : World
     static void Run(System.Collections.IEnumerator command) => YieldHelper.StartCoroutine(command);
     static Animator Anim(Component c) => c.GetComponent<Animator>();
     static bool In(Component c, string state, int layer = 0) => Anim(c).GetCurrentAnimatorStateInfo(layer).IsName(state);
+    static bool Within(float seconds, System.Func<bool> seen)
+    {
+        for (float t = 0; t < seconds; t += Host.frameLength) { Host.Frame(); if (seen()) return true; }
+        return false;
+    }
 
     [Fact]
     public void C1_Nav_mesh_loads_samples_paths_and_switches_types()
@@ -166,26 +172,54 @@ public class CharacterTests : World
     public void C6_Animation_commands_reach_states_and_their_behaviours()
     {
         Level();
+        var anim = Anim(companion);
+        StaticScriptCommands.LockAutoLook(CompanionID, true);
+        StaticScriptCommands.LookAt(CompanionID, Locator(6, 1, Vector3.left));
+        Host.Run(1.5f);
+        Assert.Equal(0.2f, Host.AnimatorLookAt(anim).weight, 2);
         StaticScriptCommands.TriggerCharacter(CompanionID, "Action", 1);
         Host.Run(0.5f);
         Assert.True(In(companion, "Action"));
-        Assert.Equal(1, Anim(companion).GetInteger("AnimIndex"));
+        Assert.Equal(1, anim.GetInteger("AnimIndex"));
         Assert.True(companion.transform.Find("Phone").gameObject.activeSelf);
         Assert.Single(Host.Objects(), o => o.name == "Spark(Clone)");
-        Assert.Equal(1f, Anim(companion).GetLayerWeight(1));
-        Host.Run(1f);
+        Assert.Contains(Host.Objects(), o => o.name == "temp_audio" && o.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(1f, anim.GetLayerWeight(1));
+        Host.Run(0.3f);
+        Assert.InRange(Host.AnimatorLookAt(anim).weight, 0.09f, 0.15f);
+        Host.Run(0.7f);
         Assert.True(In(companion, "Locomotion"));
-        StaticScriptCommands.SetTrigger(Anim(companion), "Sit", 2);
+        StaticScriptCommands.SetTrigger(anim, "Sit", 2);
         Host.Frame();
-        Assert.Equal(2, Anim(companion).GetInteger("AnimIndex"));
+        Assert.Equal(2, anim.GetInteger("AnimIndex"));
         Assert.True(In(companion, "Sit"));
         Run(StaticScriptCommands.MatchAnimation(CompanionID, Locator(5, 1, Vector3.right), AvatarTarget.Root, 0f, 0.5f));
         Host.Run(0.6f);
         Assert.Equal(5f, companion.transform.position.x, 1);
         Run(StaticScriptCommands.AnimateCharacter(CompanionID, "UpperBody", "Wave", 0f));
         Host.Run(0.5f);
-        Assert.True(In(companion, "Wave", 1) && In(companion, "Locomotion"));
-        StaticScriptCommands.TriggerCharacter(CompanionID, "Leave");
+        Assert.True(In(companion, "Wave", 1) && In(companion, "Stretch"));
+        Host.Run(0.5f);
+        Assert.True(In(companion, "Locomotion") && Within(21f, () => In(companion, "Stretch")));
+
+        StaticScriptCommands.SetAnimIndex(CompanionID, 3);
+        StaticScriptCommands.SetAnimatorBool(CompanionID, "Climb", true);
+        Assert.True(anim.GetInteger("AnimIndex") == 3 && anim.GetBool("Climb"));
+        StaticScriptCommands.SetAnimatorBool(CompanionID, "Climb", false);
+        Host.Run(1f);
+        StaticScriptCommands.CrossFadeAnimation(companion, "Empty", 0f);
+        StaticScriptCommands.AnimateActor(CompanionID, 0, "Stretch", 0f);
+        Host.Frame();
+        Assert.True(In(companion, "Empty", 1) && In(companion, "Stretch"));
+        StaticScriptCommands.CrossFadeToAnimation(anim, "FullBody", "Locomotion", 0f);
+        Host.Frame();
+        Assert.True(In(companion, "Locomotion"));
+        StaticScriptCommands.SetMatchLocation(CompanionID, Locator(3, 1.5f, Vector3.right));
+        StaticScriptCommands.TriggerActor("Companion", "AnimTransition");
+        Host.Run(1f);
+        Assert.Equal(3f, companion.transform.position.x, 1);
+        Assert.Equal(1.5f, companion.transform.position.z, 1);
+        StaticScriptCommands.TriggerSpecificAnimation(companion, "Leave");
         Host.Run(1f);
         Assert.Null(StaticScriptCommands.GetCharacter(CompanionID));
         Assert.Empty(Host.Exceptions);
@@ -215,14 +249,32 @@ public class CharacterTests : World
         Host.Key(KeyCode.Space);
         Assert.Equal(1, examined);
         Assert.False(player.actualRadio.activeSelf);
-        var choice = player.InitiateChoice("Yes", "No", "");
-        Host.Run(1f);
-        Host.Key(KeyCode.JoystickButton2);
-        Assert.Equal(SelectedChoice.Left, choice.selected);
+        foreach (var (key, pick) in new[] { (KeyCode.JoystickButton2, SelectedChoice.Left), (KeyCode.JoystickButton1, SelectedChoice.Right), (KeyCode.JoystickButton3, SelectedChoice.Top) })
+        {
+            var choice = player.InitiateChoice("Yes", "No", "Maybe");
+            Host.Run(1f);
+            Host.Key(key);
+            Assert.Equal(pick, choice.selected);
+        }
         Host.KeyDown(KeyCode.RightBracket); Host.Frame(); Host.Frame();
         Assert.Equal(5f, Time.timeScale);
         Host.KeyUp(KeyCode.RightBracket); Host.Frame(); Host.Frame();
         Assert.Equal(1f, Time.timeScale);
+        var talk = new GameObject("Talk").AddComponent<Script>();
+        talk.gameObject.AddComponent<ConversationMode>();
+        talk.CreateEntryNode();
+        var wait = new ScriptCommandNodeContent();
+        wait.InitWithCommand("Wait", talk.serializedObjects);
+        wait.command.GetParameter("time").value = 3f;
+        var node = new GraphNode(talk.graph, wait);
+        talk.graph.AddNode(node);
+        node.GetPort("Last").AddConnection(talk.entryNode.GetPort("Next"));
+        talk.Run();
+        float x = player.transform.position.x;
+        Host.KeyDown(KeyCode.LeftArrow);
+        Host.Run(1f);
+        Host.KeyUp(KeyCode.LeftArrow);
+        Assert.InRange(x - player.transform.position.x, 1f, 2.2f);
     }
 
     [Fact]
@@ -302,6 +354,8 @@ public class CharacterTests : World
         Assert.Equal(5f, spark.GetComponent<ParticleSystem>().emission.rateOverTimeMultiplier);
         StaticScriptCommands.StopParticle(spark.GetComponent<ParticleSystem>());
         Assert.False(spark.GetComponent<ParticleSystem>().isPlaying);
+        StaticScriptCommands.PlayParticle(spark.GetComponent<ParticleSystem>());
+        Assert.True(spark.GetComponent<ParticleSystem>().isPlaying);
 
         var box = new GameObject("Box").AddComponent<BoxCollider>();
         box.transform.position = new Vector3(5, 1, 0);
@@ -316,7 +370,7 @@ public class CharacterTests : World
         Host.Frame();
         Assert.False(light.enabled);
         Host.Key(KeyCode.Mouse0);
-        Assert.Equal(3f, glow.intensity);
+        Assert.Equal(3f, box.GetComponent<MeshRenderer>().material.GetFloat("_Intensity"));
         Run(StaticScriptCommands.FadeGlowingObject(glow, 1f, 0.5f));
         Host.Run(1f);
         Assert.Equal(1f, box.GetComponent<MeshRenderer>().material.GetFloat("_Intensity"));
@@ -324,11 +378,46 @@ public class CharacterTests : World
         StaticScriptCommands.EnableCollider(box, false);
         Host.Frame();
         Assert.True(light.enabled);
+        var sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+        var image = new GameObject("Image").AddComponent<Image>();
+        StaticScriptCommands.FadeObject(sprite, 0.2f);
+        StaticScriptCommands.FadeUIObject(image, 0.3f);
+        Host.Run(0.6f);
+        Assert.Equal(0.2f, sprite.color.a, 3);
+        Assert.Equal(0.3f, image.canvasRenderer.GetAlpha(), 3);
+
+        StaticScriptCommands.NPCFollow(CompanionID, Locator(6.5f, 1, Vector3.right), true, 1.5f);
+        Host.Run(4f);
+        Assert.InRange(companion.transform.position.x, 8f, 10f);
+        var head = companion.transform.Find("Head");
         var follower = new GameObject("Follower").AddComponent<FollowObject>();
         follower.obj = companion.transform;
         follower.offset = Vector3.up;
+        var byId = new GameObject("ById").AddComponent<FollowCharacter>();
+        byId.characterID = CompanionID;
+        byId.followBodyPart = true;
+        var locked = new GameObject("Locked").AddComponent<FollowObjectWithLocks>();
+        locked.obj = head;
+        locked.lockY = true;
         Host.Frame();
         Assert.Equal(companion.transform.position + Vector3.up, follower.transform.position);
+        Assert.Equal(head.position, byId.transform.position);
+        Assert.Equal(0f, (new Vector3(head.position.x, 0, head.position.z) - locked.transform.position).magnitude, 3);
+
+        var sign = Host.Find("Level/Sign").GetComponent<Interactable>();
+        player.transform.position = sign.transform.position + Vector3.left;
+        player.agentRef.Place(player.transform.position, NavMeshSurfaceType.Any);
+        Host.Run(0.2f);
+        Assert.Same(sign, Interactable.currentClose);
+        StaticScriptCommands.EnableInteractable(sign, false);
+        Assert.Null(Interactable.currentClose);
+        StaticScriptCommands.EnableInteractable(sign);
+        StaticScriptCommands.EnableAllInteractables(false);
+        Host.Run(0.2f);
+        Assert.Null(Interactable.currentClose);
+        StaticScriptCommands.EnableAllInteractables();
+        Host.Run(0.2f);
+        Assert.Same(sign, Interactable.currentClose);
     }
 }
 

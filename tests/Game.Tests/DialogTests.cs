@@ -103,7 +103,8 @@ public class DialogTests : World, System.IDisposable
     [Fact]
     public void D2_Lines_play_through_their_speakers_with_subtitle_bubble_and_clip()
     {
-        var player = NewSpeaker("Player", Color.green);
+        Random.InitState(2);
+        var player = NewPlayer().GetComponent<Speaker>();
         var companion = Host.FindAll<Speaker>().Single(sp => sp.characterName == "Companion");     // the level's NPC
         companion.bubbleColor = new Color(0.5f, 0f, 1f);
         companion.speakerBubblePrefab = player.speakerBubblePrefab;
@@ -130,7 +131,11 @@ public class DialogTests : World, System.IDisposable
         Assert.Contains("Companion: Somewhere quiet.", Screen());
         Assert.Equal("<color=#9F20FF>Companion</color>: Somewhere quiet.", Host.FindAll<Subtitle>().Single().text.text);
         Assert.Equal(new Color(0.5f, 0f, 1f), Host.FindAll<SpeakerBubble>().Last(b => b.pivotPoint.IsChildOf(companion.transform)).bubbleImage.color);
-        Host.Run(3f);     // max(1 + 16/15, 1.5) s, then 1 s for the subtitle to go
+        Host.Run(1f);     // the player's actor has turned its head to the speaker's (IK look-at)
+        var look = Host.AnimatorLookAt(player.GetComponent<Animator>());
+        Assert.InRange(Vector3.Distance(companion.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head).position, look.position), 0f, 0.01f);
+        Assert.InRange(look.weight, 0.01f, 0.2f);
+        Host.Run(2f);     // max(1 + 16/15, 1.5) s, then 1 s for the subtitle to go
         Assert.False(s.isBusy);
         Assert.DoesNotContain(Screen(), t => t.Contains("Somewhere quiet."));
 
@@ -203,6 +208,22 @@ public class DialogTests : World, System.IDisposable
         Host.Run(0.1f);
         Assert.False(s.isBusy);
         Assert.True(GlobalVariableManager.main.GetFlag("global_isdemo"));
+
+        // Right (B) and top (Y) continue on their ports, then on Any.
+        var rt = NewScript("RightTop");
+        var pick = Cmd(rt, rt.entryNode, "InitiateChoice", "left", "", "right", "Hide", "top", "Climb", "timeLimit", 0f);
+        foreach (var path in new[] { "Right", "Top" })
+            Cmd(rt, null, "SetString", "key", "global_progress", "value", path).GetPort("Last").AddConnection(pick.GetPort("Next_" + path));
+        Cmd(rt, null, "IncrementInteger", "key", "visits").GetPort("Last").AddConnection(pick.GetPort("Next_Any"));
+        foreach (var (key, path) in new[] { (KeyCode.JoystickButton1, "Right"), (KeyCode.JoystickButton3, "Top") })
+        {
+            rt.Run();
+            Host.Run(0.8f);
+            Host.Key(key);
+            Assert.False(rt.isBusy);
+            Assert.Equal(path, GlobalVariableManager.main.GetString("global_progress"));
+        }
+        Assert.Equal(2, GlobalVariableManager.main.GetInt("visits"));
     }
 
     [Fact]
@@ -278,6 +299,17 @@ public class DialogTests : World, System.IDisposable
         Host.Frame();
         Host.Button("Cancel", false);
         Assert.True(audio.onCancel.isPlaying);
+        // The stick moves the selection once per push past the dead zone; a moved-to button sounds.
+        Host.Axis("Vertical", 1f);
+        Host.Run(0.1f);
+        Assert.Equal("Resolution", EventSystem.current.currentSelectedGameObject.name);
+        Host.Axis("Vertical", 0f);
+        Host.Frame();
+        Host.Axis("Vertical", -1f);
+        Host.Frame();
+        Host.Axis("Vertical", 0f);
+        Assert.Equal(group.defaultButton, EventSystem.current.currentSelectedGameObject);
+        Assert.True(audio.onSelect.isPlaying);
         group.Enable(false);
         Host.Run(0.4f);
         Assert.False(group.gameObject.activeSelf);
