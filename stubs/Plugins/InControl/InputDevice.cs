@@ -22,7 +22,6 @@ namespace InControl
 
 		readonly InputDevice _device;
 		float _value;
-		float _lastValue;
 
 		internal InputControl(InputDevice device, InputControlType target)
 		{
@@ -33,25 +32,9 @@ namespace InControl
 		public InputControlType Target { get; private set; }
 
 		public float Value { get { Sync(); return _value; } }
-		public float LastValue { get { Sync(); return _lastValue; } }
 
 		/// <summary>True while the value is above zero (past the dead zone for analog controls).</summary>
 		public bool State { get { return Value > 0f; } }
-		public bool IsPressed { get { return State; } }
-		public bool LastState { get { return LastValue > 0f; } }
-		public bool WasPressed { get { return State && !LastState; } }
-		public bool WasReleased { get { return !State && LastState; } }
-		public bool HasChanged { get { return State != LastState; } }
-
-		public static implicit operator bool(InputControl control)
-		{
-			return control != null && control.State;
-		}
-
-		public static implicit operator float(InputControl control)
-		{
-			return control == null ? 0f : control.Value;
-		}
 
 		void Sync()
 		{
@@ -63,7 +46,6 @@ namespace InControl
 
 		internal void Commit(float value)
 		{
-			_lastValue = _value;
 			_value = value;
 		}
 	}
@@ -72,35 +54,16 @@ namespace InControl
 	public class TwoAxisInputControl
 	{
 		readonly InputDevice _device;
-		float _x, _y, _lastX, _lastY;
+		float _x, _y;
 
 		internal TwoAxisInputControl(InputDevice device)
 		{
 			_device = device;
 		}
 
-		public float X { get { Sync(); return _x; } }
-		public float Y { get { Sync(); return _y; } }
-		public Vector2 Vector { get { Sync(); return new Vector2(_x, _y); } }
-		public Vector2 Value { get { return Vector; } }
-
 		/// <summary>True while the stick is out of its dead zone (the D-pad: while a direction is held).</summary>
 		public bool State { get { Sync(); return _x != 0f || _y != 0f; } }
 		public bool IsPressed { get { return State; } }
-		public bool LastState { get { Sync(); return _lastX != 0f || _lastY != 0f; } }
-		public bool WasPressed { get { return State && !LastState; } }
-		public bool WasReleased { get { return !State && LastState; } }
-		public bool HasChanged { get { Sync(); return _x != _lastX || _y != _lastY; } }
-
-		public static implicit operator bool(TwoAxisInputControl control)
-		{
-			return control != null && control.State;
-		}
-
-		public static implicit operator Vector2(TwoAxisInputControl control)
-		{
-			return control == null ? new Vector2(0f, 0f) : control.Vector;
-		}
 
 		void Sync()
 		{
@@ -112,8 +75,6 @@ namespace InControl
 
 		internal void Commit(float x, float y)
 		{
-			_lastX = _x;
-			_lastY = _y;
 			_x = x;
 			_y = y;
 		}
@@ -168,12 +129,6 @@ namespace InControl
 
 		public InputControl LeftBumper { get { return GetControl(InputControlType.LeftBumper); } }
 		public InputControl RightBumper { get { return GetControl(InputControlType.RightBumper); } }
-		public InputControl LeftTrigger { get { return GetControl(InputControlType.LeftTrigger); } }
-		public InputControl RightTrigger { get { return GetControl(InputControlType.RightTrigger); } }
-		public InputControl Action1 { get { return GetControl(InputControlType.Action1); } }
-		public InputControl Action2 { get { return GetControl(InputControlType.Action2); } }
-		public InputControl Action3 { get { return GetControl(InputControlType.Action3); } }
-		public InputControl Action4 { get { return GetControl(InputControlType.Action4); } }
 
 		/// <summary>The control of this type (InputControl.Null for None).</summary>
 		public InputControl GetControl(InputControlType type)

@@ -44,12 +44,6 @@ namespace InControl
 
 		public ReadOnlyCollection<PlayerAction> Actions { get; private set; }
 
-		/// <summary>The action with this name, or null.</summary>
-		public PlayerAction GetPlayerActionByName(string name)
-		{
-			return _actions.Find(a => a.Name == name);
-		}
-
 		protected PlayerAction CreatePlayerAction(string name)
 		{
 			var action = new PlayerAction(name, this);
@@ -171,7 +165,6 @@ namespace InControl
 
 		/// <summary>True while Value is above zero.</summary>
 		public bool State { get { return Value > 0f; } }
-		public bool IsPressed { get { return State; } }
 		public bool LastState { get { return LastValue > 0f; } }
 
 		/// <summary>True on the frame the action is first seen pressed.</summary>
@@ -185,13 +178,6 @@ namespace InControl
 		/// a short press and release rather than a hold.
 		/// </summary>
 		public bool WasTapped { get { return Live && _tapped; } }
-
-		public bool HasChanged { get { return State != LastState; } }
-
-		public static implicit operator bool(PlayerAction action)
-		{
-			return action != null && action.State;
-		}
 
 		// Brings the set up to this frame and tells whether it is enabled.
 		bool Live
@@ -251,12 +237,6 @@ namespace InControl
 		}
 
 		public float Value { get { return Live ? _value : 0f; } }
-		public float LastValue { get { return Live ? _lastValue : 0f; } }
-		public bool State { get { return Value != 0f; } }
-		public bool IsPressed { get { return State; } }
-		public bool LastState { get { return LastValue != 0f; } }
-		public bool WasPressed { get { return State && !LastState; } }
-		public bool WasReleased { get { return !State && LastState; } }
 
 		public static implicit operator float(PlayerOneAxisAction action)
 		{
@@ -284,7 +264,7 @@ namespace InControl
 	{
 		readonly PlayerActionSet _owner;
 		readonly PlayerAction _negativeX, _positiveX, _negativeY, _positiveY;
-		float _x, _y, _lastX, _lastY;
+		float _x, _y;
 
 		internal PlayerTwoAxisAction(PlayerActionSet owner, PlayerAction negativeX, PlayerAction positiveX, PlayerAction negativeY, PlayerAction positiveY)
 		{
@@ -295,21 +275,7 @@ namespace InControl
 			_positiveY = positiveY;
 		}
 
-		public float X { get { return Live ? _x : 0f; } }
-		public float Y { get { return Live ? _y : 0f; } }
 		public Vector2 Value { get { return Live ? new Vector2(_x, _y) : new Vector2(0f, 0f); } }
-		public Vector2 Vector { get { return Value; } }
-		public Vector2 LastValue { get { return Live ? new Vector2(_lastX, _lastY) : new Vector2(0f, 0f); } }
-		public bool State { get { return X != 0f || Y != 0f; } }
-		public bool IsPressed { get { return State; } }
-		public bool LastState { get { return Live && (_lastX != 0f || _lastY != 0f); } }
-		public bool WasPressed { get { return State && !LastState; } }
-		public bool WasReleased { get { return !State && LastState; } }
-
-		public static implicit operator Vector2(PlayerTwoAxisAction action)
-		{
-			return action == null ? new Vector2(0f, 0f) : action.Value;
-		}
 
 		bool Live
 		{
@@ -322,8 +288,6 @@ namespace InControl
 
 		internal void Commit()
 		{
-			_lastX = _x;
-			_lastY = _y;
 			float x = _positiveX.RawValue - _negativeX.RawValue;
 			float y = _positiveY.RawValue - _negativeY.RawValue;
 			float length = (float)Math.Sqrt(x * x + y * y);

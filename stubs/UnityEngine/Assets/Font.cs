@@ -4,7 +4,6 @@ namespace UnityEngine
     public sealed class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
 
         public Material material { get; set; }
         public bool dynamic => true;

@@ -29,14 +29,8 @@ namespace UnityEngine
         Material() { m_Shader = Shader.Find("Standard"); }
         void IPlaceholderArt.MakePlaceholder(string resourcePath) { }
 
-        public Shader shader { get => m_Shader; set => m_Shader = value; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public int renderQueue
-        {
-            get => m_RenderQueue >= 0 ? m_RenderQueue : (m_Shader != null ? m_Shader.renderQueue : 2000);
-            set => m_RenderQueue = value;
-        }
 
         /// <summary>True when the shader declares the property or a value was set under that name.</summary>
         public bool HasProperty(string name) => name != null && (m_Values.ContainsKey(name) || (m_Shader != null && m_Shader.m_Properties.ContainsKey(name)));
@@ -51,12 +45,8 @@ namespace UnityEngine
 
         public float GetFloat(string name) => Value(name) is float f ? f : 0f;
         public void SetFloat(string name, float value) { if (name != null) m_Values[name] = value; }
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetInt(string name, int value) => SetFloat(name, value);
         public Color GetColor(string name) => Value(name) is Vector4 v ? (Color)v : new Color(0f, 0f, 0f, 0f);
         public void SetColor(string name, Color value) { if (name != null) m_Values[name] = (Vector4)value; }
-        public Vector4 GetVector(string name) => Value(name) is Vector4 v ? v : Vector4.zero;
-        public void SetVector(string name, Vector4 value) { if (name != null) m_Values[name] = value; }
         public Texture GetTexture(string name) => Value(name) as Texture;
         public void SetTexture(string name, Texture value) { if (name != null) m_Values[name] = value; }
 
@@ -88,9 +78,6 @@ namespace UnityEngine
             if (s_BuiltIn.TryGetValue(name, out var builtIn)) { s.Declare(builtIn.properties); s.m_RenderQueue = builtIn.queue; }
             return s_Shaders[name] = s;
         }
-
-        public int renderQueue => m_RenderQueue;
-        public bool isSupported => true;
 
         internal void Declare(IDictionary<string, object> properties)
         {

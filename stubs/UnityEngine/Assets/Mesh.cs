@@ -17,10 +17,6 @@ namespace UnityEngine
         public Mesh() { }
         void IPlaceholderArt.MakePlaceholder(string resourcePath) { }
 
-        public int vertexCount => m_Vertices.Length;
-        public int subMeshCount => 1;
-        public bool isReadable => true;
-
         /// <summary>Setting the vertices also recalculates the bounds.</summary>
         public Vector3[] vertices
         {
@@ -98,11 +94,5 @@ namespace UnityEngine
         /// <summary>Reorders the data for the graphics card: the mesh stays the same.</summary>
         public void Optimize() { }
 
-        public void Clear() => Clear(true);
-        public void Clear(bool keepVertexLayout)
-        {
-            m_Vertices = new Vector3[0]; m_Triangles = new int[0]; m_Normals = new Vector3[0]; m_Uv = new Vector2[0]; m_Colors = new Color[0];
-            m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
-        }
     }
 }

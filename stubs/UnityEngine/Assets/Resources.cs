@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             if (path == null) throw new ArgumentNullException(nameof(path));
@@ -38,7 +37,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             // The data is local: the asset is ready at once, and the request is done when it is handed out.
@@ -58,13 +56,6 @@ namespace UnityEngine
             ResourceStore.Forget(assetToUnload);
         }
 
-        /// <summary>Loaded assets stay: what the game keeps on them lives until the host resets the world.</summary>
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
     }
 
     /// <summary>Finds and builds the assets behind Resources, and keeps them by path.</summary>

@@ -67,7 +67,6 @@ namespace UnityEngine
             set => s_Active = value;
         }
         public static ILocalUser localUser => Active.localUser;
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
 
         internal static void Reset() => s_Active = null;
     }

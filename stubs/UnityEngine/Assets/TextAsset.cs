@@ -38,7 +38,6 @@ namespace UnityEngine
                 return m_Text;
             }
         }
-        public byte[] bytes => (byte[])m_Bytes.Clone();
         public override string ToString() => text;
     }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine
         Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13,
         BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, R8 = 63,
     }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGBFloat = 11, RFloat = 14, RHalf = 15, R8 = 16 }
 
     public class Texture : Object
@@ -22,8 +20,6 @@ namespace UnityEngine
 
         public virtual int width { get => m_Width; set => throw new NotSupportedException("The width of this texture cannot be set."); }
         public virtual int height { get => m_Height; set => throw new NotSupportedException("The height of this texture cannot be set."); }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
     }
 
     public class Texture2D : Texture, IPlaceholderArt
@@ -31,7 +27,6 @@ namespace UnityEngine
         Color[] m_Pixels;          // null while every pixel has the fill color
         Color m_Fill = Color.clear;
         TextureFormat m_Format = TextureFormat.RGBA32;
-        int m_MipCount = 1;
 
         // Placeholders for missing art are made by Resources.
         Texture2D() { }
@@ -41,7 +36,6 @@ namespace UnityEngine
         {
             if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must not be negative.");
             m_Width = width; m_Height = height; m_Format = format;
-            m_MipCount = mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
         }
 
         /// <summary>A blank texture for missing art: the size of the image file when it is a PNG, else 100 x 100; white.</summary>
@@ -67,10 +61,6 @@ namespace UnityEngine
             catch (IOException) { }
         }
 
-        public TextureFormat format => m_Format;
-        public int mipmapCount => m_MipCount;
-        public bool isReadable => true;
-
         bool HasAlpha => m_Format != TextureFormat.RGB24 && m_Format != TextureFormat.RGB565 && m_Format != TextureFormat.DXT1
             && m_Format != TextureFormat.R8 && m_Format != TextureFormat.R16 && m_Format != TextureFormat.RHalf && m_Format != TextureFormat.RFloat
             && m_Format != TextureFormat.RGHalf && m_Format != TextureFormat.RGFloat;
@@ -93,49 +83,12 @@ namespace UnityEngine
             if (m_Fill != default) Array.Fill(m_Pixels, m_Fill);
         }
 
-        int Wrap(int v, int size)
-        {
-            if (size <= 0) return 0;
-            switch (wrapMode)
-            {
-                case TextureWrapMode.Clamp: return Math.Clamp(v, 0, size - 1);
-                case TextureWrapMode.Mirror:
-                    int period = size * 2, m = ((v % period) + period) % period;
-                    return m < size ? m : period - 1 - m;
-                case TextureWrapMode.MirrorOnce: { int a = Math.Abs(v); return Math.Min(a, size - 1); }
-                default: return ((v % size) + size) % size;
-            }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (m_Width == 0 || m_Height == 0) return Color.clear;
-            if (m_Pixels == null) return m_Fill;
-            return m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            Unshare();
-            m_Pixels[y * m_Width + x] = Stored(color);
-        }
-
-        public Color[] GetPixels()
-        {
-            if (m_Pixels != null) return (Color[])m_Pixels.Clone();
-            var all = new Color[m_Width * m_Height];
-            if (m_Fill != default) Array.Fill(all, m_Fill);
-            return all;
-        }
         public void SetPixels(Color[] colors)
         {
             if (colors == null) throw new ArgumentNullException(nameof(colors));
             if (colors.Length != m_Width * m_Height) throw new ArgumentException("Array size must be at least width*height");
             m_Pixels = colors.Select(Stored).ToArray();
         }
-        public Color32[] GetPixels32() => GetPixels().Select(c => (Color32)c).ToArray();
-        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
 
         /// <summary>Fills a block with one color (also used when the screen or a render texture is read).</summary>
         void FillBlock(int x0, int y0, int w, int h, Color c)
@@ -169,22 +122,18 @@ namespace UnityEngine
 
         /// <summary>Uploads the pixels to the graphics card: there is none, the pixels stay as they are.</summary>
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
 
     public class RenderTexture : Texture
     {
         static RenderTexture s_Active;
         bool m_Created;
-        int m_Depth;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            m_Width = width; m_Height = height; m_Depth = depth; this.format = format;
+            m_Width = width; m_Height = height; this.format = format;
         }
-        public RenderTexture(RenderTexture textureToCopy) : this(textureToCopy.width, textureToCopy.height, textureToCopy.depth, textureToCopy.format) { }
         // Placeholders for missing art are made by Resources.
         RenderTexture() : this(256, 256, 24) { }
 
@@ -198,13 +147,7 @@ namespace UnityEngine
             get => m_Height;
             set { if (m_Created) throw new InvalidOperationException("Setting the height of an already created render texture is not supported."); m_Height = value; }
         }
-        public int depth { get => m_Depth; set => m_Depth = value; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
-        public bool IsCreated() => m_Created;
 
         /// <summary>The render target that ReadPixels reads (null: the screen).</summary>
         public static RenderTexture active

@@ -82,30 +82,16 @@ namespace UnityEngine
             get => m_Controller;
             set { if (ReferenceEquals(m_Controller, value)) return; m_Controller = value; m_BuiltFor = null; m_WarnedNoController = false; }
         }
-        public Avatar avatar { get => m_Avatar; set => m_Avatar = value; }
-        public bool isHuman => m_Avatar != null ? m_Avatar.isHuman : m_Bones != null && m_Bones.Any(b => b != null);
-        public bool hasRootMotion => m_Controller != null && m_Controller.m_Layers.SelectMany(l => l.states).Any(s => s.rootVelocityFunction != null || s.rootVelocity != Vector3.zero || s.rootAngularVelocity != Vector3.zero);
         public bool applyRootMotion { get => m_ApplyRootMotion; set => m_ApplyRootMotion = value; }
         public float speed { get => m_Speed; set => m_Speed = value; }
-        public AnimatorCullingMode cullingMode { get => m_CullingMode; set => m_CullingMode = value; }
-        public AnimatorUpdateMode updateMode { get => m_UpdateMode; set => m_UpdateMode = value; }
-        public bool keepAnimatorControllerStateOnDisable { get => m_KeepAnimatorControllerStateOnDisable; set => m_KeepAnimatorControllerStateOnDisable = value; }
         public bool logWarnings { get; set; } = true;
-        public bool fireEvents { get; set; } = true;
-        public bool isInitialized => m_Controller != null && isActiveAndEnabled;
-        public bool hasBoundPlayables => m_Controller != null;
         public bool isMatchingTarget => m_Matching;
-        public float humanScale => 1f;
 
         /// <summary>Root motion of this frame, readable in OnStateMove and OnAnimatorMove.</summary>
         public Vector3 rootPosition { get => m_RootPosition; set => m_RootPosition = value; }
         public Quaternion rootRotation { get => m_RootRotation; set => m_RootRotation = value; }
-        public Vector3 deltaPosition => m_DeltaPosition;
-        public Quaternion deltaRotation => m_DeltaRotation;
         public Vector3 velocity => m_Velocity;
         public Vector3 angularVelocity => m_AngularVelocity;
-        public Vector3 bodyPosition { get => transform.position; set { } }
-        public Quaternion bodyRotation { get => transform.rotation; set { } }
 
         public static int StringToHash(string name) => Crc32.Of(name);
 
@@ -122,12 +108,9 @@ namespace UnityEngine
         /// a layer is its default state; the behaviours are templates, cloned for each animator.</summary>
         public AnimatorStateDefinition AddState(string name, int layer = 0, float length = 1f, bool loop = true, params StateMachineBehaviour[] behaviours) =>
             EnsureController().AddState(name, layer, length, loop, behaviours);
-        public void AddStateMachineBehaviours(string machinePath, int layer, params StateMachineBehaviour[] behaviours) => EnsureController().AddStateMachineBehaviours(machinePath, layer, behaviours);
         public void AddParameter(string name, AnimatorControllerParameterType type, float defaultValue = 0f) => EnsureController().AddParameter(name, type, defaultValue);
         public AnimatorTransitionDefinition AddTransition(string from, string to, string condition = null, int layer = 0, float duration = 0f, float exitTime = -1f) =>
             EnsureController().AddTransition(from, to, condition, layer, duration, exitTime);
-        /// <summary>Host side: root motion of a state, as a velocity in the character's space (and a turn in degrees/s).</summary>
-        public void SetRootMotion(string state, Vector3 velocity, int layer = 0, Vector3 angularVelocity = default) => EnsureController().SetRootMotion(state, velocity, layer, angularVelocity);
         /// <summary>Host side: root motion of a state as a world velocity computed each frame (a blend tree of parameters).</summary>
         public void SetRootMotion(string state, Func<Animator, Vector3> worldVelocity, int layer = 0) => EnsureController().SetRootMotion(state, worldVelocity, layer);
         /// <summary>Host side: names the transform of a humanoid bone (GetBoneTransform returns it).</summary>
@@ -202,8 +185,6 @@ namespace UnityEngine
             if (!m_KeepAnimatorControllerStateOnDisable) ResetState();
         }
 
-        public void Rebind() { EnsureRuntime(); ResetState(); }
-
         /// <summary>The behaviour copies that act on a state, outer state machines first, then the state's own.</summary>
         IEnumerable<StateMachineBehaviour> BehavioursOf(AnimatorStateDefinition s)
         {
@@ -213,7 +194,6 @@ namespace UnityEngine
             foreach (var t in s.behaviours) { var b = Instance(s, t); if (b != null) yield return b; }
         }
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour { EnsureRuntime(); return m_InstanceOrder.OfType<T>().FirstOrDefault(); }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { EnsureRuntime(); return m_InstanceOrder.OfType<T>().ToArray(); }
 
         // ================================================================== parameters
@@ -263,16 +243,12 @@ namespace UnityEngine
         public void SetInteger(int id, int value) { if (Usable(null) && NameOf(id) is string n) SetInteger(n, value); }
 
         public bool GetBool(string name) { if (!Usable(name)) return false; var p = ParamFor(name, AnimatorControllerParameterType.Bool, false); return p != null && p.value != 0; }
-        public bool GetBool(int id) => Usable(null) && NameOf(id) is string n && GetBool(n);
         public void SetBool(string name, bool value) { if (!Usable(name)) return; ParamFor(name, AnimatorControllerParameterType.Bool, true).value = value ? 1 : 0; }
         public void SetBool(int id, bool value) { if (Usable(null) && NameOf(id) is string n) SetBool(n, value); }
 
         /// <summary>Sets a trigger: it stays set until a transition consumes it or ResetTrigger.</summary>
         public void SetTrigger(string name) { if (!Usable(name)) return; ParamFor(name, AnimatorControllerParameterType.Trigger, true).value = 1; }
-        public void SetTrigger(int id) { if (Usable(null) && NameOf(id) is string n) SetTrigger(n); }
         public void ResetTrigger(string name) { if (!Usable(name)) return; var p = ParamFor(name, AnimatorControllerParameterType.Trigger, false); if (p != null) p.value = 0; }
-        public void ResetTrigger(int id) { if (Usable(null) && NameOf(id) is string n) ResetTrigger(n); }
-        public bool IsParameterControlledByCurve(string name) => false;
 
         public AnimatorControllerParameter[] parameters
         {
@@ -295,8 +271,6 @@ namespace UnityEngine
         public AnimatorControllerParameter GetParameter(int index) => parameters[index];
 
         // ================================================================== layers
-        public int layerCount => EnsureRuntime() ? m_Layers.Count : 0;
-        public string GetLayerName(int layerIndex) => ValidLayer(layerIndex) ? m_Layers[layerIndex].def.name : null;
         /// <summary>The index of the layer of that name; -1 when there is none.</summary>
         public int GetLayerIndex(string layerName)
         {
@@ -330,34 +304,13 @@ namespace UnityEngine
             if (l.state != null) return Info(l);
             return l.def.defaultState != null ? Info(l, l.def.defaultState, 0f) : default;
         }
-        /// <summary>During a transition, the state the layer goes to (this stand-in enters it at the start); else empty.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            if (!ValidLayer(layerIndex)) return default;
-            var l = m_Layers[layerIndex];
-            return l.transitionLeft > 0 && l.state != null ? Info(l) : default;
-        }
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
-        {
-            if (!ValidLayer(layerIndex)) return default;
-            var l = m_Layers[layerIndex];
-            if (l.transitionLeft <= 0 || l.state == null) return default;
-            string n = (l.previous != null ? l.previous.fullPath : "AnyState") + " -> " + l.state.fullPath;
-            return new AnimatorTransitionInfo
-            {
-                m_FullPath = StringToHash(n), m_Name = StringToHash(n), m_Duration = l.transitionLength,
-                m_NormalizedTime = l.transitionLength > 0 ? 1f - l.transitionLeft / l.transitionLength : 1f, anyState = l.anyStateTransition,
-            };
-        }
         /// <summary>True while a layer cross-fades into its state.</summary>
         public bool IsInTransition(int layerIndex) => ValidLayer(layerIndex) && m_Layers[layerIndex].transitionLeft > 0f;
-        public bool HasState(int layerIndex, int stateID) => ValidLayer(layerIndex) && m_Layers[layerIndex].def.FindHash(stateID) != null;
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime) => RequestState(stateName, 0, layer, normalizedTime, 0f, false, "Play");
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => RequestState(null, stateNameHash, layer, normalizedTime, 0f, false, "Play");
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) => RequestState(stateName, 0, layer, fixedTime, 0f, false, "Play", fixedTime: true);
 
         /// <summary>Cross-fades to a state; the duration is normalized to the current state's length.</summary>
         public void CrossFade(string stateName, float normalizedTransitionDuration) => CrossFade(stateName, normalizedTransitionDuration, -1, float.NegativeInfinity, 0f);
@@ -411,11 +364,7 @@ namespace UnityEngine
             l.pending = new Request { state = target, normalizedTime = nt, duration = Math.Max(0f, seconds) };
         }
 
-        public void StartPlayback() => m_Playback = true;
         public void StopPlayback() => m_Playback = false;
-        public void StartRecording(int frameCount) { }
-        public void StopRecording() { }
-        public float playbackTime { get; set; } = -1f;
 
         // ================================================================== bones and IK
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
@@ -428,34 +377,13 @@ namespace UnityEngine
 
         public void SetLookAtPosition(Vector3 lookAtPosition) => m_LookAtPosition = lookAtPosition;
         public void SetLookAtWeight(float weight) => SetLookAtWeight(weight, 0f, 1f, 0f, 0.5f);
-        public void SetLookAtWeight(float weight, float bodyWeight) => SetLookAtWeight(weight, bodyWeight, 1f, 0f, 0.5f);
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight) => SetLookAtWeight(weight, bodyWeight, headWeight, 0f, 0.5f);
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight) => SetLookAtWeight(weight, bodyWeight, headWeight, eyesWeight, 0.5f);
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
         {
             m_LookAtWeight = Mathf.Clamp01(weight); m_LookAtBody = Mathf.Clamp01(bodyWeight); m_LookAtHead = Mathf.Clamp01(headWeight);
             m_LookAtEyes = Mathf.Clamp01(eyesWeight); m_LookAtClamp = Mathf.Clamp01(clampWeight);
         }
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_IKPosition[(int)goal] = goalPosition;
-        public Vector3 GetIKPosition(AvatarIKGoal goal) => m_IKPosition[(int)goal];
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) => m_IKPositionWeight[(int)goal] = Mathf.Clamp01(value);
-        public float GetIKPositionWeight(AvatarIKGoal goal) => m_IKPositionWeight[(int)goal];
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => m_IKRotation[(int)goal] = goalRotation;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => m_IKRotation[(int)goal];
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) => m_IKRotationWeight[(int)goal] = Mathf.Clamp01(value);
-        public float GetIKRotationWeight(AvatarIKGoal goal) => m_IKRotationWeight[(int)goal];
-        public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) => m_IKHintPosition[(int)hint] = hintPosition;
-        public Vector3 GetIKHintPosition(AvatarIKHint hint) => m_IKHintPosition[(int)hint];
-        public void SetIKHintPositionWeight(AvatarIKHint hint, float value) => m_IKHintWeight[(int)hint] = Mathf.Clamp01(value);
-        public float GetIKHintPositionWeight(AvatarIKHint hint) => m_IKHintWeight[(int)hint];
 
         // ================================================================== MatchTarget
-        /// <summary>
-        /// While the base layer's state is between startNormalizedTime and targetNormalizedTime, moves the root so that
-        /// the body part reaches the target (weighted per axis and for the rotation) by the end of the window.
-        /// </summary>
-        public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime) =>
-            MatchTarget(matchPosition, matchRotation, targetBodyPart, weightMask, startNormalizedTime, 1f);
         public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime)
         {
             if (!Usable(null) || m_Layers.Count == 0 || m_Layers[0].state == null) return;
@@ -466,7 +394,6 @@ namespace UnityEngine
             m_MatchPosition = matchPosition; m_MatchRotation = matchRotation; m_MatchTarget = targetBodyPart; m_MatchMask = weightMask;
             m_MatchStart = startNormalizedTime; m_MatchEnd = targetNormalizedTime; m_MatchLast = float.NegativeInfinity;
         }
-        public void InterruptMatchTarget() => InterruptMatchTarget(true);
         /// <summary>Ends the match; with completeMatch the transform is put on the target at once.</summary>
         public void InterruptMatchTarget(bool completeMatch)
         {

@@ -53,23 +53,6 @@ namespace UnityEngine
             return s;
         }
 
-        /// <summary>Makes a state the default state of its layer.</summary>
-        public void SetDefaultState(string state, int layer = 0) { Layer(layer).defaultState = State(state, layer); m_Version++; }
-
-        /// <summary>
-        /// Puts behaviours on a state machine: machinePath "" is the layer's own state machine, "Climb" a sub-state
-        /// machine. They get the state callbacks of every state inside it (before the state's own behaviours) and
-        /// OnStateMachineEnter/Exit when the layer's state moves into or out of that machine.
-        /// </summary>
-        public void AddStateMachineBehaviours(string machinePath, int layer, params StateMachineBehaviour[] behaviours)
-        {
-            var l = Layer(layer);
-            machinePath = machinePath ?? "";
-            if (!l.machineBehaviours.TryGetValue(machinePath, out var list)) l.machineBehaviours[machinePath] = list = new List<StateMachineBehaviour>();
-            list.AddRange(behaviours.Where(b => !ReferenceEquals(b, null)));
-            m_Version++;
-        }
-
         /// <summary>Declares a parameter with its default value (bools: nonzero is true). Parameters the game sets that
         /// were not declared are declared on first use with the setter's type.</summary>
         public void AddParameter(string name, AnimatorControllerParameterType type, float defaultValue = 0f)
@@ -99,14 +82,6 @@ namespace UnityEngine
             return t;
         }
 
-        /// <summary>Root motion of a state: a velocity in the character's own space (rotated by its rotation), and an
-        /// optional turn in degrees per second about each axis.</summary>
-        public void SetRootMotion(string state, Vector3 velocity, int layer = 0, Vector3 angularVelocity = default)
-        {
-            var s = State(state, layer);
-            s.rootVelocity = velocity; s.rootAngularVelocity = angularVelocity; s.rootVelocityFunction = null;
-            m_Version++;
-        }
         /// <summary>Root motion of a state computed each frame from the animator (e.g. its parameters, like a blend
         /// tree): a velocity in world space.</summary>
         public void SetRootMotion(string state, Func<Animator, Vector3> worldVelocity, int layer = 0)
@@ -142,7 +117,6 @@ namespace UnityEngine
         internal readonly List<AnimatorStateDefinition> states = new List<AnimatorStateDefinition>();
         internal readonly Dictionary<string, List<StateMachineBehaviour>> machineBehaviours = new Dictionary<string, List<StateMachineBehaviour>>();
         internal AnimatorStateDefinition defaultState;
-        public IReadOnlyList<AnimatorStateDefinition> States => states;
 
         /// <summary>A state by its name, its path in the layer ("Climb.Up") or its full path ("Base Layer.Climb.Up").</summary>
         internal AnimatorStateDefinition Find(string n)
@@ -176,7 +150,6 @@ namespace UnityEngine
         internal readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         internal Vector3 rootVelocity, rootAngularVelocity;
         internal Func<Animator, Vector3> rootVelocityFunction;
-        public IReadOnlyList<StateMachineBehaviour> Behaviours => behaviours;
 
         /// <summary>The machine paths that contain the state, outermost first ("" = the layer's machine, then "A", "A.B").</summary>
         internal IEnumerable<string> Machines()
@@ -211,10 +184,7 @@ namespace UnityEngine
         public AnimatorTransitionDefinition IfNot(string parameter) => Add(parameter, Mode.IfNot, 0f);
         public AnimatorTransitionDefinition Greater(string parameter, float threshold) => Add(parameter, Mode.Greater, threshold);
         public AnimatorTransitionDefinition Less(string parameter, float threshold) => Add(parameter, Mode.Less, threshold);
-        public AnimatorTransitionDefinition IfEquals(string parameter, int value) => Add(parameter, Mode.Equal, value);
         public AnimatorTransitionDefinition IfNotEqual(string parameter, int value) => Add(parameter, Mode.NotEqual, value);
-        public AnimatorTransitionDefinition WithExitTime(float normalizedExitTime) { exitTime = normalizedExitTime; return this; }
-        public AnimatorTransitionDefinition WithDuration(float value, bool inSeconds = false) { duration = value; fixedDuration = inSeconds; return this; }
         AnimatorTransitionDefinition Add(string p, Mode m, float t) { conditions.Add(new Condition { parameter = p, mode = m, threshold = t }); return this; }
     }
 }

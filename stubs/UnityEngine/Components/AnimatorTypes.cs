@@ -23,7 +23,6 @@ namespace UnityEngine
     /// <summary>The body part that MatchTarget puts on the target.</summary>
     public enum AvatarTarget { Root = 0, Body = 1, LeftFoot = 2, RightFoot = 3, LeftHand = 4, RightHand = 5 }
     public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
-    public enum AvatarIKHint { LeftKnee = 0, RightKnee = 1, LeftElbow = 2, RightElbow = 3 }
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
@@ -51,29 +50,14 @@ namespace UnityEngine
 
         /// <summary>True when the name is the state's name or its full path ("Base Layer.Idle").</summary>
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_FullPath || h == m_ShortName; }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
         public int fullPathHash => m_FullPath;
         [Obsolete("Use AnimatorStateInfo.fullPathHash instead.")] public int nameHash => m_FullPath;
         public int shortNameHash => m_ShortName;
-        public int tagHash => m_Tag;
         /// <summary>Time in loops of the state: the integer part counts the loops done; a finished non-looping state is past 1.</summary>
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => m_SpeedMultiplier;
         public bool loop => m_Loop;
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        internal int m_FullPath, m_Name;
-        internal float m_NormalizedTime, m_Duration;
-        public bool IsName(string name) => Animator.StringToHash(name) == m_Name;
-        public int fullPathHash => m_FullPath;
-        public int nameHash => m_Name;
-        public float normalizedTime => m_NormalizedTime;
-        public float duration => m_Duration;
-        public bool anyState { get; internal set; }
     }
 
     public class AnimatorControllerParameter
@@ -104,7 +88,6 @@ namespace UnityEngine
     /// <summary>An avatar: a humanoid one gives the animator bones.</summary>
     public class Avatar : Object
     {
-        public bool isHuman { get; set; } = true;
         public bool isValid => true;
     }
 

@@ -11,8 +11,6 @@ namespace UnityEngine
     public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
     public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
     public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
-    public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
-    public enum FFTWindow { Rectangular = 0, Triangle = 1, Hamming = 2, Hanning = 3, Blackman = 4, BlackmanHarris = 5 }
 
     /// <summary>A sound asset. Missing art is a placeholder clip of silence whose length the data may give ("m_Length" or "length").</summary>
     public sealed class AudioClip : Object
@@ -33,14 +31,8 @@ namespace UnityEngine
         public int frequency => m_Frequency;
         public int channels => m_Channels;
         public AudioClipLoadType loadType => m_LoadType;
-        public bool preloadAudioData => m_PreloadAudioData;
-        public bool loadInBackground => m_LoadInBackground;
         public AudioDataLoadState loadState => m_LoadState;
-        public bool ambisonic => false;
         [Obsolete("Use AudioClip.loadState instead.")] public bool isReadyToPlay => m_LoadState == AudioDataLoadState.Loaded;
-
-        public bool LoadAudioData() { m_LoadState = AudioDataLoadState.Loaded; return true; }
-        public bool UnloadAudioData() { m_LoadState = AudioDataLoadState.Unloaded; return true; }
 
         /// <summary>Copies interleaved samples from offsetSamples (a sample frame index) into data; silence where the clip has none.</summary>
         public bool GetData(float[] data, int offsetSamples)
@@ -73,15 +65,6 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>A sample at a playing position (for AudioSource.GetOutputData).</summary>
-        internal float Sample(int frame, int channel)
-        {
-            if (m_Data == null) return 0f;
-            int total = samples;
-            if (total == 0) return 0f;
-            return m_Data[((frame % total + total) % total) * m_Channels + Math.Min(channel, m_Channels - 1)];
-        }
-
         public delegate void PCMReaderCallback(float[] data);
         public delegate void PCMSetPositionCallback(int position);
 
@@ -112,8 +95,6 @@ namespace UnityEngine
     {
         public static bool pause { get; set; }
         public static float volume { get; set; } = 1f;
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-        public static void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
     }
 
     public sealed class AudioSource : Behaviour
@@ -148,23 +129,12 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public float pitch { get => m_Pitch; set => m_Pitch = Mathf.Clamp(value, -3f, 3f); }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
         public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
         public int priority { get => m_Priority; set => m_Priority = Mathf.Clamp(value, 0, 256); }
-        public float panStereo { get => m_PanStereo; set => m_PanStereo = Mathf.Clamp(value, -1f, 1f); }
-        public float reverbZoneMix { get => m_ReverbZoneMix; set => m_ReverbZoneMix = Mathf.Clamp(value, 0f, 1.1f); }
-        public float dopplerLevel { get => m_DopplerLevel; set => m_DopplerLevel = Mathf.Clamp(value, 0f, 5f); }
-        public float spread { get => m_Spread; set => m_Spread = Mathf.Clamp(value, 0f, 360f); }
-        public float minDistance { get => m_MinDistance; set => m_MinDistance = Math.Max(0f, value); }
         public float maxDistance { get => m_MaxDistance; set => m_MaxDistance = Math.Max(m_MinDistance, value); }
-        public AudioRolloffMode rolloffMode { get => m_RolloffMode; set => m_RolloffMode = value; }
-        public bool bypassEffects { get => m_BypassEffects; set => m_BypassEffects = value; }
-        public bool bypassListenerEffects { get => m_BypassListenerEffects; set => m_BypassListenerEffects = value; }
         public bool bypassReverbZones { get => m_BypassReverbZones; set => m_BypassReverbZones = value; }
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool isVirtual => false;
 
         /// <summary>True while the clip plays (also during a PlayDelayed wait) or a one-shot sounds; false when paused or stopped.</summary>
         public bool isPlaying => !m_Paused && (m_Playing || m_OneShots.Count > 0);
@@ -206,9 +176,6 @@ namespace UnityEngine
             Play();
             if (m_Playing) m_Delay = Math.Max(0f, delay);
         }
-        public void PlayScheduled(double time) => PlayDelayed((float)Math.Max(0, time - AudioSettings.dspTime));
-        public void SetScheduledStartTime(double time) { if (m_Playing) m_Delay = (float)Math.Max(0, time - AudioSettings.dspTime); }
-        public void SetScheduledEndTime(double time) { }
 
         /// <summary>Plays a clip once over whatever plays; it ends after its length.</summary>
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
@@ -218,33 +185,9 @@ namespace UnityEngine
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             m_OneShots.Add(new OneShot { clip = clip, left = clip.length, volumeScale = volumeScale });
         }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
-        /// <summary>Makes a temporary "One shot audio" object that plays the clip and is destroyed after it.</summary>
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
-            if (clip == null) return;
-            var go = new GameObject("One shot audio");
-            go.transform.position = position;
-            var source = go.AddComponent<AudioSource>();
-            source.clip = clip; source.spatialBlend = 1f; source.volume = volume;
-            source.Play();
-            Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
-        }
 
         public void Stop() { m_Playing = false; m_Paused = false; m_Time = 0f; m_Delay = 0f; m_OneShots.Clear(); }
-        public void Stop(bool stopOneShots) { m_Playing = false; m_Paused = false; m_Time = 0f; m_Delay = 0f; if (stopOneShots) m_OneShots.Clear(); }
         public void Pause() { if (m_Playing || m_OneShots.Count > 0) m_Paused = true; }
-        public void UnPause() { m_Paused = false; }
-
-        /// <summary>The samples being played now (the clip's data at the playhead × volume; silence for a placeholder).</summary>
-        public void GetOutputData(float[] samples, int channel)
-        {
-            if (samples == null) throw new ArgumentNullException(nameof(samples));
-            int at = timeSamples;
-            float gain = m_Mute || !isPlaying ? 0f : m_Volume;
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = m_Clip == null ? 0f : m_Clip.Sample(at - samples.Length + 1 + i, channel) * gain;
-        }
 
         internal override void EngineEnable()
         {
@@ -286,17 +229,6 @@ namespace UnityEngine
             }
         }
     }
-
-    /// <summary>The audio clock and output settings.</summary>
-    public static class AudioSettings
-    {
-        /// <summary>The audio system's clock in seconds: the real time the host has run.</summary>
-        public static double dspTime => Time.realtimeSinceStartup;
-        public static int outputSampleRate { get; set; } = 44100;
-        public static AudioSpeakerMode speakerMode { get; set; } = AudioSpeakerMode.Stereo;
-        public static AudioSpeakerMode driverCapabilities => AudioSpeakerMode.Stereo;
-    }
-    public enum AudioSpeakerMode { Raw = 0, Mono = 1, Stereo = 2, Quad = 3, Surround = 4, Mode5point1 = 5, Mode7point1 = 6, Prologic = 7 }
 
     internal static class AudioReset
     {

@@ -34,7 +34,6 @@ namespace UnityEngine.Audio
         }
 
         public AudioMixerGroup outputAudioMixerGroup { get => m_OutputAudioMixerGroup; set => m_OutputAudioMixerGroup = value; }
-        public AudioMixerUpdateMode updateMode { get => m_UpdateMode; set => m_UpdateMode = value; }
 
         // ---- host side
         public AudioMixerGroup AddGroup(string name)
@@ -51,8 +50,6 @@ namespace UnityEngine.Audio
             if (m_Snapshot == null) m_Snapshot = s;
             return s;
         }
-        /// <summary>Host side: exposes a parameter with its value in every snapshot that does not set its own.</summary>
-        public void AddExposedParameter(string name, float defaultValue) => m_Defaults[name] = defaultValue;
         /// <summary>The snapshot last transitioned to (the first snapshot at the start).</summary>
         public AudioMixerSnapshot currentSnapshot => m_Snapshot ?? m_Snapshots.FirstOrDefault();
         /// <summary>How far the last snapshot transition has gone, 0 to 1.</summary>
@@ -68,22 +65,12 @@ namespace UnityEngine.Audio
         float Now => m_UpdateMode == AudioMixerUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
 
         // ---- the game's side
-        public AudioMixerSnapshot FindSnapshot(string name) => m_Snapshots.FirstOrDefault(s => s.name == name);
-        /// <summary>The groups whose path ("Master/Music") contains subPath.</summary>
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) =>
-            m_Groups.Where(g => string.IsNullOrEmpty(subPath) || g.name.IndexOf(subPath, StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
 
         /// <summary>Sets an exposed parameter; false when there is none of that name.</summary>
         public bool SetFloat(string name, float value)
         {
             if (!m_Defaults.ContainsKey(name)) return false;
             m_Overrides[name] = value;
-            return true;
-        }
-        public bool ClearFloat(string name)
-        {
-            if (!m_Defaults.ContainsKey(name)) return false;
-            m_Overrides.Remove(name);
             return true;
         }
         public bool GetFloat(string name, out float value)
@@ -130,7 +117,6 @@ namespace UnityEngine.Audio
     {
         [SerializeField] internal AudioMixer m_AudioMixer;
         internal AudioMixerGroup() { }
-        public AudioMixer audioMixer => m_AudioMixer;
     }
 
     public class AudioMixerSnapshot : Object
@@ -138,9 +124,6 @@ namespace UnityEngine.Audio
         [SerializeField] internal AudioMixer m_AudioMixer;
         internal readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
         internal AudioMixerSnapshot() { }
-        public AudioMixer audioMixer => m_AudioMixer;
-        /// <summary>Host side: the value this snapshot gives an exposed parameter.</summary>
-        public void SetParameter(string name, float value) => m_Values[name] = value;
         /// <summary>Makes this the mixer's snapshot, blending its parameters in over timeToReach seconds.</summary>
         public void TransitionTo(float timeToReach)
         {

@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2, CustomAxis = 3 }
 
     public sealed class Camera : Behaviour
     {
@@ -40,17 +39,8 @@ namespace UnityEngine
         public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
         public float depth { get => m_Depth; set => m_Depth = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
-        public int eventMask { get => m_EventMask; set => m_EventMask = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
-        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
-        public bool useOcclusionCulling { get => m_UseOcclusionCulling; set => m_UseOcclusionCulling = value; }
-        public bool allowHDR { get => m_AllowHDR; set => m_AllowHDR = value; }
-        public bool allowMSAA { get => m_AllowMSAA; set => m_AllowMSAA = value; }
-        public int targetDisplay { get => m_TargetDisplay; set => m_TargetDisplay = value; }
-        public DepthTextureMode depthTextureMode { get; set; }
-        public TransparencySortMode transparencySortMode { get; set; }
-        public bool stereoEnabled => false;
 
         /// <summary>Width over height: the pixel rect's unless set (ResetAspect goes back to it).</summary>
         public float aspect
@@ -63,7 +53,6 @@ namespace UnityEngine
             }
             set => m_Aspect = value;
         }
-        public void ResetAspect() => m_Aspect = -1f;
 
         /// <summary>The viewport rect, normalized (0..1) in the target.</summary>
         public Rect rect
@@ -87,38 +76,8 @@ namespace UnityEngine
                 m_Rect = new Rect(w > 0 ? value.x / w : 0, h > 0 ? value.y / h : 0, w > 0 ? value.width / w : 0, h > 0 ? value.height / h : 0);
             }
         }
-        public int pixelWidth => (int)Math.Round(pixelRect.width);
-        public int pixelHeight => (int)Math.Round(pixelRect.height);
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
 
         public Vector3 velocity => Vector3.zero;
-
-        // ---------------------------------------------------------------- matrices
-        /// <summary>World to camera space, OpenGL convention (the camera looks down -Z): position and rotation only.</summary>
-        public Matrix4x4 worldToCameraMatrix
-        {
-            get => m_WorldToCamera ?? Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-            set => m_WorldToCamera = value;
-        }
-        Matrix4x4? m_WorldToCamera, m_Projection;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
-        public void ResetWorldToCameraMatrix() => m_WorldToCamera = null;
-        public Matrix4x4 projectionMatrix
-        {
-            get
-            {
-                if (m_Projection.HasValue) return m_Projection.Value;
-                if (m_Orthographic)
-                {
-                    float h = m_OrthographicSize, w = h * aspect;
-                    return Matrix4x4.Ortho(-w, w, -h, h, m_NearClipPlane, m_FarClipPlane);
-                }
-                return Matrix4x4.Perspective(m_FieldOfView, aspect, m_NearClipPlane, m_FarClipPlane);
-            }
-            set => m_Projection = value;
-        }
-        public void ResetProjectionMatrix() => m_Projection = null;
 
         // ---------------------------------------------------------------- conversions
         /// <summary>A world point in the camera's own frame (x right, y up, z forward), ignoring the transform's scale.</summary>
@@ -159,7 +118,6 @@ namespace UnityEngine
             return new Vector3(r.width != 0 ? (position.x - r.x) / r.width : 0f, r.height != 0 ? (position.y - r.y) / r.height : 0f, position.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         /// <summary>A ray from the near plane through the viewport point (along the view direction for an orthographic camera).</summary>
         public Ray ViewportPointToRay(Vector3 position)
@@ -173,19 +131,6 @@ namespace UnityEngine
         // ---------------------------------------------------------------- rendering (nothing is drawn)
         /// <summary>The camera rendering now: set only while Render runs.</summary>
         public static Camera current { get; private set; }
-        public void Render()
-        {
-            var was = current;
-            current = this;
-            try
-            {
-                foreach (var c in gameObject.m_Components.ToArray())
-                    if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Messages.Call(mb, "OnPreRender");
-                foreach (var c in gameObject.m_Components.ToArray())
-                    if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Messages.Call(mb, "OnPostRender");
-            }
-            finally { current = was; }
-        }
 
         // ---------------------------------------------------------------- the cameras
         static IEnumerable<Camera> Enabled() =>
@@ -214,14 +159,6 @@ namespace UnityEngine
         {
             if (s_FrameCameras == null || s_FrameCamerasFrame != Time.frameCount) { s_FrameCameras = allCameras; s_FrameCamerasFrame = Time.frameCount; }
             return s_FrameCameras;
-        }
-        public static int allCamerasCount => Enabled().Count();
-        public static int GetAllCameras(Camera[] cameras)
-        {
-            var all = allCameras;
-            int n = Math.Min(all.Length, cameras.Length);
-            Array.Copy(all, cameras, n);
-            return n;
         }
     }
 

@@ -25,7 +25,6 @@ namespace UnityEngine
             public float constant { get => m_ConstantMax; set => m_ConstantMin = m_ConstantMax = value; }
             public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
             public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float curveMultiplier { get => m_Multiplier; set => m_Multiplier = value; }
             /// <summary>The value between the two constants at lerpFactor (the constant in Constant mode).</summary>
             public float Evaluate(float time, float lerpFactor = 0.5f) => m_Mode == ParticleSystemCurveMode.Constant ? m_ConstantMax : Mathf.Lerp(m_ConstantMin, m_ConstantMax, lerpFactor);
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
@@ -40,9 +39,6 @@ namespace UnityEngine
             public MinMaxGradient(Color min, Color max) { m_Mode = ParticleSystemGradientMode.TwoColors; m_ColorMin = min; m_ColorMax = max; }
             public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
             public Color color { get => m_ColorMax; set => m_ColorMin = m_ColorMax = value; }
-            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
-            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
-            public Color Evaluate(float time, float lerpFactor = 0.5f) => m_Mode == ParticleSystemGradientMode.Color ? m_ColorMax : Color.Lerp(m_ColorMin, m_ColorMax, lerpFactor);
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
@@ -54,18 +50,6 @@ namespace UnityEngine
             public float duration { get => m_System.m_Duration; set => m_System.m_Duration = Math.Max(0.05f, value); }
             public bool loop { get => m_System.m_Loop; set => m_System.m_Loop = value; }
             public bool playOnAwake { get => m_System.m_PlayOnAwake; set => m_System.m_PlayOnAwake = value; }
-            public MinMaxCurve startDelay { get => m_System.m_StartDelay; set => m_System.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => m_System.m_StartLifetime; set => m_System.m_StartLifetime = value; }
-            public MinMaxCurve startSpeed { get => m_System.m_StartSpeed; set => m_System.m_StartSpeed = value; }
-            public MinMaxCurve startSize { get => m_System.m_StartSize; set => m_System.m_StartSize = value; }
-            public MinMaxCurve startRotation { get => m_System.m_StartRotation; set => m_System.m_StartRotation = value; }
-            public MinMaxGradient startColor { get => m_System.m_StartColor; set => m_System.m_StartColor = value; }
-            public MinMaxCurve gravityModifier { get => m_System.m_GravityModifier; set => m_System.m_GravityModifier = value; }
-            public float simulationSpeed { get => m_System.m_SimulationSpeed; set => m_System.m_SimulationSpeed = value; }
-            public ParticleSystemSimulationSpace simulationSpace { get => m_System.m_SimulationSpace; set => m_System.m_SimulationSpace = value; }
-            public ParticleSystemScalingMode scalingMode { get => m_System.m_ScalingMode; set => m_System.m_ScalingMode = value; }
-            public bool useUnscaledTime { get => m_System.m_UseUnscaledTime; set => m_System.m_UseUnscaledTime = value; }
-            public int maxParticles { get => m_System.m_MaxParticles; set => m_System.m_MaxParticles = Math.Max(0, value); }
         }
 
         /// <summary>The emission module: a view on the system's emission settings.</summary>
@@ -79,16 +63,6 @@ namespace UnityEngine
             public MinMaxCurve rateOverDistance { get => m_System.m_RateOverDistance; set => m_System.m_RateOverDistance = value; }
             [Obsolete("rate property is deprecated. Use rateOverTime or rateOverDistance instead.")]
             public MinMaxCurve rate { get => rateOverTime; set => rateOverTime = value; }
-        }
-
-        public struct EmitParams
-        {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float startLifetime { get; set; }
-            public float startSize { get; set; }
-            public Color32 startColor { get; set; }
-            internal bool m_HasLifetime;
         }
 
         [SerializeField] float m_Duration = 5f;
@@ -118,17 +92,6 @@ namespace UnityEngine
         public EmissionModule emission => new EmissionModule(this);
 
         public bool isPlaying => m_Playing && !m_Paused;
-        public bool isEmitting => m_Playing && !m_Paused && m_Emitting;
-        public bool isPaused => m_Paused;
-        public bool isStopped => !m_Playing && !m_Paused && m_Lives.Count == 0;
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren)
-        {
-            if (m_Playing || m_Lives.Count > 0) return true;
-            if (withChildren) foreach (var c in Children()) if (c != this && (c.m_Playing || c.m_Lives.Count > 0)) return true;
-            return false;
-        }
-        public int particleCount => m_Lives.Count;
         /// <summary>Seconds into the current cycle of the system.</summary>
         public float time { get => m_Time; set => m_Time = Math.Max(0f, value); }
         public float duration => m_Duration;
@@ -150,7 +113,6 @@ namespace UnityEngine
             }
         }
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
         /// <summary>Stops emitting; the particles alive die out (or are cleared with StopEmittingAndClear).</summary>
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
@@ -162,27 +124,10 @@ namespace UnityEngine
         }
         public void Pause() => Pause(true);
         public void Pause(bool withChildren) { foreach (var s in Targets(withChildren)) if (s.m_Playing || s.m_Lives.Count > 0) s.m_Paused = true; }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { foreach (var s in Targets(withChildren)) s.m_Lives.Clear(); }
         /// <summary>Emits count particles at once (capped by maxParticles).</summary>
         public void Emit(int count)
         {
             for (int i = 0; i < count && m_Lives.Count < m_MaxParticles; i++) m_Lives.Add(m_StartLifetime.Evaluate(m_Time / m_Duration, Random.value));
-        }
-        public void Emit(EmitParams emitParams, int count)
-        {
-            for (int i = 0; i < count && m_Lives.Count < m_MaxParticles; i++)
-                m_Lives.Add(emitParams.startLifetime > 0f ? emitParams.startLifetime : m_StartLifetime.Evaluate(m_Time / m_Duration, Random.value));
-        }
-        /// <summary>Advances the system by t seconds (restarting it first when restart).</summary>
-        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
-        {
-            foreach (var s in Targets(withChildren))
-            {
-                if (restart) { s.m_Lives.Clear(); s.m_Playing = true; s.m_Emitting = true; s.m_Time = 0f; s.m_EmitDebt = 0f; s.m_DelayLeft = 0f; }
-                s.Advance(t);
-                s.m_Paused = true;
-            }
         }
 
         internal override void EngineEnable()

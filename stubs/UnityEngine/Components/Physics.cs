@@ -10,7 +10,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
     public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
     public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
     [Flags]
@@ -33,7 +32,6 @@ namespace UnityEngine
             set { if (m_Enabled == value) return; m_Enabled = value; if (!value) Triggers.Forget(this); }
         }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
-        public float contactOffset { get => m_ContactOffset; set => m_ContactOffset = value; }
         /// <summary>The Rigidbody on this object or the nearest parent with one.</summary>
         public Rigidbody attachedRigidbody
         {
@@ -69,7 +67,6 @@ namespace UnityEngine
 
         /// <summary>The closest point of the shape to position (the position itself when inside).</summary>
         public virtual Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
 
         internal override void EnginePhysics() => Triggers.Step();
         internal override void EngineDisable() => Triggers.Forget(this);
@@ -203,53 +200,14 @@ namespace UnityEngine
         [SerializeField] RigidbodyConstraints m_Constraints;
         bool m_Sleeping;
 
-        public float mass { get => m_Mass; set => m_Mass = Math.Max(1e-7f, value); }
-        public float drag { get => m_Drag; set => m_Drag = value; }
-        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = value; }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
-        public RigidbodyInterpolation interpolation { get => m_Interpolate; set => m_Interpolate = value; }
-        public CollisionDetectionMode collisionDetectionMode { get => m_CollisionDetection; set => m_CollisionDetection = value; }
-        public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
-        public bool freezeRotation
-        {
-            get => (m_Constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
-            set => m_Constraints = value ? m_Constraints | RigidbodyConstraints.FreezeRotation : m_Constraints & ~RigidbodyConstraints.FreezeRotation;
-        }
-        public bool detectCollisions { get; set; } = true;
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public float maxAngularVelocity { get; set; } = 7f;
-        public Vector3 centerOfMass { get; set; }
-        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
-        /// <summary>Changes the velocity as one physics step of the force would (no simulation moves the body).</summary>
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (m_IsKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / m_Mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / m_Mass; break;
-                default: velocity += force; break;
-            }
-            m_Sleeping = false;
-        }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (m_IsKinematic) return;
-            angularVelocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? torque / (mode == ForceMode.Impulse ? m_Mass : 1f) : torque / (mode == ForceMode.Force ? m_Mass : 1f) * Time.fixedDeltaTime;
-        }
         public void Sleep() { m_Sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() => m_Sleeping = false;
-        public bool IsSleeping() => m_Sleeping;
 
         internal override void EnginePhysics() => Triggers.Step();
     }
@@ -258,13 +216,10 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         /// <summary>Whether queries hit trigger colliders by default.</summary>
         public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesHitBackfaces { get; set; }
-        public static bool autoSimulation { get; set; } = true;
 
         // ---------------------------------------------------------------- rays
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
@@ -282,8 +237,6 @@ namespace UnityEngine
             hitInfo = hits.OrderBy(h => h.distance).First();
             return true;
         }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
         /// <summary>Every collider the ray hits (in no particular order, as in Unity).</summary>
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -292,43 +245,12 @@ namespace UnityEngine
                 if (c.Raycast(ray, out var hit, maxDistance)) list.Add(hit);
             return list.ToArray();
         }
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var all = RaycastAll(ray, maxDistance, layerMask, queryTriggerInteraction);
-            int n = Math.Min(all.Length, results.Length);
-            Array.Copy(all, results, n);
-            return n;
-        }
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Linecast(start, end, out _, layerMask, queryTriggerInteraction);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(new Ray(start, end - start), out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
 
         // ---------------------------------------------------------------- overlaps
-        /// <summary>The enabled colliders in the mask that touch the sphere.</summary>
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Colliders(layerMask, queryTriggerInteraction).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Colliders(layerMask, queryTriggerInteraction).Any(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius);
-        /// <summary>The enabled colliders whose bounds meet the box (an axis-aligned box when orientation is identity).</summary>
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var rot = orientation.x == 0 && orientation.y == 0 && orientation.z == 0 && orientation.w == 0 ? Quaternion.identity : orientation;
-            var box = TransformBounds(new Bounds(Vector3.zero, halfExtents * 2f), Matrix4x4.TRS(center, rot, Vector3.one));
-            return Colliders(layerMask, queryTriggerInteraction).Where(c => c.bounds.Intersects(box)).ToArray();
-        }
 
         static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            var key = Key(collider1, collider2);
-            if (ignore) { s_Ignored.Add(key); Triggers.ForgetPair(collider1, collider2); } else s_Ignored.Remove(key);
-        }
         public static bool GetIgnoreCollision(Collider collider1, Collider collider2) => s_Ignored.Contains(Key(collider1, collider2));
         static (int, int) Key(Collider a, Collider b) { int x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? (x, y) : (y, x); }
-
-        public static void SyncTransforms() { }
-        public static void Simulate(float step) { }
 
         // ---------------------------------------------------------------- helpers
         internal static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction q)
@@ -404,7 +326,6 @@ namespace UnityEngine
         {
             foreach (var k in s_Pairs.Keys.Where(k => k.Item1 == (object)c || k.Item2 == (object)c).ToArray()) s_Pairs.Remove(k);
         }
-        internal static void ForgetPair(Collider a, Collider b) => s_Pairs.Remove(Key(a, b));
 
         static bool Overlap(Collider a, Collider b)
         {

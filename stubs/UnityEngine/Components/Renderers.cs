@@ -32,15 +32,10 @@ namespace UnityEngine
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = string.IsNullOrEmpty(value) ? "Default" : value; }
-        public int sortingLayerID { get => m_SortingLayerName == "Default" ? 0 : Animator.StringToHash(m_SortingLayerName); set { if (value == 0) m_SortingLayerName = "Default"; } }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
         public ShadowCastingMode shadowCastingMode { get => m_CastShadows; set => m_CastShadows = value; }
         [Obsolete("Property castShadows has been deprecated. Use shadowCastingMode instead.")]
         public bool castShadows { get => m_CastShadows != ShadowCastingMode.Off; set => m_CastShadows = value ? ShadowCastingMode.On : ShadowCastingMode.Off; }
-        public bool receiveShadows { get => m_ReceiveShadows; set => m_ReceiveShadows = value; }
-        public int lightmapIndex { get => m_LightmapIndex; set => m_LightmapIndex = value; }
-        public LightProbeUsage lightProbeUsage { get => m_LightProbeUsage; set => m_LightProbeUsage = value; }
-        public ReflectionProbeUsage reflectionProbeUsage { get => m_ReflectionProbeUsage; set => m_ReflectionProbeUsage = value; }
         public Matrix4x4 localToWorldMatrix => transform.localToWorldMatrix;
         public Matrix4x4 worldToLocalMatrix => transform.worldToLocalMatrix;
 
@@ -49,11 +44,6 @@ namespace UnityEngine
         {
             get => m_Materials.Length > 0 ? m_Materials[0] : null;
             set { SetSlot(0, value, false); }
-        }
-        public Material[] sharedMaterials
-        {
-            get => (Material[])m_Materials.Clone();
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_Owned = new bool[m_Materials.Length]; }
         }
         /// <summary>The first material as this renderer's own copy: the shared material is copied on first use, then kept.</summary>
         public Material material
@@ -65,17 +55,6 @@ namespace UnityEngine
             }
             set { SetSlot(0, value, true); }
         }
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++) Own(i);
-                return (Material[])m_Materials.Clone();
-            }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_Owned = Enumerable.Repeat(true, m_Materials.Length).ToArray(); }
-        }
-        public void GetSharedMaterials(List<Material> m) { m.Clear(); m.AddRange(m_Materials); }
-        public void GetMaterials(List<Material> m) { m.Clear(); m.AddRange(materials); }
 
         Material Own(int i)
         {
@@ -111,7 +90,6 @@ namespace UnityEngine
                 return Physics.TransformBounds(local.Value, t.localToWorldMatrix);
             }
         }
-        public Bounds localBounds { get => LocalBounds ?? new Bounds(Vector3.zero, Vector3.zero); set { } }
 
         /// <summary>True when the renderer is on and its bounds are in the view of an enabled camera that draws its layer.</summary>
         public bool isVisible => m_Enabled && gameObject.activeInHierarchy && Camera.allCameras.Any(SeenBy);
@@ -160,7 +138,6 @@ namespace UnityEngine
                 return mesh != null ? mesh.bounds : (Bounds?)null;
             }
         }
-        public Mesh additionalVertexStreams { get; set; }
     }
 
     public sealed class MeshFilter : Component
@@ -207,11 +184,7 @@ namespace UnityEngine
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
-        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
         public Vector2 size { get => m_DrawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size; set => m_Size = value; }
-        public SpriteMaskInteraction maskInteraction { get => m_MaskInteraction; set => m_MaskInteraction = value; }
 
         internal override Bounds? LocalBounds
         {
@@ -249,14 +222,7 @@ namespace UnityEngine
         public LightType type { get => m_Type; set => m_Type = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public float intensity { get => m_Intensity; set => m_Intensity = Math.Max(0f, value); }
-        public float range { get => m_Range; set => m_Range = value; }
-        public float spotAngle { get => m_SpotAngle; set => m_SpotAngle = value; }
-        public float bounceIntensity { get => m_BounceIntensity; set => m_BounceIntensity = value; }
-        public LightShadows shadows { get => m_Shadows; set => m_Shadows = value; }
-        public float shadowStrength { get => m_ShadowStrength; set => m_ShadowStrength = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public LightRenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
-        public Texture cookie { get => m_Cookie; set => m_Cookie = value; }
-        public float cookieSize { get => m_CookieSize; set => m_CookieSize = value; }
     }
 }

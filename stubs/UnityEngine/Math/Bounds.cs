@@ -36,9 +36,6 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public void Expand(float amount) { amount *= 0.5f; extents += new Vector3(amount, amount, amount); }
-        public void Expand(Vector3 amount) { extents += amount * 0.5f; }
-
         public bool Intersects(Bounds b)
         {
             Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
@@ -50,32 +47,6 @@ namespace UnityEngine
         {
             Vector3 lo = min, hi = max;
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        /// <summary>Squared distance from the point to the box (0 inside).</summary>
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-        /// <summary>Slab test; distance is to the entry face, negative (behind the origin) when the ray starts inside.</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-                    continue;
-                }
-                float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                tMin = Math.Max(tMin, t1);
-                tMax = Math.Min(tMax, t2);
-            }
-            if (tMax < tMin || tMax < 0f) { distance = 0f; return false; }
-            distance = tMin;
-            return true;
         }
 
         public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;

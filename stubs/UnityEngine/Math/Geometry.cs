@@ -29,16 +29,6 @@ namespace UnityEngine
         private Vector3 m_Normal;
         private float m_Distance;
 
-        public Plane(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
-        }
-        public Plane(Vector3 inNormal, float d)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = d;
-        }
         /// <summary>Plane through a, b, c; the normal is Cross(b - a, c - a), i.e. the front side sees them clockwise.</summary>
         public Plane(Vector3 a, Vector3 b, Vector3 c)
         {
@@ -47,22 +37,9 @@ namespace UnityEngine
         }
 
         public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
-        public Plane flipped => new Plane(-m_Normal, -m_Distance);
-
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
-        public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
-        public void Flip() { m_Normal = -m_Normal; m_Distance = -m_Distance; }
 
         /// <summary>Signed distance: positive on the side the normal points to.</summary>
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
-        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
-        public bool SameSide(Vector3 a, Vector3 b)
-        {
-            float da = GetDistanceToPoint(a), db = GetDistanceToPoint(b);
-            return (da > 0f && db > 0f) || (da <= 0f && db <= 0f);
-        }
-        public Vector3 ClosestPointOnPlane(Vector3 point) => point - m_Normal * GetDistanceToPoint(point);
 
         /// <summary>
         /// Distance along the ray to the plane. False when the ray is parallel (enter = 0) or when the

@@ -16,14 +16,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int row, int column]
         {
             get => this[row + column * 4];
@@ -60,21 +52,8 @@ namespace UnityEngine
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        public void SetColumn(int index, Vector4 c) { this[0, index] = c.x; this[1, index] = c.y; this[2, index] = c.z; this[3, index] = c.w; }
-        public void SetRow(int index, Vector4 r) { this[index, 0] = r.x; this[index, 1] = r.y; this[index, 2] = r.z; this[index, 3] = r.w; }
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
         // ---- builders ----
-
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            var m = identity;
-            m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f };
 
         public static Matrix4x4 Rotate(Quaternion q)
         {
@@ -101,32 +80,6 @@ namespace UnityEngine
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             return m;
         }
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        /// <summary>Object-to-world matrix placed at 'from' and looking at 'to'.</summary>
-        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up) =>
-            TRS(from, Quaternion.LookRotation(to - from, up), Vector3.one);
-
-        /// <summary>OpenGL-style orthographic projection (clip z in -1..1).</summary>
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar) => new Matrix4x4
-        {
-            m00 = 2f / (right - left), m03 = -(right + left) / (right - left),
-            m11 = 2f / (top - bottom), m13 = -(top + bottom) / (top - bottom),
-            m22 = -2f / (zFar - zNear), m23 = -(zFar + zNear) / (zFar - zNear),
-            m33 = 1f,
-        };
-
-        /// <summary>OpenGL-style perspective projection; fov is the vertical angle in degrees.</summary>
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-            return new Matrix4x4
-            {
-                m00 = f / aspect, m11 = f,
-                m22 = (zFar + zNear) / (zNear - zFar), m23 = 2f * zFar * zNear / (zNear - zFar),
-                m32 = -1f,
-            };
-        }
 
         // ---- derived values ----
 
@@ -138,13 +91,6 @@ namespace UnityEngine
                 for (int j = 0; j < 4; j++)
                     r[i, j] = m[j, i];
             return r;
-        }
-
-        public float determinant => Determinant(this);
-        public static float Determinant(Matrix4x4 m)
-        {
-            Cofactors(m, out var c);
-            return (float)(m.m00 * c[0] + m.m01 * c[1] + m.m02 * c[2] + m.m03 * c[3]);
         }
 
         public Matrix4x4 inverse => Inverse(this);
@@ -195,26 +141,7 @@ namespace UnityEngine
             adj = r;
         }
 
-        public bool isIdentity => this == identity;
-
-        public Quaternion rotation => Quaternion.FromBasis(
-            new Vector3(m00, m10, m20).normalized, new Vector3(m01, m11, m21).normalized, new Vector3(m02, m12, m22).normalized);
-
-        public Vector3 lossyScale => new Vector3(
-            new Vector3(m00, m10, m20).magnitude, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
-
         // ---- application ----
-
-        /// <summary>Full projective transform of a point (divides by w).</summary>
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
 
         /// <summary>Affine transform of a point (ignores the projective row).</summary>
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
@@ -236,18 +163,6 @@ namespace UnityEngine
                     r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
             return r;
         }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
-        /// <summary>Column-wise comparison with Vector4's tolerance.</summary>
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) =>
-            a.GetColumn(0) == b.GetColumn(0) && a.GetColumn(1) == b.GetColumn(1) &&
-            a.GetColumn(2) == b.GetColumn(2) && a.GetColumn(3) == b.GetColumn(3);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
 
         public bool Equals(Matrix4x4 other) =>
             GetColumn(0).Equals(other.GetColumn(0)) && GetColumn(1).Equals(other.GetColumn(1)) &&

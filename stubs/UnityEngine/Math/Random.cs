@@ -16,8 +16,6 @@ namespace UnityEngine
             lock (s_Lock) { s_Seed = seed; s_Rng = new System.Random(seed); }
         }
 
-        public static int seed { get => s_Seed; set => InitState(value); }
-
         /// <summary>Uniform float in [0, 1], both ends included.</summary>
         public static float value
         {

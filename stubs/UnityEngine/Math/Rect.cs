@@ -13,24 +13,15 @@ namespace UnityEngine
         public float height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-        public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
 
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
-        public void Set(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-
-        public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
         public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
         public Vector2 center
         {
             get => new Vector2(x + width / 2f, y + height / 2f);
             set { x = value.x - width / 2f; y = value.y - height / 2f; }
         }
-        public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-        public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
 
         // Setting a min edge keeps the opposite edge where it is; setting a max edge changes the size.
         public float xMin { get => x; set { float oldMax = xMax; x = value; width = oldMax - x; } }
@@ -41,9 +32,6 @@ namespace UnityEngine
         /// <summary>Min edges inclusive, max edges exclusive (a rect with negative size contains nothing).</summary>
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-        /// <summary>With allowInverse, a negative width or height is treated as spanning the other way.</summary>
-        public bool Contains(Vector3 point, bool allowInverse) =>
-            allowInverse ? Positive(this).Contains(new Vector2(point.x, point.y)) : Contains(point);
 
         public bool Overlaps(Rect other) =>
             other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
@@ -56,11 +44,6 @@ namespace UnityEngine
             if (r.height < 0f) { r.y += r.height; r.height = -r.height; }
             return r;
         }
-
-        public static Vector2 NormalizedToPoint(Rect r, Vector2 normalized) =>
-            new Vector2(Mathf.Lerp(r.x, r.xMax, normalized.x), Mathf.Lerp(r.y, r.yMax, normalized.y));
-        public static Vector2 PointToNormalized(Rect r, Vector2 point) =>
-            new Vector2(Mathf.InverseLerp(r.x, r.xMax, point.x), Mathf.InverseLerp(r.y, r.yMax, point.y));
 
         public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
         public static bool operator !=(Rect a, Rect b) => !(a == b);

@@ -41,17 +41,10 @@ namespace UnityEngine
 
         public RenderMode renderMode { get => m_RenderMode; set { m_RenderMode = value; UpdateRootRect(); } }
         public Camera worldCamera { get => m_Camera; set { m_Camera = value; UpdateRootRect(); } }
-        public float planeDistance { get => m_PlaneDistance; set => m_PlaneDistance = value; }
-        public bool pixelPerfect { get => m_PixelPerfect; set => m_PixelPerfect = value; }
-        public bool overridePixelPerfect { get => m_OverridePixelPerfect; set => m_OverridePixelPerfect = value; }
         /// <summary>For a nested canvas: whether it sorts by its own order instead of its parent's.</summary>
         public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public int sortingLayerID { get => m_SortingLayerID; set => m_SortingLayerID = value; }
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value ?? "Default"; }
-        public int cachedSortingLayerValue => m_SortingLayerID;
-        public int targetDisplay { get => m_TargetDisplay; set => m_TargetDisplay = value; }
-        public float normalizedSortingGridSize { get => m_NormalizedSortingGridSize; set => m_NormalizedSortingGridSize = value; }
         /// <summary>The UI's scale on the screen (a CanvasScaler sets it). A nested canvas reports its root's.</summary>
         public float scaleFactor
         {
@@ -59,7 +52,6 @@ namespace UnityEngine
             set { m_ScaleFactor = value <= 0f ? 1f : value; UpdateRootRect(); }
         }
         public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
-        public int renderOrder => m_SortingOrder;
 
         /// <summary>True when no active, enabled canvas is above this one.</summary>
         public bool isRootCanvas => ParentCanvas() == null;
@@ -96,14 +88,6 @@ namespace UnityEngine
             if (Object.IsNull(s_DefaultMaterial)) s_DefaultMaterial = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" };
             return s_DefaultMaterial;
         }
-        public static Material GetETC1SupportedCanvasMaterial()
-        {
-            if (Object.IsNull(s_ETC1Material)) s_ETC1Material = new Material(Shader.Find("UI/DefaultETC1")) { name = "ETC1 Supported UI Material" };
-            return s_ETC1Material;
-        }
-
-        /// <summary>Brings every canvas up to date now: the pending graphic rebuilds run.</summary>
-        public static void ForceUpdateCanvases() => UIFrame.RebuildGraphics();
 
         internal static void SendWillRenderCanvases() => willRenderCanvases?.Invoke();
 
@@ -181,23 +165,13 @@ namespace UnityEngine
         int m_VertexCount;
 
         public bool cull { get; set; }
-        public bool hasMoved => false;
-        public bool hasPopInstruction { get; set; }
-        public int absoluteDepth => 0;
-        public int relativeDepth => 0;
-        public int materialCount { get; set; } = 1;
         public bool hasRectClipping { get; private set; }
-        /// <summary>How many vertices the graphic's last rebuild produced.</summary>
-        internal int vertexCount => m_VertexCount;
 
         public Color GetColor() => m_Color;
         public void SetColor(Color color) => m_Color = color;
         public float GetAlpha() => m_Color.a;
         public void SetAlpha(float alpha) { var c = m_Color; c.a = alpha; m_Color = c; }
-        public void SetMaterial(Material material, int index) => m_Material = material;
         public void SetMaterial(Material material, Texture texture) { m_Material = material; m_Texture = texture; }
-        public Material GetMaterial() => m_Material;
-        public Material GetMaterial(int index) => m_Material;
         public void SetTexture(Texture texture) => m_Texture = texture;
         public void EnableRectClipping(Rect rect) => hasRectClipping = true;
         public void DisableRectClipping() => hasRectClipping = false;
@@ -287,7 +261,6 @@ namespace UnityEngine.UI
 
         protected CanvasScaler() { }
 
-        public ScaleMode uiScaleMode { get => m_UiScaleMode; set => m_UiScaleMode = value; }
         public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
         public float scaleFactor { get => m_ScaleFactor; set => m_ScaleFactor = Mathf.Max(0.01f, value); }
         public Vector2 referenceResolution
@@ -302,12 +275,6 @@ namespace UnityEngine.UI
                 m_ReferenceResolution = value;
             }
         }
-        public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set => m_ScreenMatchMode = value; }
-        public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set => m_MatchWidthOrHeight = value; }
-        public Unit physicalUnit { get => m_PhysicalUnit; set => m_PhysicalUnit = value; }
-        public float fallbackScreenDPI { get => m_FallbackScreenDPI; set => m_FallbackScreenDPI = value; }
-        public float defaultSpriteDPI { get => m_DefaultSpriteDPI; set => m_DefaultSpriteDPI = Mathf.Max(1f, value); }
-        public float dynamicPixelsPerUnit { get => m_DynamicPixelsPerUnit; set => m_DynamicPixelsPerUnit = value; }
 
         protected override void OnEnable()
         {

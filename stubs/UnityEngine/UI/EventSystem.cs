@@ -28,7 +28,6 @@ namespace UnityEngine.EventSystems
     }
 
     public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
-    public enum EventHandle { Used = 0, Unused = 1 }
 
     // ---------------- event data ----------------
     public abstract class AbstractEventData
@@ -43,14 +42,12 @@ namespace UnityEngine.EventSystems
     {
         readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
         /// <summary>The event system's selection; setting it selects through the event system (OnDeselect, OnSelect).</summary>
         public GameObject selectedObject
         {
             get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
             set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
         }
-        internal EventSystem eventSystemInternal => m_EventSystem;
     }
 
     public class AxisEventData : BaseEventData
@@ -68,10 +65,8 @@ namespace UnityEngine.EventSystems
         public float distance;
         public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
         public Vector2 screenPosition;
         public bool isValid => m_GameObject != null;
         public void Clear() { this = default; }
@@ -81,7 +76,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed = 0, Released = 1, PressedAndReleased = 2, NotChanged = 3 }
 
         GameObject m_PointerPress;
 
@@ -109,23 +103,18 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector3 worldPosition { get; set; }
-        public Vector3 worldNormal { get; set; }
         public float clickTime { get; set; }
         public int clickCount { get; set; }
         public Vector2 scrollDelta { get; set; }
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public Camera enterEventCamera { get; set; }
-        public Camera pressEventCamera { get; set; }
         /// <summary>The object that took the press; the one it replaces becomes lastPress.</summary>
         public GameObject pointerPress
         {
             get => m_PointerPress;
             set { if (m_PointerPress == value) return; lastPress = m_PointerPress; m_PointerPress = value; }
         }
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
 
         public override string ToString() =>
             "<b>Position</b>: " + position + "\n<b>delta</b>: " + delta + "\n<b>eligibleForClick</b>: " + eligibleForClick +
@@ -175,7 +164,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
@@ -272,14 +260,11 @@ namespace UnityEngine.EventSystems
         }
 
         public bool sendNavigationEvents { get => m_sendNavigationEvents; set => m_sendNavigationEvents = value; }
-        public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
-        public BaseInputModule currentInputModule => m_CurrentInputModule;
         public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public GameObject currentSelectedGameObject => m_CurrentSelected;
         [Obsolete("lastSelectedGameObject is no longer supported")]
         public GameObject lastSelectedGameObject => null;
         public bool alreadySelecting => m_SelectionGuard;
-        public bool isFocused => true;
 
         BaseEventData baseEventDataCache => m_DummyData ??= new BaseEventData(this);
 
@@ -311,14 +296,6 @@ namespace UnityEngine.EventSystems
             finally { m_SelectionGuard = false; }
         }
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, baseEventDataCache);
-
-        /// <summary>Whether the pointer is over a UI object: true only while a host tap is being delivered.</summary>
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(PointerInputModule.kMouseLeftId);
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            if (m_PointerOver != null) return true;
-            return m_CurrentInputModule != null && m_CurrentInputModule.IsPointerOverGameObject(pointerId);
-        }
 
         protected override void OnEnable()
         {
@@ -377,7 +354,6 @@ namespace UnityEngine.EventSystems
     /// <summary>What the input modules read: the Input stand-in.</summary>
     public class BaseInput : UIBehaviour
     {
-        public virtual string compositionString => "";
         public virtual bool mousePresent => true;
         public virtual bool touchSupported => false;
         public virtual int touchCount => Input.touchCount;
@@ -413,7 +389,6 @@ namespace UnityEngine.EventSystems
                 return m_DefaultInput;
             }
         }
-        public BaseInput inputOverride { get => m_InputOverride; set => m_InputOverride = value; }
 
         protected EventSystem eventSystem => m_EventSystem != null ? m_EventSystem : (m_EventSystem = GetComponent<EventSystem>());
 
@@ -509,9 +484,6 @@ namespace UnityEngine.EventSystems
     public abstract class PointerInputModule : BaseInputModule
     {
         public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
-        public const int kFakeTouchesId = -4;
 
         protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
 
@@ -572,8 +544,6 @@ namespace UnityEngine.EventSystems
         protected StandaloneInputModule() { }
 
         public bool forceModuleActive { get => m_ForceModuleActive; set => m_ForceModuleActive = value; }
-        public float inputActionsPerSecond { get => m_InputActionsPerSecond; set => m_InputActionsPerSecond = value; }
-        public float repeatDelay { get => m_RepeatDelay; set => m_RepeatDelay = value; }
         public string horizontalAxis { get => m_HorizontalAxis; set => m_HorizontalAxis = value; }
         public string verticalAxis { get => m_VerticalAxis; set => m_VerticalAxis = value; }
         public string submitButton { get => m_SubmitButton; set => m_SubmitButton = value; }

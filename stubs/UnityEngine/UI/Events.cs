@@ -30,11 +30,6 @@ namespace UnityEngine.Events
         [SerializeField] internal bool m_BoolArgument;
 
         public Object unityObjectArgument { get => m_ObjectArgument; set { m_ObjectArgument = value; m_ObjectArgumentAssemblyTypeName = value == null ? null : value.GetType().AssemblyQualifiedName; } }
-        public string unityObjectArgumentAssemblyTypeName => m_ObjectArgumentAssemblyTypeName;
-        public int intArgument { get => m_IntArgument; set => m_IntArgument = value; }
-        public float floatArgument { get => m_FloatArgument; set => m_FloatArgument = value; }
-        public string stringArgument { get => m_StringArgument; set => m_StringArgument = value; }
-        public bool boolArgument { get => m_BoolArgument; set => m_BoolArgument = value; }
     }
 
     /// <summary>One call wired in the inspector: a target object, a method name, and how it is called.</summary>
@@ -51,7 +46,6 @@ namespace UnityEngine.Events
         public string methodName => m_MethodName;
         public PersistentListenerMode mode { get => m_Mode; set => m_Mode = value; }
         public ArgumentCache arguments => m_Arguments;
-        public UnityEventCallState callState { get => m_CallState; set => m_CallState = value; }
     }
 
     [Serializable]
@@ -70,17 +64,6 @@ namespace UnityEngine.Events
 
         /// <summary>The argument types Invoke passes (empty for UnityEvent).</summary>
         internal abstract Type[] ArgumentTypes { get; }
-
-        public int GetPersistentEventCount() => Calls.Count;
-        public Object GetPersistentTarget(int index) => index >= 0 && index < Calls.Count ? Calls[index].m_Target : null;
-        public string GetPersistentMethodName(int index) => index >= 0 && index < Calls.Count ? Calls[index].m_MethodName : string.Empty;
-        public void SetPersistentListenerState(int index, UnityEventCallState state)
-        {
-            if (index >= 0 && index < Calls.Count) Calls[index].m_CallState = state;
-        }
-
-        /// <summary>Removes the runtime listeners; persistent calls stay (as in Unity).</summary>
-        public void RemoveAllListeners() => m_Runtime.Clear();
 
         public override string ToString() => base.ToString() + " " + GetType().FullName;
 
@@ -102,7 +85,6 @@ namespace UnityEngine.Events
         List<PersistentCall> Calls => (m_PersistentCalls ??= new PersistentCallGroup()).m_Calls ??= new List<PersistentCall>();
 
         internal void AddRuntime(Delegate d) { if (d != null) m_Runtime.Add(d); }
-        internal void RemoveRuntime(Delegate d) { int i = m_Runtime.FindIndex(x => x.Equals(d)); if (i >= 0) m_Runtime.RemoveAt(i); }
 
         /// <summary>Adds a call wired as the inspector would (the host's scene builders use it through Host).</summary>
         internal void AddPersistent(Object target, string methodName, PersistentListenerMode mode, object argument)
@@ -197,7 +179,6 @@ namespace UnityEngine.Events
         public UnityEvent() { }
         internal override Type[] ArgumentTypes => Type.EmptyTypes;
         public void AddListener(UnityAction call) => AddRuntime(call);
-        public void RemoveListener(UnityAction call) => RemoveRuntime(call);
         public void Invoke() => InvokeAll(new object[0]);
     }
 
@@ -205,8 +186,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         internal override Type[] ArgumentTypes => new[] { typeof(T0) };
-        public void AddListener(UnityAction<T0> call) => AddRuntime(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveRuntime(call);
         public void Invoke(T0 arg0) => InvokeAll(new object[] { arg0 });
     }
 
@@ -214,8 +193,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         internal override Type[] ArgumentTypes => new[] { typeof(T0), typeof(T1) };
-        public void AddListener(UnityAction<T0, T1> call) => AddRuntime(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveRuntime(call);
         public void Invoke(T0 arg0, T1 arg1) => InvokeAll(new object[] { arg0, arg1 });
     }
 
@@ -223,8 +200,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         internal override Type[] ArgumentTypes => new[] { typeof(T0), typeof(T1), typeof(T2) };
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddRuntime(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveRuntime(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) => InvokeAll(new object[] { arg0, arg1, arg2 });
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public static GUIContent none => new GUIContent("");
         public GUIContent() { text = ""; tooltip = ""; }
         public GUIContent(string text) { this.text = text; tooltip = ""; }
         public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
@@ -36,7 +35,6 @@ namespace UnityEngine
             richText = other.richText; font = other.font; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
             normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
         }
-        public static GUIStyle none => new GUIStyle();
         public string name { get; set; } = "";
         public Font font { get; set; }
         public int fontSize { get; set; }
@@ -47,10 +45,8 @@ namespace UnityEngine
         public float fixedWidth { get; set; }
         public float fixedHeight { get; set; }
         public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public GUIStyleState hover { get; set; } = new GUIStyleState();
         public GUIStyleState active { get; set; } = new GUIStyleState();
         public RectOffset padding { get; set; } = new RectOffset();
-        public RectOffset margin { get; set; } = new RectOffset();
         public static implicit operator GUIStyle(string str) => new GUIStyle { name = str };
     }
 
@@ -128,26 +124,9 @@ namespace UnityEngine
         public static bool Button(GUIContent content, params GUILayoutOption[] options) { GUIScreen.Show(content?.text); return false; }
 
         public static void BeginHorizontal(params GUILayoutOption[] options) => GUIScreen.BeginHorizontal();
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) => GUIScreen.BeginHorizontal();
         public static void EndHorizontal() => GUIScreen.EndHorizontal();
-        public static void BeginVertical(params GUILayoutOption[] options) => GUIScreen.Layout();
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) => GUIScreen.Layout();
-        public static void EndVertical() => GUIScreen.Layout();
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { GUIScreen.Layout(); return scrollPosition; }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { GUIScreen.Layout(); return scrollPosition; }
-        public static void EndScrollView() => GUIScreen.Layout();
-        public static void BeginArea(Rect screenRect) => GUIScreen.Layout();
-        public static void EndArea() => GUIScreen.Layout();
         public static void Space(float pixels) => GUIScreen.Layout();
-        public static void FlexibleSpace() => GUIScreen.Layout();
 
         public static GUILayoutOption Width(float width) => new GUILayoutOption(GUILayoutOption.Type.fixedWidth, width);
-        public static GUILayoutOption Height(float height) => new GUILayoutOption(GUILayoutOption.Type.fixedHeight, height);
-        public static GUILayoutOption MinWidth(float minWidth) => new GUILayoutOption(GUILayoutOption.Type.minWidth, minWidth);
-        public static GUILayoutOption MaxWidth(float maxWidth) => new GUILayoutOption(GUILayoutOption.Type.maxWidth, maxWidth);
-        public static GUILayoutOption MinHeight(float minHeight) => new GUILayoutOption(GUILayoutOption.Type.minHeight, minHeight);
-        public static GUILayoutOption MaxHeight(float maxHeight) => new GUILayoutOption(GUILayoutOption.Type.maxHeight, maxHeight);
-        public static GUILayoutOption ExpandWidth(bool expand) => new GUILayoutOption(GUILayoutOption.Type.stretchWidth, expand ? 1 : 0);
-        public static GUILayoutOption ExpandHeight(bool expand) => new GUILayoutOption(GUILayoutOption.Type.stretchHeight, expand ? 1 : 0);
     }
 }

@@ -234,7 +234,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public Vector2 PixelAdjustPoint(Vector2 point) => point;
         public Rect GetPixelAdjustedRect() => rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
 
         // ---- cross fades ----
@@ -284,13 +283,6 @@ namespace UnityEngine.UI
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) =>
             CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
 
-        public void RegisterDirtyLayoutCallback(UnityAction action) { }
-        public void UnregisterDirtyLayoutCallback(UnityAction action) { }
-        public void RegisterDirtyVerticesCallback(UnityAction action) { }
-        public void UnregisterDirtyVerticesCallback(UnityAction action) { }
-        public void RegisterDirtyMaterialCallback(UnityAction action) { }
-        public void UnregisterDirtyMaterialCallback(UnityAction action) { }
-
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         Transform ICanvasElement.transform => transform;
@@ -309,9 +301,6 @@ namespace UnityEngine.UI
         [NonSerialized] protected int m_StencilValue;
 
         protected MaskableGraphic() { }
-
-        public bool maskable { get => m_Maskable; set { if (m_Maskable == value) return; m_Maskable = value; m_ShouldRecalculateStencil = true; SetMaterialDirty(); } }
-        public CullStateChangedEvent onCullStateChanged { get => m_OnCullStateChanged; set => m_OnCullStateChanged = value; }
 
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
         public virtual void RecalculateMasking() { m_ShouldRecalculateStencil = true; SetMaterialDirty(); }
@@ -356,15 +345,7 @@ namespace UnityEngine.UI
         public Color32 color;
         public Vector2 uv0;
         public Vector2 uv1;
-        public Vector2 uv2;
-        public Vector2 uv3;
         public Vector4 tangent;
-
-        public static UIVertex simpleVert = new UIVertex
-        {
-            position = Vector3.zero, normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f),
-            color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero, uv1 = Vector2.zero, uv2 = Vector2.zero, uv3 = Vector2.zero,
-        };
     }
 
     /// <summary>The mesh a graphic builds: vertex streams and triangle indices.</summary>
@@ -376,46 +357,15 @@ namespace UnityEngine.UI
         public VertexHelper() { }
 
         public int currentVertCount => m_Verts.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
         public void Dispose() => Clear();
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_Verts[i];
-        public void SetUIVertex(UIVertex vertex, int i) => m_Verts[i] = vertex;
 
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0, Vector2 uv1, Vector3 normal, Vector4 tangent) =>
             m_Verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, uv1 = uv1, normal = normal, tangent = tangent });
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) =>
             AddVert(position, color, uv0, Vector2.zero, Vector3.back, new Vector4(1f, 0f, 0f, -1f));
-        public void AddVert(UIVertex v) => m_Verts.Add(v);
 
         public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int start = currentVertCount;
-            for (int i = 0; i < 4; i++) AddVert(verts[i]);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            if (verts != null) m_Verts.AddRange(verts);
-            if (indices != null) m_Indices.AddRange(indices);
-        }
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            if (verts == null) return;
-            int start = currentVertCount;
-            m_Verts.AddRange(verts);
-            for (int i = 0; i < verts.Count; i++) m_Indices.Add(start + i);
-        }
-        /// <summary>The mesh as a triangle list (three vertices a triangle).</summary>
-        public void GetUIVertexStream(List<UIVertex> stream)
-        {
-            stream.Clear();
-            foreach (var i in m_Indices) stream.Add(m_Verts[i]);
-        }
     }
 }

@@ -225,14 +225,6 @@ namespace UnityEngine
     /// <summary>End-of-frame UI work and the UI's static state that a host reset clears.</summary>
     internal static class UIFrame
     {
-        /// <summary>Rebuilds every dirty graphic under a canvas now.</summary>
-        internal static void RebuildGraphics()
-        {
-            foreach (var go in Engine.LiveObjects())
-                if (go.activeInHierarchy)
-                    foreach (var c in go.m_Components.ToArray())
-                        if (c is Graphic g && !g.m_Destroyed) g.RebuildIfDirty();
-        }
 
 #pragma warning disable CA2255 // the stand-in registers its reset hook when the assembly loads
         [System.Runtime.CompilerServices.ModuleInitializer]

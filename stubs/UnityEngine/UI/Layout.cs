@@ -45,8 +45,6 @@ namespace UnityEngine.UI
         public static float GetMinHeight(RectTransform rect) => GetLayoutProperty(rect, e => e.minHeight, 0f);
         public static float GetPreferredWidth(RectTransform rect) => Math.Max(GetMinWidth(rect), GetLayoutProperty(rect, e => e.preferredWidth, 0f));
         public static float GetPreferredHeight(RectTransform rect) => Math.Max(GetMinHeight(rect), GetLayoutProperty(rect, e => e.preferredHeight, 0f));
-        public static float GetFlexibleWidth(RectTransform rect) => GetLayoutProperty(rect, e => e.flexibleWidth, 0f);
-        public static float GetFlexibleHeight(RectTransform rect) => GetLayoutProperty(rect, e => e.flexibleHeight, 0f);
 
         /// <summary>Among the enabled layout elements of the rect, the value of the highest priority that sets it (values below 0 are unset).</summary>
         public static float GetLayoutProperty(RectTransform rect, Func<ILayoutElement, float> property, float defaultValue)
@@ -73,17 +71,6 @@ namespace UnityEngine.UI
                 if (c is ILayoutIgnorer i && (!(c is Behaviour b) || b.isActiveAndEnabled) && i.ignoreLayout) return true;
             return false;
         }
-    }
-
-    /// <summary>Forces layout at once; without a layout pass it only brings the graphics up to date.</summary>
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null) return;
-            foreach (var g in layoutRoot.GetComponentsInChildren<Graphic>()) g.RebuildIfDirty();
-        }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
     [DisallowMultipleComponent]
@@ -134,12 +121,6 @@ namespace UnityEngine.UI
         [SerializeField] protected bool m_ChildControlWidth = true;
         [SerializeField] protected bool m_ChildControlHeight = true;
 
-        public float spacing { get => m_Spacing; set => m_Spacing = value; }
-        public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
-        public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
-        public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
-        public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
-
         /// <summary>Along the group's axis the children's sizes add up with the spacing; across it the largest counts.</summary>
         protected float PreferredAlong(int axis, bool isVertical)
         {
@@ -187,12 +168,7 @@ namespace UnityEngine.UI
 
         protected GridLayoutGroup() { }
 
-        public Corner startCorner { get => m_StartCorner; set => m_StartCorner = value; }
-        public Axis startAxis { get => m_StartAxis; set => m_StartAxis = value; }
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-        public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
-        public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Math.Max(1, value); }
 
         /// <summary>The columns and rows the children fill: fixed by the constraint, else as many columns as fit the width.</summary>
         void Grid(out int columns, out int rows)

@@ -14,7 +14,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
-        public enum ScrollbarVisibility { Permanent = 0, AutoHide = 1, AutoHideAndExpandViewport = 2 }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] RectTransform m_Content;
@@ -41,18 +40,10 @@ namespace UnityEngine.UI
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
-        public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
-        public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
-        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
-
-        public void StopMovement() => m_Velocity = Vector2.zero;
 
         // ---- bounds, in the viewport's local space ----
         void ViewExtents(int axis, out float min, out float max)

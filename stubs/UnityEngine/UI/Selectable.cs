@@ -108,7 +108,6 @@ namespace UnityEngine.UI
 
         /// <summary>Every enabled selectable, in the order they were enabled.</summary>
         internal static readonly List<Selectable> s_List = new List<Selectable>();
-        public static List<Selectable> allSelectables => s_List;
 
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] Transition m_Transition = Transition.ColorTint;
@@ -126,9 +125,6 @@ namespace UnityEngine.UI
         public Navigation navigation { get => m_Navigation; set { m_Navigation = value; OnSetProperty(); } }
         public Transition transition { get => m_Transition; set { if (m_Transition == value) return; m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get => m_Colors; set { if (m_Colors == value) return; m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get => m_SpriteState; set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get => m_AnimationTriggers; set { m_AnimationTriggers = value; OnSetProperty(); } }
-        public Graphic targetGraphic { get => m_TargetGraphic; set { if (m_TargetGraphic == value) return; m_TargetGraphic = value; OnSetProperty(); } }
         /// <summary>A control made non-interactable while selected loses the selection.</summary>
         public bool interactable
         {
@@ -520,14 +516,6 @@ namespace UnityEngine.UI
         public void UnregisterToggle(Toggle toggle) => m_Toggles.Remove(toggle);
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         public bool AnyTogglesOn() => m_Toggles.Exists(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
-        public void SetAllTogglesOff()
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            try { foreach (var t in m_Toggles.ToArray()) t.isOn = false; }
-            finally { m_AllowSwitchOff = old; }
-        }
     }
 
     /// <summary>A value between minValue and maxValue (whole numbers if asked); onValueChanged fires when it changes.</summary>
@@ -548,8 +536,6 @@ namespace UnityEngine.UI
 
         protected Slider() { }
 
-        public RectTransform fillRect { get => m_FillRect; set { m_FillRect = value; UpdateVisuals(); } }
-        public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
         public Direction direction { get => m_Direction; set { m_Direction = value; UpdateVisuals(); } }
         /// <summary>Changing a bound clamps the value again (and reports it when that changes it).</summary>
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
@@ -659,7 +645,5 @@ namespace UnityEngine.UI
         public override Selectable FindSelectableOnRight() => navigation.mode == Navigation.Mode.Automatic && axis == Axis.Horizontal ? null : base.FindSelectableOnRight();
         public override Selectable FindSelectableOnUp() => navigation.mode == Navigation.Mode.Automatic && axis == Axis.Vertical ? null : base.FindSelectableOnUp();
         public override Selectable FindSelectableOnDown() => navigation.mode == Navigation.Mode.Automatic && axis == Axis.Vertical ? null : base.FindSelectableOnDown();
-
-        public void SetDirection(Direction direction, bool includeRectLayouts) => this.direction = direction;
     }
 }

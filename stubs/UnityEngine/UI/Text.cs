@@ -55,14 +55,9 @@ namespace UnityEngine.UI
         public Font font { get => m_Font; set => m_Font = value; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
         public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
-        public bool bestFit { get => m_BestFit; set => m_BestFit = value; }
-        public int minSize { get => m_MinSize; set => m_MinSize = value; }
-        public int maxSize { get => m_MaxSize; set => m_MaxSize = value; }
         public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
-        public bool alignByGeometry { get => m_AlignByGeometry; set => m_AlignByGeometry = value; }
         public bool richText { get => m_RichText; set => m_RichText = value; }
         public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set => m_HorizontalOverflow = value; }
-        public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set => m_VerticalOverflow = value; }
         public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
 
         void ISerializationCallbackReceiver.OnBeforeSerialize() { }
@@ -110,14 +105,9 @@ namespace UnityEngine.UI
         public Font font { get => m_FontData.font; set { if (m_FontData.font == value) return; m_FontData.font = value; SetAllDirty(); } }
         public int fontSize { get => m_FontData.fontSize; set { if (m_FontData.fontSize == value) return; m_FontData.fontSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public FontStyle fontStyle { get => m_FontData.fontStyle; set { if (m_FontData.fontStyle == value) return; m_FontData.fontStyle = value; SetVerticesDirty(); SetLayoutDirty(); } }
-        public bool resizeTextForBestFit { get => m_FontData.bestFit; set { if (m_FontData.bestFit == value) return; m_FontData.bestFit = value; SetVerticesDirty(); SetLayoutDirty(); } }
-        public int resizeTextMinSize { get => m_FontData.minSize; set { if (m_FontData.minSize == value) return; m_FontData.minSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
-        public int resizeTextMaxSize { get => m_FontData.maxSize; set { if (m_FontData.maxSize == value) return; m_FontData.maxSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public TextAnchor alignment { get => m_FontData.alignment; set { if (m_FontData.alignment == value) return; m_FontData.alignment = value; SetVerticesDirty(); SetLayoutDirty(); } }
-        public bool alignByGeometry { get => m_FontData.alignByGeometry; set { if (m_FontData.alignByGeometry == value) return; m_FontData.alignByGeometry = value; SetVerticesDirty(); } }
         public bool supportRichText { get => m_FontData.richText; set { if (m_FontData.richText == value) return; m_FontData.richText = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public HorizontalWrapMode horizontalOverflow { get => m_FontData.horizontalOverflow; set { if (m_FontData.horizontalOverflow == value) return; m_FontData.horizontalOverflow = value; SetVerticesDirty(); SetLayoutDirty(); } }
-        public VerticalWrapMode verticalOverflow { get => m_FontData.verticalOverflow; set { if (m_FontData.verticalOverflow == value) return; m_FontData.verticalOverflow = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public float lineSpacing { get => m_FontData.lineSpacing; set { if (m_FontData.lineSpacing == value) return; m_FontData.lineSpacing = value; SetVerticesDirty(); SetLayoutDirty(); } }
 
         public override Texture mainTexture
@@ -226,8 +216,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void FontTextureChanged() { if (IsActive()) SetAllDirty(); }
-
         // ---- the screen ----
         string IScreenText.ScreenText => VisibleText;
         /// <summary>Visible: enabled, not transparent (color and cross-fade alpha), under an enabled canvas, not faded out by a canvas group.</summary>
@@ -251,11 +239,6 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
         public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-        public enum OriginHorizontal { Left = 0, Right = 1 }
-        public enum OriginVertical { Bottom = 0, Top = 1 }
-        public enum Origin90 { BottomLeft = 0, TopLeft = 1, TopRight = 2, BottomRight = 3 }
-        public enum Origin180 { Bottom = 0, Left = 1, Top = 2, Right = 3 }
-        public enum Origin360 { Bottom = 0, Right = 1, Top = 2, Left = 3 }
 
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
@@ -275,14 +258,6 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get => activeSprite; set { if (ReferenceEquals(m_OverrideSprite, value)) return; m_OverrideSprite = value; SetAllDirty(); } }
         Sprite activeSprite => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite;
         public Type type { get => m_Type; set { if (m_Type == value) return; m_Type = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get => m_PreserveAspect; set { if (m_PreserveAspect == value) return; m_PreserveAspect = value; SetVerticesDirty(); } }
-        public bool fillCenter { get => m_FillCenter; set { if (m_FillCenter == value) return; m_FillCenter = value; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get => m_FillMethod; set { if (m_FillMethod == value) return; m_FillMethod = value; SetVerticesDirty(); m_FillOrigin = 0; } }
-        public float fillAmount { get => m_FillAmount; set { var v = Mathf.Clamp01(value); if (m_FillAmount == v) return; m_FillAmount = v; SetVerticesDirty(); } }
-        public bool fillClockwise { get => m_FillClockwise; set { if (m_FillClockwise == value) return; m_FillClockwise = value; SetVerticesDirty(); } }
-        public int fillOrigin { get => m_FillOrigin; set { if (m_FillOrigin == value) return; m_FillOrigin = value; SetVerticesDirty(); } }
-        public float alphaHitTestMinimumThreshold { get => m_AlphaHitTestMinimumThreshold; set => m_AlphaHitTestMinimumThreshold = value; }
-        public bool hasBorder => activeSprite != null && activeSprite.border.sqrMagnitude > 0f;
 
         public override Texture mainTexture
         {
