@@ -283,21 +283,7 @@ public class iTween : MonoBehaviour
 			case Kind.Move:
 			{
 				_from = _isLocal ? t.localPosition : t.position;
-				Vector3 to = _from;
-				object position;
-				if (_args.TryGetValue("position", out position) && position != null)
-				{
-					Transform targetTransform = position as Transform;
-					if (targetTransform != null)
-					{
-						to = _isLocal ? targetTransform.localPosition : targetTransform.position;
-					}
-					else
-					{
-						to = (Vector3)position;
-					}
-				}
-				_to = ReadAxes(to);
+				_to = ReadAxes(ReadTarget("position", _from, tt => _isLocal ? tt.localPosition : tt.position));
 				distance = Length(Sub(_to, _from));
 				break;
 			}
@@ -311,21 +297,7 @@ public class iTween : MonoBehaviour
 				}
 				else
 				{
-					Vector3 to = _from;
-					object rotation;
-					if (_args.TryGetValue("rotation", out rotation) && rotation != null)
-					{
-						Transform targetTransform = rotation as Transform;
-						if (targetTransform != null)
-						{
-							to = _isLocal ? targetTransform.localEulerAngles : targetTransform.eulerAngles;
-						}
-						else
-						{
-							to = (Vector3)rotation;
-						}
-					}
-					to = ReadAxes(to);
+					Vector3 to = ReadAxes(ReadTarget("rotation", _from, tt => _isLocal ? tt.localEulerAngles : tt.eulerAngles));
 					_to = new Vector3(_from.x + ShortAngle(_from.x, to.x), _from.y + ShortAngle(_from.y, to.y), _from.z + ShortAngle(_from.z, to.z));
 				}
 				distance = Length(Sub(_to, _from));
@@ -521,6 +493,15 @@ public class iTween : MonoBehaviour
 		}
 		Debug.LogError("iTween: \"" + key + "\" is not a Vector3: " + value);
 		return fallback;
+	}
+
+	/// <summary>The target under that key: a Vector3, or a Transform's vector; the current value when none is given.</summary>
+	Vector3 ReadTarget(string key, Vector3 current, System.Func<Transform, Vector3> of)
+	{
+		object value;
+		if (!_args.TryGetValue(key, out value) || value == null) return current;
+		Transform targetTransform = value as Transform;
+		return targetTransform != null ? of(targetTransform) : (Vector3)value;
 	}
 
 	/// <summary>The vector with any of "x", "y", "z" given in the arguments put in its place.</summary>
