@@ -1,8 +1,10 @@
 // The start: Unity's part in running the game. Registers the scenes and prefabs, loads the scene named on the
 // command line (by default the first), then reads the device from standard input until the input ends or the game quits.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -17,7 +19,7 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Reads the device commands: tap, hold, key, type, wait, show, quit.</summary>
+    /// <summary>Reads the device commands: tap, hold, key, wait, show, where, quit.</summary>
     public static void Run(TextReader input, TextWriter output)
     {
         string line;
@@ -37,19 +39,25 @@ public static class Program
                 case "hold": // hold <object path> <seconds>: press, keep the finger down, release
                     int last = arg.LastIndexOf(' ');
                     if (last < 0 || !Host.PointerDown(arg.Substring(0, last))) { output.WriteLine("nothing to hold at " + arg); break; }
-                    Host.Run(float.Parse(arg.Substring(last + 1), CultureInfo.InvariantCulture));
+                    Wait(float.Parse(arg.Substring(last + 1), CultureInfo.InvariantCulture));
                     Host.PointerUp();
                     Host.Frame();
                     break;
-                case "key":
-                    if (Enum.TryParse(arg, true, out KeyCode key)) Host.Key(key);
-                    else output.WriteLine("no key " + arg);
-                    break;
-                case "type":
-                    output.WriteLine("nothing on this screen takes text");
+                case "key": // key <KeyCode> [seconds]: held that long, by default one frame
+                    var parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length == 0 || !Enum.TryParse(parts[0], true, out KeyCode key)) { output.WriteLine("no key " + arg); break; }
+                    Host.KeyDown(key);
+                    if (parts.Length > 1) Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); else Host.Frame();
+                    Host.KeyUp(key);
+                    Host.Frame();
                     break;
                 case "wait":
-                    Host.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                    Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "where":
+                    var found = Host.Find(arg);
+                    if (found == null) output.WriteLine("nothing at " + arg);
+                    else { var p = found.transform.position; output.WriteLine(FormattableString.Invariant($"{arg}: ({p.x:0.##}, {p.y:0.##}, {p.z:0.##})")); }
                     break;
                 case "show":
                     foreach (var text in Host.ScreenText()) output.WriteLine(text);
@@ -58,9 +66,23 @@ public static class Program
                     Application.Quit();
                     break;
                 default:
-                    output.WriteLine("commands: tap <object path>, hold <object path> <seconds>, key <KeyCode>, type <text>, wait <seconds>, show, quit");
+                    output.WriteLine("commands: tap <object path>, hold <object path> <seconds>, key <KeyCode> [seconds], wait <seconds>, show, where <object path>, quit");
                     break;
             }
+        }
+    }
+
+    /// <summary>Steps frames for that many seconds, paced so that as much wall-clock time passes (the game's chat is
+    /// timed on the wall clock).</summary>
+    static void Wait(float seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        int frames = Math.Max(1, (int)Math.Round(seconds / Host.frameLength));
+        for (int i = 1; i <= frames && !Host.quitRequested; i++)
+        {
+            Host.Frame();
+            double ahead = i * Host.frameLength - clock.Elapsed.TotalSeconds;
+            if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
         }
     }
 }
