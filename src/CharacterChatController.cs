@@ -1,12 +1,10 @@
 using UnityEngine;
 using System;
-using System.Text.RegularExpressions;
 
 /// <summary>
 /// Runs one chat thread: moves due messages from the queue into the log, shows the typing
 /// indicator, and raises the thread's pending choice and attachment request when they are due.
 /// The log and queue are the game state's own objects, so what it does is saved with the game.
-/// The parallel of AlertController.
 /// </summary>
 public class CharacterChatController
 {
@@ -29,13 +27,9 @@ public class CharacterChatController
     /// </summary>
     public event Action<string> onChoiceCancelled;
 
-    // A tag message: [UnlockCharKnowledge=<ContactFlagType>][isOn=<bool>] or [SetFlag=<key>][isOn=<bool>].
-    private static readonly Regex TAG_MESSAGE = new Regex(@"^\s*\[(UnlockCharKnowledge|SetFlag)=([^\]]*)\]\[isOn=([^\]]*)\]");
-
     private string _threadName;
     private CharacterChatLog _log;
     private CharacterChatQueue _queue;
-    private bool _excludeFromContacts;
 
     private ChatChoice _currentChoice = null;
     private bool _currentChoiceReached = false;
@@ -55,7 +49,6 @@ public class CharacterChatController
         _threadName = thread;
         _log = chatLog;
         _queue = chatQueue;
-        _excludeFromContacts = excludeFromContacts;
     }
 
     public void QueueMessage(string character, string msg, float delay, float typingDuration)
@@ -283,19 +276,26 @@ public class CharacterChatController
     /// </summary>
     bool ApplyTag(ScheduledChatMessage scm)
     {
-        Match match = TAG_MESSAGE.Match(scm.message);
-        if (!match.Success)
+        string msg = scm.message.TrimStart();
+        string tag = msg.StartsWith("[SetFlag=") ? "[SetFlag=" : (msg.StartsWith("[UnlockCharKnowledge=") ? "[UnlockCharKnowledge=" : null);
+        int closeIndex = tag == null ? -1 : msg.IndexOf("]", tag.Length);
+        if (closeIndex < 0 || !msg.Substring(closeIndex + 1).StartsWith("[isOn="))
+        {
+            return false;
+        }
+        int isOnClose = msg.IndexOf("]", closeIndex + 1);
+        if (isOnClose < 0)
         {
             return false;
         }
         bool on;
-        if (!bool.TryParse(match.Groups[3].Value.Trim(), out on))
+        if (!bool.TryParse(msg.Substring(closeIndex + 7, isOnClose - closeIndex - 7).Trim(), out on))
         {
             Debug.LogError("Bad isOn value in tag message: " + scm.message);
             return true;
         }
-        string value = match.Groups[2].Value;
-        if (match.Groups[1].Value == "SetFlag")
+        string value = msg.Substring(tag.Length, closeIndex - tag.Length);
+        if (tag == "[SetFlag=")
         {
             GlobalVariableManager.main.SetFlag(value, on);
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 
 /// <summary>
-/// The messages of one thread waiting for their due time, in the same design as AlertQueue.
+/// The messages of one thread waiting for their due time.
 /// Saved with FlipperGameState.
 /// </summary>
 [System.Serializable]

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A component that draws its own transform GUI in the editor's inspector. Nothing calls it at run
-/// time.
+/// A component that draws its own transform GUI in the editor's inspector.
 /// </summary>
 public interface ITransformOverride
 {

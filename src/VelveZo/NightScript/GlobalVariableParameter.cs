@@ -8,10 +8,7 @@ namespace VelveZo.NightScript {
 	/// </summary>
 	public class GlobalVariableParameter : StringParameter {
 
-		private Type _variableType;
-
 		public GlobalVariableParameter (string paramName, string def, Type variableType) : base(paramName, def) {
-			_variableType = variableType;
 		}
 	}
 }

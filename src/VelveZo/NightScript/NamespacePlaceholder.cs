@@ -1,0 +1,3 @@
+namespace VelveZo.NightScript.Contexts {
+	internal static class NamespacePlaceholder { }
+}
