@@ -435,15 +435,30 @@ public class DialogTests : World, System.IDisposable
         Assert.True(music == null);
     }
 
+    sealed class SignIn : UnityEngine.SocialPlatforms.ISocialPlatform
+    {
+        public bool accepts; public int asked; public string reported;
+        public UnityEngine.SocialPlatforms.ILocalUser localUser => null;
+        public void Authenticate(UnityEngine.SocialPlatforms.ILocalUser user, System.Action<bool> callback) { asked++; callback(accepts); }
+        public void ReportProgress(string id, double progress, System.Action<bool> callback) { reported = id + " " + progress; callback(true); }
+    }
+
     [Fact]
-    public void D11_Achievement_is_refused_by_the_sign_in_service()
+    public void D11_Achievement_is_reported_only_when_the_sign_in_succeeds()
     {
         var s = NewScript("Ach");
         Cmd(s, s.entryNode, "SetAchievement", "key", "ACH_FIRST");
+        var refusing = new SignIn();
+        Social.Active = refusing;
         s.Run();
         Host.Frame();
-        Assert.False(s.isBusy);
-        Assert.DoesNotContain(Host.Log, e => e.message.Contains("Achievment"));
+        Assert.Equal((1, null), (refusing.asked, refusing.reported));
+        var signedIn = new SignIn { accepts = true };
+        Social.Active = signedIn;
+        s.Run();
+        Host.Frame();
+        Assert.Equal("ACH_FIRST 100", signedIn.reported);
+        Assert.Contains(Host.Log, e => e.message == "Achievment 'ACH_FIRST' success? True");
     }
 
     [Fact]

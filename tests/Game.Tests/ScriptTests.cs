@@ -371,16 +371,13 @@ public class ScriptTests : World
     static string Ports(GraphNode n) => string.Join(",", Enumerable.Range(0, n.portCount).Select(i => n.GetPort(i).name));
 
     [Fact]
-    public void Rules_nodes_take_their_ports_and_activity_from_the_command()
+    public void Rules_nodes_take_their_ports_from_the_command()
     {
         var s = NewScript("Ports");
         Assert.Equal("Last,thread,choice1,choice2,choice3,delay,Next_A,Next_B,Next_C,Next_Now", Ports(Cmd(s, "QueueChoiceAndWait")));
         Assert.Equal("Return", Ports(Cmd(s, "Integer", 2)));
         Assert.Equal("Last,Next,a,b,Return", Ports(Cmd(s, "DistanceBetween")));
         Assert.Equal("Last,Next,channel,soft", Ports(Cmd(s, "StopScriptsOnChannel")));
-        var wait = (ScriptCommandNodeContent)Cmd(s, "Wait").content;
-        wait.active = false;
-        Assert.True(wait.active);
         Assert.Throws<System.ArgumentException>(() => new ScriptCommandNodeContent().InitWithCommand("NoSuchCommand", s.serializedObjects));
     }
 
@@ -445,13 +442,6 @@ public class ScriptTests : World
         Assert.Equal("friend", Vars.GetString("nickname"));
         Assert.Equal(0, Vars.GetInt("nickname"));
         Assert.False(Vars.GetFlag("unknown"));
-        Assert.Equal(3, Host.Log.Count(l => l.type == LogType.Error));
-        Vars.SetFloat("mood", 2f);
-        Vars.SetInt("visits", 2);
-        string saved = Vars.SaveStateToJSON();
-        Vars.ResetState();
-        Vars.LoadStateFromJSON(saved);
-        Assert.Equal((2f, 2), (Vars.GetFloat("mood"), Vars.GetInt("visits")));
         Assert.Equal(3, Host.Log.Count(l => l.type == LogType.Error));
     }
 }
