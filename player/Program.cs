@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -11,7 +12,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        Host.SetPersistentDataPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneGame"));
+        Host.SetPersistentDataPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "PhoneGame"));
         Scenes.Register();
         Host.LoadScene(args.Length > 0 ? args[0] : null);
         Host.Frame();
@@ -32,8 +33,9 @@ public static class Program
             string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
             switch (verb)
             {
-                case "tap":
-                    if (!Host.Tap(arg)) output.WriteLine("nothing to tap at " + arg);
+                case "tap": // tap <object path> [n]: the n-th of the objects of that name there (rows of a list), by default the first
+                    var target = Nth(arg);
+                    if (target == null || !Host.Tap(target)) output.WriteLine("nothing to tap at " + arg);
                     Host.Frame();
                     break;
                 case "hold": // hold <object path> <seconds>: press, keep the finger down, release
@@ -66,10 +68,19 @@ public static class Program
                     Application.Quit();
                     break;
                 default:
-                    output.WriteLine("commands: tap <object path>, hold <object path> <seconds>, key <KeyCode> [seconds], wait <seconds>, show, where <object path>, quit");
+                    output.WriteLine("commands: tap <object path> [n], hold <object path> <seconds>, key <KeyCode> [seconds], wait <seconds>, show, where <object path>, quit");
                     break;
             }
         }
+    }
+
+    /// <summary>The object at the path or, after a trailing number n, the n-th of its parent's children of its name.</summary>
+    static GameObject Nth(string arg)
+    {
+        int last = arg.LastIndexOf(' ');
+        if (last < 0 || !int.TryParse(arg.Substring(last + 1), out int n)) return Host.Find(arg);
+        var first = Host.Find(arg.Substring(0, last));
+        return first?.transform.parent?.Cast<Transform>().Where(t => t.name == first.name).ElementAtOrDefault(n - 1)?.gameObject;
     }
 
     /// <summary>Steps frames for that many seconds, paced so that as much wall-clock time passes (the game's chat is
