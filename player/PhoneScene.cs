@@ -49,8 +49,11 @@ public static partial class PhoneScene
 
         var scripts = Node("Scripts", null);
         var fgm = Comp<FlipperGameManager>("FlipperGameManager", null);
-        fgm.kickOffScript = NewScript(scripts, "KickOff", 10000001, "PushNode", "Ava", "Hey, welcome aboard.", 2f);
+        fgm.kickOffScript = KickOff(scripts);
         fgm.saveSaver = fgm.gameObject.AddComponent<FlipperSaveSaver>();
+        // A save whose Ava thread holds only the story's first line, with nothing queued or open (as the one-line
+        // kickoff of older builds left it), starts the story again.
+        fgm.saveSaver.profiles.Add(new FlipperSaveSaver.RecoveryProfile { thread = "Ava", mustBeFewerMsgsThan = 1, mustHaveTexts = { "Hey, welcome aboard." }, scriptToStart = fgm.kickOffScript });
         var canvas = Comp<Canvas>("Canvas", null);
         var root = canvas.gameObject;
         fgm.mainCanvas = canvas;
@@ -146,7 +149,8 @@ public static partial class PhoneScene
         var items = list.content = (RectTransform)Node("Content", list, typeof(VerticalLayoutGroup)).transform;
         var sta = settings.gameObject.AddComponent<ScrollToActive>();
         sta.eventSystem = eventSystem; sta.scrollRect = list;
-        sm.dayScripts = new[] { NewScript(scripts, "Day1", 10000011), NewScript(scripts, "Day2", 10000012) };
+        sm.dayScripts = new[] { NewScript(scripts, "Day1", 10000011, "QueueNode", "Ava", "Ava", "Day one: coffee at nine?", 1f),
+            NewScript(scripts, "Day2", 10000012, "QueueNode", "Ava", "Ava", "Day two: lunch at noon?", 1f) };
         foreach (var s in new[] { "text", "music", "alert", "typing" })
         {
             var group = Comp<ToggleGroup>(s, items);
@@ -212,20 +216,54 @@ public static partial class PhoneScene
 
     static GameObject Badge(Button b) { var g = Label(b, "Badge", "(new)").gameObject; g.SetActive(false); return g; }
 
-    /// <summary>A script with a fixed id (saves name scripts by id) whose entry runs one command, if given.</summary>
+    /// <summary>A script with a fixed id (saves name scripts by id) and, seeded by it, fixed node ids (saves name a
+    /// waiting node by id); its entry runs one command, if given.</summary>
     static Script NewScript(Object parent, string name, int id, string command = null, params object[] values)
     {
         var s = Comp<Script>(name, parent);
         Set(s, "scriptID", id);
+        UnityEngine.Random.InitState(id);
         s.CreateEntryNode();
-        if (command == null) return s;
+        if (command != null) Then(s.entryNode, "Next", command, values);
+        return s;
+    }
+
+    /// <summary>A command node with its parameters in order (the metadata left out), run from that port of a node.</summary>
+    static GraphNode Then(GraphNode from, string port, string command, params object[] values)
+    {
+        var s = (Script)from.graphRef.referenceObject;
         var c = new ScriptCommandNodeContent();
         c.InitWithCommand(command, s.serializedObjects);
         var ps = Enumerable.Range(0, c.command.parameterCount).Select(c.command.GetParameter).Where(p => !(p is MetaDataParameter)).ToArray();
         for (int i = 0; i < values.Length; i++) ps[i].value = values[i];
         var n = new GraphNode(s.graph, c);
         s.graph.AddNode(n);
-        s.entryNode.GetPort("Next").AddConnection(n.GetPort("Last"));
+        from.GetPort(port).AddConnection(n.GetPort("Last"));
+        return n;
+    }
+
+    /// <summary>The story after sign-up: Ava and the group thread write, Ava asks a question (three replies), asks for
+    /// one of two photos she puts in the gallery, and on the right one reveals her card and an alert follows.</summary>
+    static Script KickOff(Object parent)
+    {
+        var s = NewScript(parent, "KickOff", 10000001);
+        var n = Then(s.entryNode, "Next", "PushNode", "Ava", "Hey, welcome aboard.", 2f);
+        var group = Then(n, "Next", "QueueNode", "Party", "Party", "[UnlockCharKnowledge=Name][isOn=True]", 2f);
+        group = Then(group, "Next", "QueueNode", "Party", "Ben", "Welcome to the group!", 0f);
+        Then(group, "Next", "QueueNode", "Party", "Ben", "[vid=Concert] Last night's show", 2f);
+        n = Then(n, "Next", "QueueNode", "Ava", "Ava", "Ben's party is Friday. Coming?", 3f);
+        var choice = Then(n, "Next", "QueueChoiceAndWait", "Ava", "Sure!", "Maybe", "Who is this?", 2f);
+        var ask = Then(choice, "Next_A", "QueueNode", "Ava", "Ava", "Great, see you there.", 1f);
+        ask = Then(ask, "Next", "QueueNode", "Ava", "Ava", "Send me the beach photo from your gallery?", 2f);
+        Then(choice, "Next_B", "QueueNode", "Ava", "Ava", "Let me know by Friday.", 1f).GetPort("Next").AddConnection(ask.GetPort("Last"));
+        Then(choice, "Next_C", "QueueNode", "Ava", "Ava", "Ava, from work.", 1f).GetPort("Next").AddConnection(ask.GetPort("Last"));
+        Then(ask, "Next", "UnlockPhoto", "200000002");
+        Then(ask, "Next", "UnlockPhoto", "200000001");
+        var request = Then(ask, "Next", "QueuePhotoRequestAndWait", "Ava", "200000001", 2f);
+        Then(request, "Next_Incorrect", "QueueNode", "Ava", "Ava", "That's a receipt.", 1f);
+        n = Then(request, "Next_Correct", "QueueNode", "Ava", "Ava", "That's the one, thanks!", 1f);
+        n = Then(n, "Next", "QueueCharacterKnowledge", "Ava", "Ava", ContactFlagType.All, true, 1f);
+        Then(n, "Next", "QueueAlert", "ECorp", "Beach party: Friday at 8", 5f);
         return s;
     }
 

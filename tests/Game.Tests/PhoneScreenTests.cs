@@ -56,9 +56,12 @@ public class PhoneScreenTests : World
         Assert.Same(Game.mainMenuScreen, Game.currentScreen);
         Assert.DoesNotContain("Allow notifications?", Host.ScreenText());
         Assert.True(File.Exists(Path.Combine(dataPath, "savedata.mr")));
+        int waiting = Game.gameState.scriptStates.Single().nodeID;
 
         Host.LoadScene("Phone");
         Host.Run(1.1f);
+        // The story's waiting node runs again, the same node (not the story from its start).
+        Assert.Equal(waiting, Game.gameState.scriptStates.Single().nodeID);
         Assert.True(Game.gameState.finishedSignUp);
         Assert.False(Game.introStoryboards.gameObject.activeSelf);
         Assert.Same(Game.mainMenuScreen, Game.currentScreen);
