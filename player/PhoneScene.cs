@@ -204,6 +204,7 @@ public static partial class PhoneScene
         Btn(notif, "Later", sbm, "UpdateSlide");
         scan.gameObject.SetActive(false); notif.gameObject.SetActive(false);
         sbm.boards = new[] { welcome, scan, notif };
+        UnityEngine.Random.InitState(Environment.TickCount); // the scripts' node ids are fixed; the game's own draws are not
     }
 
     static ContactsView List(Component screen, string rowPrefab, bool page)

@@ -17,6 +17,7 @@ public static class Program
         Host.LoadScene(args.Length > 0 ? args[0] : null);
         Host.Frame();
         Run(Console.In, Console.Out);
+        if (!Host.quitRequested) Host.SendApplicationPause(true); // the user leaves the app at the end of the input
         return 0;
     }
 
