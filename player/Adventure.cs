@@ -1,7 +1,9 @@
 // The host's part: see Scenes.cs. The adventure's scenes (splash, staging scenes, the level) and the world's prefabs.
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.UI;
 using VelveZo.CameraChain;
 using VelveZo.NightScript;
@@ -42,11 +44,12 @@ public static partial class Adventure
     }
     static GameObject Canvas(string name) { var go = Go(name); go.AddComponent<Canvas>(); return go; }
     static Text Label(GameObject parent, string name, string text) { var t = Go(name, parent).AddComponent<Text>(); t.text = text; return t; }
-    static Button Button(GameObject parent, string name, string text, Object target, string method)
+    static Button Button(GameObject parent, string name, string text, Object target, string method, object argument = null)
     {
         var b = Go(name, parent).AddComponent<Button>();
         Label(b.gameObject, "Text", text);
-        Host.AddPersistentListener(b.onClick, target, method);
+        if (argument == null) Host.AddPersistentListener(b.onClick, target, method);
+        else Host.AddPersistentListener(b.onClick, target, method, argument);
         return b;
     }
     static T Flagged<T>(string name, string flag) where T : Component
@@ -63,7 +66,7 @@ public static partial class Adventure
     {
         var canvas = Canvas("Canvas");
         var splash = Go("Splash").AddComponent<SplashScreens>();
-        foreach (var text in new[] { "VelveZo", "Night Trip" })
+        foreach (var text in new[] { "Studio logo", "Game title placeholder" })
             splash.screens.Add(new SplashScreens.SplashScreenImage { splashObject = Label(canvas, text, text).gameObject, duration = 1f });
     }
 
@@ -126,11 +129,15 @@ public static partial class Adventure
         Trigger<AreaTrigger>(compound.gameObject, "PartA", "100000007", TriggerFrequency.Always, 12, 0, 4, 4);
         Trigger<AreaTrigger>(compound.gameObject, "PartB", "100000008", TriggerFrequency.Always, 15, 0, 4, 4);
         Trigger<StartTrigger>(level, "Start", "100000009", TriggerFrequency.OncePerLoad, 0, 0, 1, 1).triggerable = Script(level, "IntroScript", "intro_seen");
-        Trigger<DelayedStartTrigger>(level, "DelayedStart", "100000010", TriggerFrequency.IfNotFlagSet, 0, 0, 1, 1).conditionalFlag = "welcomed";
+        var welcome = Trigger<DelayedStartTrigger>(level, "DelayedStart", "100000010", TriggerFrequency.IfNotFlagSet, 0, 0, 1, 1);
+        welcome.conditionalFlag = "welcomed";
+        var tutorial = Script(level, "TutorialScript");
+        Cmd(tutorial, Cmd(tutorial, tutorial.entryNode, "Next", "Wait", 1f), "Next", "ActivateTutorial", "interact");
+        welcome.triggerable = tutorial;
         var sign = Trigger<Interactable>(level, "Sign", "100000011", TriggerFrequency.OnceUntilDone, 4, 0, 1, 1);
         sign.label = "Read sign";
         sign.buttonPromptPrefab = Host.Prefab("Prefabs/ButtonPrompt").GetComponent<ButtonPrompt>();
-        sign.triggerable = Script(level, "SignScript", "sign_read");
+        sign.triggerable = SignScript(level);
 
         var group = Go("DoorOpenGroup", level).AddComponent<ConditionalTriggerGroup>();
         group.condition.flagName = "door_open";
@@ -177,19 +184,43 @@ public static partial class Adventure
     }
     static void Node(CameraRig rig, CameraNode node) { node.SetObjectReference(rig); rig.nodes.Add(node); }
 
-    /// <summary>A script whose entry sets a flag.</summary>
-    static Script Script(GameObject parent, string name, string flag)
+    /// <summary>A script with its entry node; with a flag, its entry sets that flag.</summary>
+    static Script Script(GameObject parent, string name, string flag = null)
     {
         var s = Go(name, parent).AddComponent<Script>();
         s.CreateEntryNode();
+        if (flag != null) Cmd(s, s.entryNode, "Next", "SetFlagNoQueue", flag, true);
+        return s;
+    }
+
+    /// <summary>A command node with its parameter values in order, run from that port of another node.</summary>
+    static GraphNode Cmd(Script s, GraphNode after, string port, string command, params object[] values)
+    {
         var c = new ScriptCommandNodeContent();
-        c.InitWithCommand("SetFlagNoQueue", s.serializedObjects);
+        c.InitWithCommand(command, s.serializedObjects);
         var ps = Enumerable.Range(0, c.command.parameterCount).Select(c.command.GetParameter).Where(p => !(p is MetaDataParameter)).ToList();
-        ps[0].value = flag;
-        ps[1].value = true;
+        for (int i = 0; i < values.Length; i++) ps[i].value = values[i];
         var n = new GraphNode(s.graph, c);
         s.graph.AddNode(n);
-        s.entryNode.GetPort("Next").AddConnection(n.GetPort("Last"));
+        after.GetPort(port).AddConnection(n.GetPort("Last"));
+        return n;
+    }
+
+    /// <summary>The sign's conversation: it ends the interact tutorial, quiets the mix, plays the Intro package's sign
+    /// lines and asks; Left answers with a line, Right or no answer sets a flag, and the mix comes back.</summary>
+    static Script SignScript(GameObject parent)
+    {
+        var s = Script(parent, "SignScript", "sign_read");
+        s.gameObject.AddComponent<ConversationMode>();
+        var end = Cmd(s, s.entryNode, "Next", "EndTutorial");
+        var quiet = Cmd(s, end, "Next", "FadeLevels", Resources.Load<AudioMixerSnapshot>("Audio/Mixer/Conversation"), 0.5f);
+        var load = Cmd(s, quiet, "Next", "LoadDlgPack", "Intro");
+        var lines = Cmd(s, load, "Next", "PlayLines", "Intro", new List<string> { "sign_1", "sign_2" });
+        var choice = Cmd(s, lines, "Next", "InitiateChoice", "Climb", "Stay", "", 10f);
+        Cmd(s, choice, "Next_Left", "PlayLines", "Intro", new List<string> { "sign_3" });
+        var stay = Cmd(s, choice, "Next_Right", "SetFlagNoQueue", "stayed_below", true);
+        choice.GetPort("Next_Else").AddConnection(stay.GetPort("Last"));
+        Cmd(s, choice, "Next_Any", "FadeLevels", Resources.Load<AudioMixerSnapshot>("Audio/Mixer/Default"), 0.5f);
         return s;
     }
 
@@ -198,7 +229,7 @@ public static partial class Adventure
     {
         var go = Canvas("MainMenu");
         var menu = go.AddComponent<MainMenu>();
-        Label(go, "Title", "Night Trip");
+        Label(go, "Title", "Game title placeholder");
         Button(go, "Continue", "Continue", menu, "Continue");
         var list = Go("Profiles", go).AddComponent<PopulateProfileUI>();
         var first = Go("Profile", list.gameObject).AddComponent<LoadProfileButton>();
@@ -214,6 +245,12 @@ public static partial class Adventure
         var menu = go.AddComponent<PauseMenu>();
         Label(go, "Title", "Paused");
         Button(go, "Resume", "Resume", menu, "OnResume");
+        // The settings panel (a menu group) and the debug menu, closed under the menu until their buttons open them.
+        var settings = DialogUI.Settings();
+        var debug = DialogUI.DebugUI();
+        foreach (var panel in new[] { settings, debug }) { panel.transform.SetParent(go.transform, false); panel.SetActive(false); }
+        Button(go, "OpenSettings", "Settings", settings.GetComponent<UIGroup>(), "Enable", true);
+        Button(go, "OpenDebug", "Debug menu", debug, "SetActive", true);
         var jump = Go("Chapter", go).AddComponent<JumpToSceneButton>();
         jump.sceneName = "Level1";
         jump.spawnPoint = "Ledge";
@@ -240,8 +277,17 @@ public static partial class Adventure
     static GameObject Prompt()
     {
         var go = Go("ButtonPrompt");
+        go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+        go.AddComponent<CanvasGroup>();
         var anim = go.AddComponent<Animator>();
         anim.AddParameter("ProximityRank", AnimatorControllerParameterType.Int);
+        // Its clips show the prompt while the player is close (rank 2) and hide it otherwise.
+        anim.AddState("Hidden");
+        anim.AddState("Shown");
+        anim.SetStateValue("Hidden", "", typeof(CanvasGroup), "alpha", 0f);
+        anim.SetStateValue("Shown", "", typeof(CanvasGroup), "alpha", 1f);
+        anim.AddTransition("Hidden", "Shown").Greater("ProximityRank", 1);
+        anim.AddTransition("Shown", "Hidden").Less("ProximityRank", 2);
         go.AddComponent<ButtonPrompt>();
         Label(go, "Label", "");
         return go;

@@ -62,7 +62,13 @@ public static partial class Characters
         speaker.speakerBubblePrefab = Host.Prefab("Prefabs/SpeakerBubble")?.GetComponent<SpeakerBubble>();
         speaker.thoughtBubblePrefab = Host.Prefab("Prefabs/ThoughtBubble")?.GetComponent<ThoughtBubble>();
         var tutorial = Host.Prefab("Prefabs/TutorialPrompt");
-        if (tutorial != null) Add<OverheadTutorial>(go).tutorialUIPrefab = tutorial.GetComponent<Animator>();
+        if (tutorial != null)
+        {
+            var overhead = Add<OverheadTutorial>(go);
+            overhead.tutorialUIPrefab = tutorial.GetComponent<Animator>();
+            foreach (var id in new[] { "Interact", "Jump" })
+                overhead.tutorials.Add(new TutorialEntry { id = id.ToLower(), keyboardAnimation = id + "_Keyboard", xboxAnimation = id + "_Pad" });
+        }
         var col = Add<CapsuleCollider>(go);
         col.center = new Vector3(0, 1, 0);
         Add<Rigidbody>(go).isKinematic = true;

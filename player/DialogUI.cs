@@ -105,19 +105,29 @@ public static partial class DialogUI
         return go;
     }
 
+    // The tutorial prompt: each state's clip shows the prompt and its own label (keyboard or pad); "on" cleared hides it.
     static GameObject Tutorial()
     {
         var go = Root("TutorialPrompt", false, true);
         go.AddComponent<CanvasGroup>();
         var a = go.AddComponent<Animator>();
         a.AddState("Hidden");
-        foreach (var s in new[] { "Jump_Keyboard", "Jump_Pad", "Interact_Keyboard", "Interact_Pad" }) a.AddState(s);
+        a.SetStateValue("Hidden", "", typeof(CanvasGroup), "alpha", 0f);
+        var states = new[] { ("Jump_Keyboard", "Arrows: jump the gap"), ("Jump_Pad", "Stick: jump the gap"),
+            ("Interact_Keyboard", "Space: interact"), ("Interact_Pad", "A: interact") };
+        foreach (var (s, text) in states) { a.AddState(s); Label(go, s, text).enabled = false; }
+        foreach (var (s, _) in states)
+        {
+            a.SetStateValue(s, "", typeof(CanvasGroup), "alpha", 1f);
+            foreach (var (label, _) in states) a.SetStateValue(s, label, typeof(Text), "enabled", label == s);
+        }
         a.AddParameter("on", AnimatorControllerParameterType.Bool);
+        a.AddTransition(null, "Hidden", "!on");
         return go;
     }
 
     // The debug menu: its items' labels, the flag list (one toggle per bool variable) and the save profiles.
-    static GameObject DebugUI()
+    internal static GameObject DebugUI()
     {
         var go = Root("DebugMenu", true);
         go.AddComponent<DebugMenu>();
@@ -137,9 +147,10 @@ public static partial class DialogUI
 
     // The settings panel (a menu group with its own event system): subtitles, windowed mode and the resolution slider
     // with its apply button, which has button sounds; laid out top to bottom for pad navigation.
-    static GameObject Settings()
+    internal static GameObject Settings()
     {
         var go = Root("Settings", true);
+        Label(go, "Title", "Display settings");
         go.AddComponent<EventSystem>();
         var input = go.AddComponent<UIInputModule>();
         input.horizontalAxis = "Horizontal"; input.verticalAxis = "Vertical"; input.submitButton = "Submit"; input.cancelButton = "Cancel";
@@ -147,10 +158,12 @@ public static partial class DialogUI
         go.AddComponent<CanvasGroup>();
         var group = go.AddComponent<UIGroup>();
         var subs = Go("Subtitles", go);
+        Label(subs, "Text", "Subtitles");
         var st = subs.AddComponent<SettingToggle>();
         st.settingName = "subtitles_on";
         Host.AddPersistentListener(subs.AddComponent<Toggle>().onValueChanged, st, "SetSetting");
         var win = Go("Windowed", go);
+        Label(win, "Text", "Windowed");
         var wt = win.AddComponent<WindowedToggle>();
         Host.AddPersistentListener(win.AddComponent<Toggle>().onValueChanged, wt, "SetWindowed");
         var res = Go("Resolution", go);

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using VelveZo.Navigation2D;
-using VelveZo.NightScript;
 using Xunit;
 
 public class CharacterTests : World
@@ -240,10 +239,7 @@ public class CharacterTests : World
         Assert.True(player.transform.position.x > 4f);
         Host.Key(KeyCode.LeftShift);
         Assert.True(player.actualRadio.activeSelf);
-        var sign = new GameObject("Sign").AddComponent<Interactable>();
-        sign.buttonPromptPrefab = Host.Prefab("Prefabs/ButtonPrompt").GetComponent<ButtonPrompt>();
-        sign.transform.position = player.transform.position + Vector3.right;
-        int examined = 0;
+        int examined = 0;     // the level's sign, close by: its conversation runs to the end of the test
         Interactable.onExamined += () => examined++;
         Host.Run(0.2f);
         Host.Key(KeyCode.Space);
@@ -260,16 +256,7 @@ public class CharacterTests : World
         Assert.Equal(5f, Time.timeScale);
         Host.KeyUp(KeyCode.RightBracket); Host.Frame(); Host.Frame();
         Assert.Equal(1f, Time.timeScale);
-        var talk = new GameObject("Talk").AddComponent<Script>();
-        talk.gameObject.AddComponent<ConversationMode>();
-        talk.CreateEntryNode();
-        var wait = new ScriptCommandNodeContent();
-        wait.InitWithCommand("Wait", talk.serializedObjects);
-        wait.command.GetParameter("time").value = 3f;
-        var node = new GraphNode(talk.graph, wait);
-        talk.graph.AddNode(node);
-        node.GetPort("Last").AddConnection(talk.entryNode.GetPort("Next"));
-        talk.Run();
+        Assert.True(ConversationMode.isConversationHappening);
         float x = player.transform.position.x;
         Host.KeyDown(KeyCode.LeftArrow);
         Host.Run(1f);
@@ -284,9 +271,13 @@ public class CharacterTests : World
         Host.Key(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(AudioListener.pause);
-        var menu = Object.FindObjectOfType<PauseMenu>();
-        Assert.NotNull(menu);
-        menu.OnResume();
+        Assert.NotNull(Object.FindObjectOfType<PauseMenu>());
+        Assert.True(Host.Tap("PauseMenu(Clone)/OpenSettings"));     // its buttons open the settings and the debug menu
+        Assert.True(Host.Tap("PauseMenu(Clone)/OpenDebug"));
+        Host.Run(0.5f);
+        Assert.Contains("Display settings", Host.ScreenText());
+        Assert.Contains("sign_read", Host.ScreenText());
+        Assert.True(Host.Tap("PauseMenu(Clone)/Resume"));
         Host.Run(1f);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(AudioListener.pause);

@@ -260,22 +260,20 @@ public class DialogTests : World, System.IDisposable
     [Fact]
     public void D5_Tutorial_prompt_shows_the_control_modes_animation_over_the_player()
     {
-        var player = NewPlayer();
-        player.GetComponent<OverheadTutorial>().tutorials.Add(new TutorialEntry { id = "jump", keyboardAnimation = "Jump_Keyboard", xboxAnimation = "Jump_Pad" });
-        var s = NewScript("Tut");
-        Cmd(s, s.entryNode, "ActivateTutorial", "tutorial", "jump", "height", 0.5f);
-        s.Run();
-        Host.Frame();
+        // Level1's welcome script shows the interact tutorial a second after the start; reading the sign ends it.
+        Host.LoadScene("Level1");
+        Host.Run(4.6f);
+        var player = PlayerCharacter.main;
         var ui = Host.FindAll<Animator>().Single(a => a.name.StartsWith("TutorialPrompt"));
         Assert.True(ui.gameObject.activeSelf && ui.GetBool("on"));
-        var state = ControlModeManager.main.controlMode == ControlMode.KeyboardMouse ? "Jump_Keyboard" : "Jump_Pad";
-        Assert.True(ui.GetCurrentAnimatorStateInfo(0).IsName(state));
-        Assert.Equal(player.transform.position.y + 5f, ui.transform.position.y, 2);
-        var e = NewScript("End");
-        Cmd(e, e.entryNode, "EndTutorial");
-        e.Run();
-        Host.Frame();
+        Assert.True(ui.GetCurrentAnimatorStateInfo(0).IsName("Interact_Keyboard"));
+        Assert.Contains("Space: interact", Screen());
+        Assert.Equal(player.transform.position.y + 2.5f, ui.transform.position.y, 2);
+        player.agentRef.Place(new Vector3(3.5f, 0, 1), VelveZo.Navigation2D.NavMeshSurfaceType.Any, false);
+        Host.Run(0.2f);
+        Host.Key(KeyCode.Space);
         Assert.False(ui.GetBool("on"));
+        Assert.DoesNotContain("Space: interact", Screen());
     }
 
     [Fact]
@@ -389,20 +387,24 @@ public class DialogTests : World, System.IDisposable
         var src = go.AddComponent<AudioSource>();
         src.clip = Resources.Load<AudioClip>("Audio/Placeholder");
         var clip = Resources.Load<AudioClip>("DialogClips/English/Intro/intro_1");
+        var quiet = Resources.Load<UnityEngine.Audio.AudioMixerSnapshot>("Audio/Mixer/Conversation");
+        var group = Resources.Load<UnityEngine.Audio.AudioMixerGroup>("Audio/Mixer/Master");
         var s = NewScript("Audio");
         var a = Cmd(s, s.entryNode, "PlayClipOnSource", "source", src, "clip", clip, "startTime", 0.5f, "loop", false);
-        var b = Cmd(s, a, "PlaySoundOnce", "clip", clip, "volume", 0.3f);
-        Cmd(s, b, "FadeSource", "source", src, "volume", 0f, "time", 0.2f);
+        var b = Cmd(s, a, "PlaySoundOnce", "clip", clip, "mixerGroup", group, "volume", 0.3f);
+        Cmd(s, Cmd(s, b, "FadeSource", "source", src, "volume", 0f, "time", 0.2f), "FadeLevels", "snapshot", quiet, "fadeTime", 0.5f);
         s.Run();
         Host.Frame();
         Assert.True(src.isPlaying);
         Assert.Same(clip, src.clip);
         Assert.InRange(src.time, 0.5f, 0.6f);
         Assert.True(GameObject.Find("Sound").GetComponent<AudioSource>().isPlaying);
+        Assert.Same(group, GameObject.Find("Sound").GetComponent<AudioSource>().outputAudioMixerGroup);
         Host.Run(0.6f);
         Assert.False(src.isPlaying);     // the clip's end stops a non-looping source
         Host.Run(1.2f);
         Assert.Null(GameObject.Find("Sound"));
+        Assert.Same(quiet, Resources.Load<UnityEngine.Audio.AudioMixer>("Audio/Mixer").currentSnapshot);     // the mix faded
 
         // The mouth opens with a loud clip and closes when it stops.
         var speech = AudioClip.Create("Speech", 44100, 1, 44100, false);

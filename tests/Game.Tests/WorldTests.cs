@@ -102,13 +102,17 @@ public class WorldTests : World
         var sign = Get<Interactable>("Level/Sign");
         var rank = Host.FindAll<ButtonPrompt>().Single().GetComponent<Animator>();
         Assert.Equal(1, rank.GetInteger("ProximityRank"));
+        Assert.DoesNotContain("Read sign", Host.ScreenText());
         Place(new Vector3(3.5f, 0, 1));
         Assert.Equal(2, rank.GetInteger("ProximityRank"));
         Assert.Same(sign, Interactable.currentClose);
+        Assert.Contains("Read sign", Host.ScreenText());
 
         Host.Key(KeyCode.Space);
         Host.Run(0.5f);
         Assert.True(Flag("sign_read"));
+        Assert.Equal(0, rank.GetInteger("ProximityRank"));     // hidden while its conversation runs
+        Host.Run(16f);                                          // the lines, then the choice runs out of time
         Assert.Equal(2, rank.GetInteger("ProximityRank"));
         StaticScriptCommands.EnablePlayerControl(false);
         Host.Run(0.5f);
@@ -248,7 +252,7 @@ public class WorldTests : World
     {
         Host.LoadScene("SplashScreen");
         Host.Run(1);
-        Assert.Contains("VelveZo", Host.ScreenText());
+        Assert.Contains("Studio logo", Host.ScreenText());
         Host.Run(8);
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
         Assert.Contains("Continue", Host.ScreenText());

@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): the Animator, Mecanim without clips. It plays a RuntimeAnimatorController
-// whose layers, states (name, length, loop, StateMachineBehaviours, root motion) and transitions the host gives in code
-// (see AnimatorController.cs; the host-side members below create the controller). Each frame, after Update and the
-// coroutines, every layer applies a pending Play/CrossFade or a transition (OnStateExit on the old state's behaviours,
-// then OnStateEnter on the new), or else advances its time and sends OnStateUpdate; then OnStateMove where a behaviour of a
-// current state overrides it (otherwise, with applyRootMotion, the root motion and MatchTarget move the transform);
-// then OnStateIK and OnAnimatorIK for the layers with an IK pass. Each animator plays its own copies of the behaviours.
+// whose layers, states (name, length, loop, StateMachineBehaviours, root motion, constant values in place of a clip's
+// curves) and transitions the host gives in code (see AnimatorController.cs; the host-side members below create the
+// controller). Each frame, after Update and the coroutines, every layer applies a pending Play/CrossFade or a transition
+// (OnStateExit on the old state's behaviours, then the new state's values and OnStateEnter), or else advances its time
+// and sends OnStateUpdate; then OnStateMove where a behaviour of a current state overrides it (otherwise, with
+// applyRootMotion, the root motion and MatchTarget move the transform); then OnStateIK and OnAnimatorIK for the layers
+// with an IK pass. Each animator plays its own copies of the behaviours.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,6 +114,9 @@ namespace UnityEngine
             EnsureController().AddTransition(from, to, condition, layer, duration, exitTime);
         /// <summary>Host side: root motion of a state as a world velocity computed each frame (a blend tree of parameters).</summary>
         public void SetRootMotion(string state, Func<Animator, Vector3> worldVelocity, int layer = 0) => EnsureController().SetRootMotion(state, worldVelocity, layer);
+        /// <summary>Host side: a value the state's clip sets when the state is entered (a component's property, on the child at path).</summary>
+        public void SetStateValue(string state, string path, Type component, string property, object value, int layer = 0) =>
+            EnsureController().SetStateValue(state, path, component, property, value, layer);
         /// <summary>Host side: names the transform of a humanoid bone (GetBoneTransform returns it).</summary>
         public void SetBone(HumanBodyBones bone, Transform t)
         {
@@ -566,6 +570,11 @@ namespace UnityEngine
             l.time = normalizedTime * next.length;
             l.transitionLeft = l.transitionLength = transitionSeconds;
             l.anyStateTransition = fromAnyState;
+            foreach (var (path, component, property, value) in next.values)
+            {
+                var target = (path.Length == 0 ? transform : transform.Find(path))?.GetComponent(component);
+                if (target != null) property.SetValue(target, value);
+            }
             foreach (var path in newMachines)
                 if (!oldMachines.Contains(path)) MachineCallback(l, path, true);
             var enterInfo = Info(l);

@@ -82,6 +82,11 @@ namespace UnityEngine
             return t;
         }
 
+        /// <summary>A value the state's clip sets (the engine's clips animate properties; here a constant): a property of a
+        /// component on the animator's object, or on the child at that path, written when the state is entered.</summary>
+        public void SetStateValue(string state, string path, Type component, string property, object value, int layer = 0) =>
+            State(state, layer).values.Add((path, component, component.GetProperty(property), value));
+
         /// <summary>Root motion of a state computed each frame from the animator (e.g. its parameters, like a blend
         /// tree): a velocity in world space.</summary>
         public void SetRootMotion(string state, Func<Animator, Vector3> worldVelocity, int layer = 0)
@@ -148,6 +153,8 @@ namespace UnityEngine
         public float speed = 1f;
         public string tag = "";
         internal readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        internal readonly List<(string path, Type component, System.Reflection.PropertyInfo property, object value)> values =
+            new List<(string, Type, System.Reflection.PropertyInfo, object)>();
         internal Vector3 rootVelocity, rootAngularVelocity;
         internal Func<Animator, Vector3> rootVelocityFunction;
 
