@@ -11,7 +11,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        Host.SetPersistentDataPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneGame"));
+        Host.SetPersistentDataPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PhoneGame"));
         Scenes.Register();
         Host.LoadScene(args.Length > 0 ? args[0] : null);
         Host.Frame();
