@@ -82,7 +82,7 @@ public static partial class DialogUI
         o.buttonImage = Picture(go, "Button");
         o.background = Picture(go, "Background");
         o.background.gameObject.AddComponent<CanvasGroup>();
-        o.optionText = Label(go, "Text");
+        o.optionText = Label(o.background.gameObject, "Text");
         return o;
     }
 
@@ -136,6 +136,7 @@ public static partial class DialogUI
         flag.AddComponent<Text>();
         var toggle = flag.AddComponent<Toggle>();
         flags.first = flag.AddComponent<FlagToggle>();
+        flags.first.flag = "global_isdemo";
         Host.AddPersistentListener(toggle.onValueChanged, flags.first, "OnToggle");
         var profiles = Go("Profiles", go).AddComponent<PopulateProfileUI>();
         var profile = Go("Profile", profiles.gameObject);
