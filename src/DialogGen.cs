@@ -233,8 +233,7 @@ public class DialogGen : MonoBehaviour
 	{
 		for( int a = 0; a < SetFlags.Count; a++ )				// for each loaded SetFlag choice
 		{
-			// Empty keys make no node, so setFlagNodes rows can be shorter than the columns and b
-			// no longer lines up with the column index.
+			// Empty keys make no node; a null keeps the row's later flags on their own columns.
 			if( SetFlags[a] != string.Empty )					// only runs code if the string is not empty
 			{
 				CreateSetFlagNode( script, SetFlags[a] );		// creates them appropriately
@@ -244,6 +243,7 @@ public class DialogGen : MonoBehaviour
 				            nextPos.y 
 				            );
 			}
+			else setFlagNodes[rowTracker - 1].Add( null );
 		}
 	}
 
@@ -394,6 +394,7 @@ public class DialogGen : MonoBehaviour
 		{
 			for( int b = 0; b < setFlagNodes[a].Count; b++ )	// iterates through every response in row
 			{
+				if( setFlagNodes[a][b] == null ) continue;		// an empty key's column
 				// FOR ALL BUT LAST Response
 				ScriptCommandNodeContent scn = setFlagNodes[a][b].content as ScriptCommandNodeContent;	// assigns node's content to a cast variable
 				StringParameter sp = scn.command.GetParameter("key") as StringParameter;				// assign its stringparam to eval value

@@ -546,6 +546,19 @@ public class DialogTests : World, System.IDisposable
     }
 
     [Fact]
+    public void DialogGen_keeps_a_flag_on_its_columns_choice()
+    {
+        var go = new GameObject("Chat");
+        var script = go.AddComponent<Script>();
+        script.CreateEntryNode();
+        go.AddComponent<Google2uCsvSheet>().csv = new TextAsset("Name,Set_1,Set_2,Set_3\nResponse_1,Hi,,\nJump_1,X,,\nChoice_1,Hi,Bye,Hm\nSetFlag_1,X,said_bye,X\n");
+        DialogGen.CharacterName = "Ben";
+        go.AddComponent<DialogGen>().CreateScript();
+        var flag = script.graph.Cast<GraphNode>().Select(n => n.content).OfType<ScriptCommandNodeContent>().Single(c => c.commandName == "SetFlag");
+        Assert.Equal("Next_B", flag.nodeRef.GetPort("Last").mainConnection.name);
+    }
+
+    [Fact]
     public void S9_Screenplay_builds_chat_graphs()
     {
         Phone();
