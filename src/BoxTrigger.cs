@@ -50,6 +50,8 @@ public class BoxTrigger : Trigger
 
 	void OnDisable()
 	{
-		OnTriggerExit(null);
+		// The colliders still inside leave at once: Exited fires once and they are forgotten.
+		if (_currentCollides.Count > 0) TriggerUsed(TriggerState.Exited);
+		_currentCollides.Clear();
 	}
 }

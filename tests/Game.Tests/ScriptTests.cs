@@ -137,6 +137,14 @@ public class ScriptTests : World
         Assert.Equal(50, Vars.GetInt("visits"));
         s.Trigger(TriggerState.Stayed);
         Assert.Equal(50, Vars.GetInt("visits"));
+
+        // Switched off with the player inside, the zone reports Exited once; switched on again, a new Entered.
+        zone.SetActive(false);
+        Host.Frame();
+        Assert.Equal(60, Vars.GetInt("visits"));
+        zone.SetActive(true);
+        Host.Frame();
+        Assert.Equal(50, Vars.GetInt("visits"));
     }
 
     static Script DoorScript(ScriptChannel channel)
