@@ -39,6 +39,7 @@ public class CharacterPersistance : ISaveable
     /// </summary>
     public static void SpawnPersistantCharacters()
     {
+        _ = main;   // registers first, so a profile loaded before hands over its state
         foreach (string id in characterPositions.Keys)
         {
             if (characterPositions[id].scene == SceneManager.GetActiveScene().name)

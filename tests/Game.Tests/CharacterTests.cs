@@ -326,6 +326,8 @@ public class CharacterTests : World
         Party.ClearParty();
         SaveUtility.LoadGame("p1");
         Assert.True(Party.IsInParty(CompanionID) && toggle.isOn);
+        Restart();
+        SaveUtility.LoadGame("p1");
         Host.LoadScene("Level1");
         Host.Frame();
         LevelLoader.main.BeginScene();

@@ -18,9 +18,15 @@ public abstract class World : IDisposable
 
     protected World()
     {
+        dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Restart();
+    }
+
+    // A new process on the same data folder.
+    protected void Restart()
+    {
         Host.Reset();
         RestoreStatics();
-        dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Host.SetPersistentDataPath(dataPath);
         Scenes.Register();
     }
