@@ -182,7 +182,6 @@ public class WorldTests : World
     [Fact]
     public void W7_Zone_transition_swaps_the_scenes_and_calls_back()
     {
-        Host.LoadScene("LoadingScene");
         var loader = new VelveZo.ZoneManagement.ZoneLoader();
         var seq = Resources.Load<VelveZo.ZoneManagement.ZoneTransitionSequence>("Zones/Transition");
         bool done = false;
@@ -196,6 +195,21 @@ public class WorldTests : World
         Assert.Equal("Level1", loader.currentZone);
         Assert.True(SceneManager.GetSceneByName("Level1").isLoaded);
         Assert.False(SceneManager.GetSceneByName("LoadingScene").isLoaded);
+
+        // Every scene of a zone stays loaded; a scene the build lacks is logged and skipped.
+        var two = ScriptableObject.CreateInstance<VelveZo.ZoneManagement.Zone>();
+        two.sceneList.AddRange(new[] { "LoadingScene", "LoadingScene-Glitch" });
+        loader.TransitionToZone(two, seq, ok => done = ok);
+        Host.Run(0.5f);
+        Assert.True(SceneManager.GetSceneByName("LoadingScene").isLoaded && SceneManager.GetSceneByName("LoadingScene-Glitch").isLoaded);
+        var unknown = ScriptableObject.CreateInstance<VelveZo.ZoneManagement.Zone>();
+        unknown.sceneList.Add("Nowhere");
+        done = false;
+        loader.TransitionToZone(unknown, seq, ok => done = ok);
+        Host.Run(0.5f);
+        Assert.True(done);
+        Assert.False(SceneManager.GetSceneByName("LoadingScene").isLoaded || SceneManager.GetSceneByName("LoadingScene-Glitch").isLoaded);
+        Assert.Contains(Host.Log, l => l.type == LogType.Error && l.message.Contains("Nowhere"));
     }
 
     [Fact]

@@ -77,7 +77,7 @@ namespace VelveZo.ZoneManagement
 			for(int i = 0; i < zone.sceneCount; i++) {
 				// The loads are started but not awaited; the finish-load actions run while they
 				// are still in progress.
-				SceneManager.LoadSceneAsync(zone.sceneList[i]);
+				SceneManager.LoadSceneAsync(zone.sceneList[i], LoadSceneMode.Additive);
 			}
 
 			//we do have to wait a single frame for everything to be properly loaded, unfortunately.

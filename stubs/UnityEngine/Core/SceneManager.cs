@@ -102,9 +102,10 @@ namespace UnityEngine.SceneManagement
             return l != null ? new Scene(l.handle) : new Scene(0);
         }
 
+        static int Find(string name) => s_Registered.FindIndex(r => r.name == name || r.name.EndsWith("/" + name));
         static int IndexOf(string name)
         {
-            int i = s_Registered.FindIndex(r => r.name == name || r.name.EndsWith("/" + name));
+            int i = Find(name);
             if (i < 0) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
             return i;
         }
@@ -118,8 +119,15 @@ namespace UnityEngine.SceneManagement
             else Load(sceneBuildIndex, mode);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(IndexOf(sceneName), mode);
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        /// <summary>An unknown scene is logged as an error and gives null, as in Unity.</summary>
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            int i = Find(sceneName);
+            if (i >= 0) return LoadSceneAsync(i, mode);
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+            return null;
+        }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
