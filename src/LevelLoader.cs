@@ -207,6 +207,7 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         {
             yield return null;
         }
+        SeamlessGlitchLoadSequence.readyToLoad = true;   // the background load is ready for the switch
 
         Debug.Log("Beginning Post-Load");
 

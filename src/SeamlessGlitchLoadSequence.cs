@@ -43,8 +43,8 @@ public class SeamlessGlitchLoadSequence : LevelLoadSequence
 
     public override IEnumerator OnFinishLoad()
     {
-        // Holds scene activation until readyToLoad is set elsewhere. It is reset below so the next
-        // use waits again.
+        // Holds scene activation until readyToLoad is set (LevelLoader sets it once the background
+        // load is ready). It is reset below so the next use waits again.
         while (!readyToLoad)
         {
             yield return null;

@@ -308,11 +308,9 @@ public class WorldTests : World
         Assert.True(Vector3.Distance(new Vector3(18, 0, 1), PlayerCharacter.main.transform.position) < 0.01f);
 
         LevelLoader.main.StartCoroutine(StaticScriptCommands.LoadScene("Level1", "default", "SeamlessGlitchLoadSequence"));
-        Host.Run(3);
+        Host.Run(1.5f);
         Assert.True(LevelLoader.main.isLoading);
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
-        SeamlessGlitchLoadSequence.readyToLoad = true;   // what the level's own glitch-out would set
-        Host.Frame();
         Assert.True(Camera.main.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).IsName("VCRGlitchEnd"));
         Host.Run(3);
         Assert.False(LevelLoader.main.isLoading);
