@@ -451,7 +451,6 @@ public class PlayerCharacter : NonPlayerCharacter {
             _isPaused = true;
             Time.timeScale = 0;
             AudioListener.pause = true;
-            _playerActions.Enabled = false;
 
             _pauseMenu = Instantiate(GlobalValueManager.main.pauseMenu);
             // Moved off-screen and made transparent, then faded in on unscaled time because
@@ -471,6 +470,7 @@ public class PlayerCharacter : NonPlayerCharacter {
     IEnumerator _Resume() {
 
         _isPaused = false;
+        _playerActions.Enabled = false;
 
         PauseMenu menu = _pauseMenu;
 

@@ -291,6 +291,15 @@ public class CharacterTests : World
         Assert.Equal(1f, Time.timeScale);
         Assert.False(AudioListener.pause);
         Assert.Null(Object.FindObjectOfType<PauseMenu>());
+
+        // While paused the pause key closes the menu again; the rest of the input stays off.
+        Host.Key(KeyCode.Escape);
+        Host.Key(KeyCode.LeftShift);
+        Assert.False(player.actualRadio.activeSelf);
+        Host.Key(KeyCode.Escape);
+        Host.Run(1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(Object.FindObjectOfType<PauseMenu>());
     }
 
     [Fact]
