@@ -90,7 +90,12 @@ public static partial class Characters
         anim.AddState("Climb", 0, 1f, true, State<DriveAnimationOnNavMesh>(d =>
         {
             d.viableSurface = S.Climb; d.controlRotation = false; d.enableShadow = false;
+            // Off the wall at the top or the bottom, whichever way the player pushes; probes take no push from the AI, so its
+            // second probe looks up too and it leaves at the top only.
             d.probes.Add(Probe(S.Normal, new Vector3(0, 0.6f, 0.5f), false));
+            d.probes.Add(Probe(S.Normal, new Vector3(0, -0.6f, -0.5f), false));
+            d.probes[1].useAIOffset = true; d.probes[1].aiOffset = d.probes[0].offset;
+            d.probes.ForEach(p => p.requireForward = true);
         }), State<SetClimbingRotation>());
         anim.SetRootMotion("Climb", blend);
         anim.AddState("ClimbOut", 0, 0.5f, false, State<MatchTargetAnimState>(m => { m.targetSurface = S.Normal; m.matchEnd = 0.8f; m.tweenStart = 0.85f; }));

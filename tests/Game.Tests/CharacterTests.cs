@@ -107,6 +107,12 @@ public class CharacterTests : World
         Assert.True(In(player, "Locomotion") && player.transform.Find("Shadow").gameObject.activeSelf);
         Assert.Equal(3f, player.transform.position.y, 1);
         Assert.InRange(player.transform.position.z, 2f, 4f);
+        Host.KeyDown(KeyCode.Space); Host.KeyDown(KeyCode.S);
+        Host.Run(3.5f);
+        Host.KeyUp(KeyCode.Space); Host.KeyUp(KeyCode.S);
+        Host.Run(0.5f);
+        Assert.True(In(player, "Locomotion"));
+        Assert.Equal(0f, player.transform.position.y, 1);
 
         player.agentRef.Place(new Vector3(10, 0, 0.3f), NavMeshSurfaceType.Any);
         Host.Frame();
