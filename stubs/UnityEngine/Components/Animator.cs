@@ -3,7 +3,8 @@
 // (see AnimatorController.cs; the host-side members below create the controller). Each frame, after Update and the
 // coroutines, every layer applies a pending Play/CrossFade or a transition (OnStateExit on the old state's behaviours,
 // then OnStateEnter on the new), or else advances its time and sends OnStateUpdate; then OnStateMove where a behaviour of a
-// current state overrides it (otherwise, with applyRootMotion, the root motion and MatchTarget move the transform);
+// current state overrides it, reading rootPosition: the root motion as MatchTarget bends it (otherwise, with
+// applyRootMotion, that moves the transform);
 // then OnStateIK and OnAnimatorIK for the layers with an IK pass. Each animator plays its own copies of the behaviours.
 using System;
 using System.Collections.Generic;
