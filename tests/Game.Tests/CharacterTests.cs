@@ -106,6 +106,12 @@ public class CharacterTests : World
         Assert.True(In(player, "Locomotion") && player.transform.Find("Shadow").gameObject.activeSelf);
         Assert.Equal(3f, player.transform.position.y, 1);
         Assert.InRange(player.transform.position.z, 2f, 4f);
+        Host.KeyDown(KeyCode.Space); Host.KeyDown(KeyCode.S);
+        Host.Run(3.5f);
+        Host.KeyUp(KeyCode.Space); Host.KeyUp(KeyCode.S);
+        Host.Run(0.5f);
+        Assert.True(In(player, "Locomotion"));
+        Assert.Equal(0f, player.transform.position.y, 1);
 
         player.agentRef.Place(new Vector3(10, 0, 0.3f), NavMeshSurfaceType.Any);
         Host.Frame();
@@ -282,6 +288,15 @@ public class CharacterTests : World
         Assert.Equal(1f, Time.timeScale);
         Assert.False(AudioListener.pause);
         Assert.Null(Object.FindObjectOfType<PauseMenu>());
+
+        // While paused the pause key closes the menu again; the rest of the input stays off.
+        Host.Key(KeyCode.Escape);
+        Host.Key(KeyCode.LeftShift);
+        Assert.False(player.actualRadio.activeSelf);
+        Host.Key(KeyCode.Escape);
+        Host.Run(1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(Object.FindObjectOfType<PauseMenu>());
     }
 
     [Fact]
@@ -317,6 +332,8 @@ public class CharacterTests : World
         Party.ClearParty();
         SaveUtility.LoadGame("p1");
         Assert.True(Party.IsInParty(CompanionID) && toggle.isOn);
+        Restart();
+        SaveUtility.LoadGame("p1");
         Host.LoadScene("Level1");
         Host.Frame();
         LevelLoader.main.BeginScene();

@@ -186,7 +186,6 @@ public class WorldTests : World
     [Fact]
     public void W7_Zone_transition_swaps_the_scenes_and_calls_back()
     {
-        Host.LoadScene("LoadingScene");
         var loader = new VelveZo.ZoneManagement.ZoneLoader();
         var seq = Resources.Load<VelveZo.ZoneManagement.ZoneTransitionSequence>("Zones/Transition");
         bool done = false;
@@ -200,6 +199,21 @@ public class WorldTests : World
         Assert.Equal("Level1", loader.currentZone);
         Assert.True(SceneManager.GetSceneByName("Level1").isLoaded);
         Assert.False(SceneManager.GetSceneByName("LoadingScene").isLoaded);
+
+        // Every scene of a zone stays loaded; a scene the build lacks is logged and skipped.
+        var two = ScriptableObject.CreateInstance<VelveZo.ZoneManagement.Zone>();
+        two.sceneList.AddRange(new[] { "LoadingScene", "LoadingScene-Glitch" });
+        loader.TransitionToZone(two, seq, ok => done = ok);
+        Host.Run(0.5f);
+        Assert.True(SceneManager.GetSceneByName("LoadingScene").isLoaded && SceneManager.GetSceneByName("LoadingScene-Glitch").isLoaded);
+        var unknown = ScriptableObject.CreateInstance<VelveZo.ZoneManagement.Zone>();
+        unknown.sceneList.Add("Nowhere");
+        done = false;
+        loader.TransitionToZone(unknown, seq, ok => done = ok);
+        Host.Run(0.5f);
+        Assert.True(done);
+        Assert.False(SceneManager.GetSceneByName("LoadingScene").isLoaded || SceneManager.GetSceneByName("LoadingScene-Glitch").isLoaded);
+        Assert.Contains(Host.Log, l => l.type == LogType.Error && l.message.Contains("Nowhere"));
     }
 
     [Fact]
@@ -298,11 +312,9 @@ public class WorldTests : World
         Assert.True(Vector3.Distance(new Vector3(18, 0, 1), PlayerCharacter.main.transform.position) < 0.01f);
 
         LevelLoader.main.StartCoroutine(StaticScriptCommands.LoadScene("Level1", "default", "SeamlessGlitchLoadSequence"));
-        Host.Run(3);
+        Host.Run(1.5f);
         Assert.True(LevelLoader.main.isLoading);
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
-        SeamlessGlitchLoadSequence.readyToLoad = true;   // what the level's own glitch-out would set
-        Host.Frame();
         Assert.True(Camera.main.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).IsName("VCRGlitchEnd"));
         Host.Run(3);
         Assert.False(LevelLoader.main.isLoading);
