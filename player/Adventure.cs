@@ -1,14 +1,13 @@
 // The host's part: see Scenes.cs. The adventure's scenes (splash, staging scenes, the level) and the world's prefabs.
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using VelveZo.CameraChain;
 using VelveZo.NightScript;
+using static Blocks;
 
-public static partial class Adventure
+public static class Adventure
 {
     public static void Register()
     {
@@ -24,34 +23,6 @@ public static partial class Adventure
         Host.RegisterPrefab("Prefabs/ButtonPrompt", Prompt);
     }
 
-    /// <summary>Sets a serialized field, also a non-public one of a base class, as the scene data would.</summary>
-    public static void Set(object o, string field, object value)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-        throw new System.MissingFieldException(o.GetType().Name, field);
-    }
-
-    static GameObject Go(string name, GameObject parent = null, float x = 0, float y = 0, float z = 0)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        go.transform.localPosition = new Vector3(x, y, z);
-        return go;
-    }
-    static GameObject Canvas(string name) { var go = Go(name); go.AddComponent<Canvas>(); return go; }
-    static Text Label(GameObject parent, string name, string text) { var t = Go(name, parent).AddComponent<Text>(); t.text = text; return t; }
-    static Button Button(GameObject parent, string name, string text, Object target, string method, object argument = null)
-    {
-        var b = Go(name, parent).AddComponent<Button>();
-        Label(b.gameObject, "Text", text);
-        if (argument == null) Host.AddPersistentListener(b.onClick, target, method);
-        else Host.AddPersistentListener(b.onClick, target, method, argument);
-        return b;
-    }
     static T Flagged<T>(string name, string flag) where T : Component
     {
         var go = Go(name);
@@ -64,7 +35,7 @@ public static partial class Adventure
     // ---- scenes ----
     static void Splash()
     {
-        var canvas = Canvas("Canvas");
+        var canvas = Root("Canvas");
         var splash = Go("Splash").AddComponent<SplashScreens>();
         foreach (var text in new[] { "Studio logo", "Game title placeholder" })
             splash.screens.Add(new SplashScreens.SplashScreenImage { splashObject = Label(canvas, text, text).gameObject, duration = 1f });
@@ -72,7 +43,7 @@ public static partial class Adventure
 
     static void Staging(string text)
     {
-        var canvas = Canvas("LoadScreen");
+        var canvas = Root("LoadScreen");
         var screen = canvas.AddComponent<FadingLoadScreen>();
         screen.group = canvas.AddComponent<CanvasGroup>();
         screen.label = Label(canvas, "Label", text);
@@ -101,17 +72,17 @@ public static partial class Adventure
 
         var main = Rig(level, "Rig_Main", 10, 0, 0);
         main.useAsMenuBG = true;
-        Node(main, new CameraNodeFollowPlayer());
-        Node(main, new CameraNodeVelocity { maxSpeed = 40, acceleration = 40, decelerationFactor = 5 });
-        Node(main, new CameraNodeBounds { minX = -10, maxX = 30, minY = -10, maxY = 15 });
-        Node(main, new CameraNodeLetterboxZoom { amount = 2, speed = 4 });
+        AddNode(main, new CameraNodeFollowPlayer());
+        AddNode(main, new CameraNodeVelocity { maxSpeed = 40, acceleration = 40, decelerationFactor = 5 });
+        AddNode(main, new CameraNodeBounds { minX = -10, maxX = 30, minY = -10, maxY = 15 });
+        AddNode(main, new CameraNodeLetterboxZoom { amount = 2, speed = 4 });
         var anchor = Go("LedgeAnchor", level, 18, 3, 0);
         var room = Rig(level, "Rig_Ledge", 6, 18, 0);
         room.useAsMenuBGForSpawn = ledge;
-        Node(room, new CameraNodeFollowObject { target = anchor.transform });
-        Node(room, new CameraNodeParallax { centerPoint = anchor.transform, scaleX = 0.5f, scaleY = 0.5f });
-        Node(room, new CameraNodeOffset { offsetY = 1 });
-        Node(room, new CameraNodeSetOrtho { orthoSize = 6 });
+        AddNode(room, new CameraNodeFollowObject { target = anchor.transform });
+        AddNode(room, new CameraNodeParallax { centerPoint = anchor.transform, scaleX = 0.5f, scaleY = 0.5f });
+        AddNode(room, new CameraNodeOffset { offsetY = 1 });
+        AddNode(room, new CameraNodeSetOrtho { orthoSize = 6 });
 
         var chain = Go("LegacyChain", level, 30, 2).AddComponent<CameraMovementChain>();
         var follow = chain.gameObject.AddComponent<FollowParallax>();
@@ -123,16 +94,16 @@ public static partial class Adventure
         var door = Trigger<BoxTrigger>(level, "Box_Door", "100000005", TriggerFrequency.OncePerSave, 9, 0, 1, 1);
         door.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         door.transform.localScale = new Vector3(2, 2, 2);
-        door.triggerable = Script(level, "DoorScript", "door_passed");
+        door.triggerable = FlagScript(level, "DoorScript", "door_passed");
         var compound = Trigger<CompoundTrigger>(level, "Compound", "100000006", TriggerFrequency.OncePerLoad, 0, 0, 1, 1);
-        compound.triggerable = Script(level, "CompoundScript", "compound_entered");
+        compound.triggerable = FlagScript(level, "CompoundScript", "compound_entered");
         Trigger<AreaTrigger>(compound.gameObject, "PartA", "100000007", TriggerFrequency.Always, 12, 0, 4, 4);
         Trigger<AreaTrigger>(compound.gameObject, "PartB", "100000008", TriggerFrequency.Always, 15, 0, 4, 4);
-        Trigger<StartTrigger>(level, "Start", "100000009", TriggerFrequency.OncePerLoad, 0, 0, 1, 1).triggerable = Script(level, "IntroScript", "intro_seen");
+        Trigger<StartTrigger>(level, "Start", "100000009", TriggerFrequency.OncePerLoad, 0, 0, 1, 1).triggerable = FlagScript(level, "IntroScript", "intro_seen");
         var welcome = Trigger<DelayedStartTrigger>(level, "DelayedStart", "100000010", TriggerFrequency.IfNotFlagSet, 0, 0, 1, 1);
         welcome.conditionalFlag = "welcomed";
-        var tutorial = Script(level, "TutorialScript");
-        Cmd(tutorial, Cmd(tutorial, tutorial.entryNode, "Next", "Wait", 1f), "Next", "ActivateTutorial", "interact");
+        var tutorial = NewScript(level, "TutorialScript");
+        Then(Then(tutorial.entryNode, "Next", "Wait", 1f), "Next", "ActivateTutorial", "interact");
         welcome.triggerable = tutorial;
         var sign = Trigger<Interactable>(level, "Sign", "100000011", TriggerFrequency.OnceUntilDone, 4, 0, 1, 1);
         sign.label = "Read sign";
@@ -182,55 +153,36 @@ public static partial class Adventure
         rig.zoom = zoom;
         return rig;
     }
-    static void Node(CameraRig rig, CameraNode node) { node.SetObjectReference(rig); rig.nodes.Add(node); }
+    static void AddNode(CameraRig rig, CameraNode node) { node.SetObjectReference(rig); rig.nodes.Add(node); }
 
-    /// <summary>A script with its entry node; with a flag, its entry sets that flag.</summary>
-    static Script Script(GameObject parent, string name, string flag = null)
-    {
-        var s = Go(name, parent).AddComponent<Script>();
-        s.CreateEntryNode();
-        if (flag != null) Cmd(s, s.entryNode, "Next", "SetFlagNoQueue", flag, true);
-        return s;
-    }
-
-    /// <summary>A command node with its parameter values in order, run from that port of another node.</summary>
-    static GraphNode Cmd(Script s, GraphNode after, string port, string command, params object[] values)
-    {
-        var c = new ScriptCommandNodeContent();
-        c.InitWithCommand(command, s.serializedObjects);
-        var ps = Enumerable.Range(0, c.command.parameterCount).Select(c.command.GetParameter).Where(p => !(p is MetaDataParameter)).ToList();
-        for (int i = 0; i < values.Length; i++) ps[i].value = values[i];
-        var n = new GraphNode(s.graph, c);
-        s.graph.AddNode(n);
-        after.GetPort(port).AddConnection(n.GetPort("Last"));
-        return n;
-    }
+    /// <summary>A script whose entry sets a flag.</summary>
+    static Script FlagScript(Object parent, string name, string flag) => NewScript(parent, name, 0, "SetFlagNoQueue", flag, true);
 
     /// <summary>The sign's conversation: it ends the interact tutorial, quiets the mix, plays the Intro package's sign
     /// lines and asks; Left answers with a line, Right or no answer sets a flag, and the mix comes back.</summary>
     static Script SignScript(GameObject parent)
     {
-        var s = Script(parent, "SignScript", "sign_read");
+        var s = FlagScript(parent, "SignScript", "sign_read");
         s.gameObject.AddComponent<ConversationMode>();
-        var end = Cmd(s, s.entryNode, "Next", "EndTutorial");
-        var quiet = Cmd(s, end, "Next", "FadeLevels", Resources.Load<AudioMixerSnapshot>("Audio/Mixer/Conversation"), 0.5f);
-        var load = Cmd(s, quiet, "Next", "LoadDlgPack", "Intro");
-        var lines = Cmd(s, load, "Next", "PlayLines", "Intro", new List<string> { "sign_1", "sign_2" });
-        var choice = Cmd(s, lines, "Next", "InitiateChoice", "Climb", "Stay", "", 10f);
-        Cmd(s, choice, "Next_Left", "PlayLines", "Intro", new List<string> { "sign_3" });
-        var stay = Cmd(s, choice, "Next_Right", "SetFlagNoQueue", "stayed_below", true);
+        var end = Then(s.entryNode, "Next", "EndTutorial");
+        var quiet = Then(end, "Next", "FadeLevels", Resources.Load<AudioMixerSnapshot>("Audio/Mixer/Conversation"), 0.5f);
+        var load = Then(quiet, "Next", "LoadDlgPack", "Intro");
+        var lines = Then(load, "Next", "PlayLines", "Intro", new List<string> { "sign_1", "sign_2" });
+        var choice = Then(lines, "Next", "InitiateChoice", "Climb", "Stay", "", 10f);
+        Then(choice, "Next_Left", "PlayLines", "Intro", new List<string> { "sign_3" });
+        var stay = Then(choice, "Next_Right", "SetFlagNoQueue", "stayed_below", true);
         choice.GetPort("Next_Else").AddConnection(stay.GetPort("Last"));
-        Cmd(s, choice, "Next_Any", "FadeLevels", Resources.Load<AudioMixerSnapshot>("Audio/Mixer/Default"), 0.5f);
+        Then(choice, "Next_Any", "FadeLevels", Resources.Load<AudioMixerSnapshot>("Audio/Mixer/Default"), 0.5f);
         return s;
     }
 
     // ---- prefabs ----
     static GameObject MainMenuPrefab()
     {
-        var go = Canvas("MainMenu");
+        var go = Root("MainMenu");
         var menu = go.AddComponent<MainMenu>();
         Label(go, "Title", "Game title placeholder");
-        Button(go, "Continue", "Continue", menu, "Continue");
+        Btn(go, "Continue", menu, "Continue");
         var list = Go("Profiles", go).AddComponent<PopulateProfileUI>();
         var first = Go("Profile", list.gameObject).AddComponent<LoadProfileButton>();
         first.gameObject.AddComponent<Text>();
@@ -241,30 +193,30 @@ public static partial class Adventure
 
     static GameObject PauseMenuPrefab()
     {
-        var go = Canvas("PauseMenu");
+        var go = Root("PauseMenu");
         var menu = go.AddComponent<PauseMenu>();
         Label(go, "Title", "Paused");
-        Button(go, "Resume", "Resume", menu, "OnResume");
+        Btn(go, "Resume", menu, "OnResume");
         // The settings panel (a menu group) and the debug menu, closed under the menu until their buttons open them.
         var settings = DialogUI.Settings();
         var debug = DialogUI.DebugUI();
         foreach (var panel in new[] { settings, debug }) { panel.transform.SetParent(go.transform, false); panel.SetActive(false); }
-        Button(go, "OpenSettings", "Settings", settings.GetComponent<UIGroup>(), "Enable", true);
-        Button(go, "OpenDebug", "Debug menu", debug, "SetActive", true);
+        Btn(go, "OpenSettings", settings.GetComponent<UIGroup>(), "Enable", true, "Settings");
+        Btn(go, "OpenDebug", debug, "SetActive", true, "Debug menu");
         var jump = Go("Chapter", go).AddComponent<JumpToSceneButton>();
         jump.sceneName = "Level1";
         jump.spawnPoint = "Ledge";
         jump.timeOfDay = "night";
         jump.sceneState = 2;
         jump.member1 = "100000002";
-        Button(jump.gameObject, "Go", "Chapter: the ledge", jump, "Activate");
+        Btn(jump.gameObject, "Go", jump, "Activate", null, "Chapter: the ledge");
         return go;
     }
 
     /// <summary>The save or load indicator: shown while "saving" is set (at least one second), then it removes itself.</summary>
     static GameObject Indicator(string name, string text)
     {
-        var go = Canvas(name);
+        var go = Root(name);
         Label(go, "Text", text);
         var anim = go.AddComponent<Animator>();
         anim.AddParameter("saving", AnimatorControllerParameterType.Bool);

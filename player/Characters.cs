@@ -4,9 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using VelveZo.Navigation2D;
+using static Blocks;
 using S = VelveZo.Navigation2D.NavMeshSurfaceType;
 
-public static partial class Characters
+public static class Characters
 {
     public static void Register()
     {
@@ -25,13 +26,6 @@ public static partial class Characters
     }
 
     static T Add<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
-    static GameObject Child(GameObject parent, string name, Vector3 local)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        go.transform.localPosition = local;
-        return go;
-    }
     static B State<B>(System.Action<B> set = null) where B : StateMachineBehaviour
     {
         var b = ScriptableObject.CreateInstance<B>();
@@ -46,12 +40,12 @@ public static partial class Characters
         var go = new GameObject(name) { tag = tag };
         var actor = go.AddComponent<T>();
         actor.actorName = actorName;
-        var head = Child(go, "Head", new Vector3(0, 1.6f, 0));
-        var hand = Child(go, "RightHand", new Vector3(0.3f, 1f, 0.2f));
-        var body = Child(go, "Body", Vector3.zero);
+        var head = Go("Head", go, 0, 1.6f);
+        var hand = Go("RightHand", go, 0.3f, 1f, 0.2f);
+        var body = Go("Body", go);
         body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Characters/Toon"));
-        var phone = Child(go, "Phone", new Vector3(0, 0.5f, 0));
-        Add<CastShadow>(go).shadow = Child(go, "Shadow", Vector3.zero);
+        var phone = Go("Phone", go, 0, 0.5f);
+        Add<CastShadow>(go).shadow = Go("Shadow", go);
         var props = Add<CharacterProps>(go);
         props.characterRenderer = body.GetComponent<MeshRenderer>();
         props.props.Add(new CharacterProps.CharacterPropEntry { name = "Phone", obj = phone });
@@ -72,7 +66,7 @@ public static partial class Characters
         var col = Add<CapsuleCollider>(go);
         col.center = new Vector3(0, 1, 0);
         Add<Rigidbody>(go).isKinematic = true;
-        if (actor is PlayerCharacter pc) pc.actualRadio = Child(go, "Radio", Vector3.up * 2);
+        if (actor is PlayerCharacter pc) pc.actualRadio = Go("Radio", go, 0, 2);
 
         var anim = Add<Animator>(go);
         anim.applyRootMotion = true;
@@ -157,8 +151,7 @@ public static partial class Characters
     /// <summary>The level's nav mesh (with its type switch), waypoints and the companion, under levelRoot.</summary>
     public static void BuildLevel(GameObject levelRoot)
     {
-        var navGo = new GameObject("NavMesh");
-        navGo.transform.SetParent(levelRoot.transform, false);
+        var navGo = Go("NavMesh", levelRoot);
         var nav = navGo.AddComponent<NavMesh2D>();
         var nodes = new List<string>();
         for (int i = 0; i < Nodes.GetLength(0); i++)
@@ -184,7 +177,7 @@ public static partial class Characters
         gate.navMesh = nav;
         gate.nodeIndices = new List<int> { 4, 10 };
         foreach (var p in new[] { new Vector3(3, 0, 1), new Vector3(9, 0, 1), new Vector3(18, 0, 1) })
-            Child(levelRoot, "Waypoint", p).AddComponent<Waypoint>();
+            Go("Waypoint", levelRoot, p.x, p.y, p.z).AddComponent<Waypoint>();
         var companion = Object.Instantiate(Host.Prefab("Prefabs/Companion"), new Vector3(2, 0, 1), Quaternion.identity, levelRoot.transform);
         companion.name = "Companion";
     }

@@ -3,8 +3,9 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Blocks;
 
-public static partial class DialogUI
+public static class DialogUI
 {
     public static void Register()
     {
@@ -19,22 +20,6 @@ public static partial class DialogUI
         Host.RegisterPrefab("Prefabs/Settings", Settings);
     }
 
-    static GameObject Go(string name, GameObject parent = null)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-    static GameObject Root(string name, bool scaler = false, bool world = false)
-    {
-        var go = Go(name);
-        var canvas = go.AddComponent<Canvas>();
-        if (world) canvas.renderMode = RenderMode.WorldSpace;
-        if (scaler) go.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1280, 720);
-        return go;
-    }
-    static Text Label(GameObject parent, string name, string text = "") { var t = Go(name, parent).AddComponent<Text>(); t.text = text; return t; }
-    static Image Picture(GameObject parent, string name) => Go(name, parent).AddComponent<Image>();
     static Animator Anim(GameObject go, params string[] triggers)
     {
         var a = go.AddComponent<Animator>();
@@ -45,8 +30,7 @@ public static partial class DialogUI
 
     static AudioSource Sound(GameObject parent, string name)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
+        var go = Go(name, parent);
         var a = go.AddComponent<AudioSource>();
         a.playOnAwake = false;
         a.clip = Resources.Load<AudioClip>("Audio/Placeholder");
@@ -74,13 +58,13 @@ public static partial class DialogUI
     }
     static TalkOption Option(GameObject parent, string name, Vector3 pos, Vector3 pushed)
     {
-        var go = Go(name, parent);
+        var go = Node(name, parent);
         go.transform.localPosition = pos;
         Anim(go, "start");
         var o = go.AddComponent<TalkOption>();
         o.pushedOutOffset = pushed;
-        o.buttonImage = Picture(go, "Button");
-        o.background = Picture(go, "Background");
+        o.buttonImage = Comp<Image>("Button", go);
+        o.background = Comp<Image>("Background", go);
         o.background.gameObject.AddComponent<CanvasGroup>();
         o.optionText = Label(o.background.gameObject, "Text");
         return o;
@@ -90,7 +74,7 @@ public static partial class DialogUI
     {
         var go = Root("SpeakerBubble", false, true);
         Anim(go, "close");
-        go.AddComponent<SpeakerBubble>().bubbleImage = Picture(go, "Bubble");
+        go.AddComponent<SpeakerBubble>().bubbleImage = Comp<Image>("Bubble", go);
         return go;
     }
 
@@ -98,10 +82,10 @@ public static partial class DialogUI
     {
         var go = Root("ThoughtBubble", false, true);
         var t = go.AddComponent<ThoughtBubble>();
-        t.bubbleImage1 = Picture(go, "Bubble1");
-        t.bubbleImage2 = Picture(go, "Bubble2");
-        t.bubbleImage3 = Picture(go, "Bubble3");
-        t.characterImage = Picture(go, "Character");
+        t.bubbleImage1 = Comp<Image>("Bubble1", go);
+        t.bubbleImage2 = Comp<Image>("Bubble2", go);
+        t.bubbleImage3 = Comp<Image>("Bubble3", go);
+        t.characterImage = Comp<Image>("Character", go);
         return go;
     }
 
@@ -131,15 +115,15 @@ public static partial class DialogUI
     {
         var go = Root("DebugMenu", true);
         go.AddComponent<DebugMenu>();
-        var flags = Go("Flags", go).AddComponent<PopulateFlagUI>();
-        var flag = Go("Flag", flags.gameObject);
+        var flags = Node("Flags", go).AddComponent<PopulateFlagUI>();
+        var flag = Node("Flag", flags.gameObject);
         flag.AddComponent<Text>();
         var toggle = flag.AddComponent<Toggle>();
         flags.first = flag.AddComponent<FlagToggle>();
         flags.first.flag = "global_isdemo";
         Host.AddPersistentListener(toggle.onValueChanged, flags.first, "OnToggle");
-        var profiles = Go("Profiles", go).AddComponent<PopulateProfileUI>();
-        var profile = Go("Profile", profiles.gameObject);
+        var profiles = Node("Profiles", go).AddComponent<PopulateProfileUI>();
+        var profile = Node("Profile", profiles.gameObject);
         profile.AddComponent<Text>();
         profiles.first = profile.AddComponent<LoadProfileButton>();
         Host.AddPersistentListener(profile.AddComponent<Button>().onClick, profiles.first, "Activate");
@@ -158,30 +142,28 @@ public static partial class DialogUI
         go.AddComponent<KillAllOtherEventSystems>();
         go.AddComponent<CanvasGroup>();
         var group = go.AddComponent<UIGroup>();
-        var subs = Go("Subtitles", go);
+        var subs = Node("Subtitles", go);
         Label(subs, "Text", "Subtitles");
         var st = subs.AddComponent<SettingToggle>();
         st.settingName = "subtitles_on";
         Host.AddPersistentListener(subs.AddComponent<Toggle>().onValueChanged, st, "SetSetting");
-        var win = Go("Windowed", go);
+        var win = Node("Windowed", go);
         Label(win, "Text", "Windowed");
         var wt = win.AddComponent<WindowedToggle>();
         Host.AddPersistentListener(win.AddComponent<Toggle>().onValueChanged, wt, "SetWindowed");
-        var res = Go("Resolution", go);
+        var res = Node("Resolution", go);
         var slider = res.AddComponent<Slider>();
         slider.wholeNumbers = true;
         var rs = res.AddComponent<ResolutionSetting>();
         rs.resolutionText = Label(go, "ResolutionText");
         rs.applyText = Label(go, "ApplyText");
         Host.AddPersistentListener(slider.onValueChanged, rs, "SetSetting");
-        var apply = Go("Apply", go).AddComponent<Button>();
-        Label(apply.gameObject, "Text", "Apply");
+        var apply = Btn(go, "Apply", rs, "ApplySetting");
         group.defaultButton = apply.gameObject;
         var sounds = apply.gameObject.AddComponent<ButtonAudio>();
         sounds.onSubmit = Sound(apply.gameObject, "Submit");
         sounds.onCancel = Sound(apply.gameObject, "Cancel");
         sounds.onSelect = Sound(apply.gameObject, "Select");
-        Host.AddPersistentListener(apply.onClick, rs, "ApplySetting");
         subs.transform.localPosition = new Vector3(0, 240); win.transform.localPosition = new Vector3(0, 120); apply.transform.localPosition = new Vector3(0, -120);
         return go;
     }

@@ -1,16 +1,15 @@
 // The host's part: scene 0 "Phone" (the texting app), the prototype chat's scene and the phone's prefabs, built in
 // code with the game's classes wired as the scene and prefabs wire them. See Scenes.cs.
 using System;
-using System.Linq;
-using System.Reflection;
 using monoflow;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VelveZo.NightScript;
+using static Blocks;
 using Object = UnityEngine.Object;
 
-public static partial class PhoneScene
+public static class PhoneScene
 {
     public static void Register()
     {
@@ -217,32 +216,6 @@ public static partial class PhoneScene
 
     static GameObject Badge(Button b) { var g = Label(b, "Badge", "(new)").gameObject; g.SetActive(false); return g; }
 
-    /// <summary>A script with a fixed id (saves name scripts by id) and, seeded by it, fixed node ids (saves name a
-    /// waiting node by id); its entry runs one command, if given.</summary>
-    static Script NewScript(Object parent, string name, int id, string command = null, params object[] values)
-    {
-        var s = Comp<Script>(name, parent);
-        Set(s, "scriptID", id);
-        UnityEngine.Random.InitState(id);
-        s.CreateEntryNode();
-        if (command != null) Then(s.entryNode, "Next", command, values);
-        return s;
-    }
-
-    /// <summary>A command node with its parameters in order (the metadata left out), run from that port of a node.</summary>
-    static GraphNode Then(GraphNode from, string port, string command, params object[] values)
-    {
-        var s = (Script)from.graphRef.referenceObject;
-        var c = new ScriptCommandNodeContent();
-        c.InitWithCommand(command, s.serializedObjects);
-        var ps = Enumerable.Range(0, c.command.parameterCount).Select(c.command.GetParameter).Where(p => !(p is MetaDataParameter)).ToArray();
-        for (int i = 0; i < values.Length; i++) ps[i].value = values[i];
-        var n = new GraphNode(s.graph, c);
-        s.graph.AddNode(n);
-        from.GetPort(port).AddConnection(n.GetPort("Last"));
-        return n;
-    }
-
     /// <summary>The story after sign-up: Ava and the group thread write, Ava asks a question (three replies), asks for
     /// one of two photos she puts in the gallery, and on the right one reveals her card and an alert follows.</summary>
     static Script KickOff(Object parent)
@@ -288,8 +261,8 @@ public static partial class PhoneScene
     {
         var c = Comp<ContactObject>("Contact", null);
         var b = c.gameObject.AddComponent<Button>();
-        Set(c, "nameText", Label(c, "Name", "", true));
-        Set(c, "previewText", Label(c, "Preview", "", true));
+        Set(c, "nameText", Resizable(Label(c, "Name", "")));
+        Set(c, "previewText", Resizable(Label(c, "Preview", "")));
         Set(c, "previewImage", Comp<Image>("Image", c));
         c.unreadImage = Comp<Image>("Unread", c);
         Label(c.unreadImage, "Text", "(unread)");
@@ -315,7 +288,7 @@ public static partial class PhoneScene
         Set(v, "characterName", Label(col, "Name", ""));
         var bubble = Comp<Image>("Bubble", col);
         Set(v, "bubbleImage", bubble);
-        Set(v, "messageText", Label(bubble, "Message", "", true));
+        Set(v, "messageText", Resizable(Label(bubble, "Message", "")));
         Set(v, "pointerImage", Node("Pointer", bubble, typeof(Image)).transform);
         var att = Comp<AttachmentButton>("Attachment", col);
         Set(v, "attachmentButton", att);
@@ -371,45 +344,7 @@ public static partial class PhoneScene
     }
 
     // ---- building blocks ----
-    static GameObject Node(string name, Object parent, params Type[] types)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        var p = parent is GameObject g ? g.transform : (parent as Component)?.transform;
-        if (p != null) go.transform.SetParent(p, false);
-        foreach (var t in types) go.AddComponent(t);
-        return go;
-    }
-
-    static T Comp<T>(string name, Object parent) where T : Component => Node(name, parent, typeof(T)).GetComponent<T>();
-
     static T Prefab<T>(string path) where T : Component => Host.Prefab(path).GetComponent<T>();
 
-    static Text Label(Object parent, string name, string text, bool resizable = false)
-    {
-        var t = Comp<Text>(name, parent);
-        t.text = text;
-        if (resizable) t.gameObject.AddComponent<ResizableText>();
-        return t;
-    }
-
-    /// <summary>A button labelled with its name; a tap calls method on target (with the argument, if one is given).</summary>
-    static Button Btn(Object parent, string name, Object target, string method, params object[] arg)
-    {
-        var b = Comp<Button>(name, parent);
-        Label(b, "Text", name);
-        if (arg.Length == 0) Host.AddPersistentListener(b.onClick, target, method);
-        else Host.AddPersistentListener(b.onClick, target, method, arg[0]);
-        return b;
-    }
-
-    /// <summary>Sets a serialized field, public or not, as the scene's data does.</summary>
-    static T Set<T>(T o, string field, object value)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(o, value); return o; }
-        }
-        throw new MissingFieldException(o.GetType().Name, field);
-    }
+    static Text Resizable(Text t) { t.gameObject.AddComponent<ResizableText>(); return t; }
 }
