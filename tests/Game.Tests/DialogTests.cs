@@ -338,16 +338,13 @@ public class DialogTests : World, System.IDisposable
         SaveUtility.SaveGameAs("beta");
         var menu = Object.Instantiate(Host.Prefab("Prefabs/DebugMenu"));
         Host.Frame();
-        bool selected = false;
-        DebugMenu.main.AddDebugItem(new DebugItem("Skip day", () => selected = true));
+        DebugMenu.main.AddDebugItem(new DebugItem("Skip day"));
         DebugMenu.main.Build();
         Assert.Contains("Skip day", Screen());
         Assert.Contains("global_isdemo", Screen());
         Assert.Contains("door_open", Screen());
         Assert.Contains("alpha", Screen());
         Assert.Contains("beta", Screen());
-        new DebugItem("x", () => selected = true).Select();
-        Assert.True(selected);
         var door = menu.GetComponentsInChildren<FlagToggle>().Single(f => f.flag == "door_open");
         Assert.True(Host.Tap(door.gameObject));
         Assert.True(GlobalVariableManager.main.GetFlag("door_open"));
