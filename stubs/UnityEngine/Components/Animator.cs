@@ -74,8 +74,6 @@ namespace UnityEngine
         readonly Vector3[] m_IKPosition = new Vector3[4];
         readonly Quaternion[] m_IKRotation = { Quaternion.identity, Quaternion.identity, Quaternion.identity, Quaternion.identity };
         readonly float[] m_IKPositionWeight = new float[4], m_IKRotationWeight = new float[4];
-        readonly Vector3[] m_IKHintPosition = new Vector3[4];
-        readonly float[] m_IKHintWeight = new float[4];
 
         // ================================================================== properties
         public RuntimeAnimatorController runtimeAnimatorController

@@ -32,7 +32,6 @@ namespace UnityEngine
         public int channels => m_Channels;
         public AudioClipLoadType loadType => m_LoadType;
         public AudioDataLoadState loadState => m_LoadState;
-        [Obsolete("Use AudioClip.loadState instead.")] public bool isReadyToPlay => m_LoadState == AudioDataLoadState.Loaded;
 
         /// <summary>Copies interleaved samples from offsetSamples (a sample frame index) into data; silence where the clip has none.</summary>
         public bool GetData(float[] data, int offsetSamples)

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Application, Screen and Cursor, set by the host.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -14,18 +13,12 @@ namespace UnityEngine
         static string s_PersistentDataPath;
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android;
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static string version { get; internal set; } = "1.0";
         public static string productName { get; internal set; } = "Game";
-        public static string companyName { get; internal set; } = "";
-        public static string unityVersion => "5.6.0f3";
-        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath
         {
             get
@@ -36,10 +29,8 @@ namespace UnityEngine
             }
             internal set => s_PersistentDataPath = value;
         }
-        /// <summary>Every address OpenURL was asked to open.</summary>
-        internal static readonly List<string> s_OpenedURLs = new List<string>();
         internal static bool s_QuitRequested;
-        public static void OpenURL(string url) { s_OpenedURLs.Add(url); Debug.Log("OpenURL: " + url); }
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
         public static void Quit()
         {
             if (s_QuitRequested) return;
@@ -47,8 +38,6 @@ namespace UnityEngine
             Engine.Broadcast("OnApplicationQuit");
         }
     }
-
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
 
     public static class Screen
     {
@@ -64,7 +53,6 @@ namespace UnityEngine
         };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
-        public static int sleepTimeout { get; set; }
 
 #pragma warning disable CA2255 // a new world starts on the default device
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -72,10 +60,8 @@ namespace UnityEngine
 #pragma warning restore CA2255
     }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
     }
 }

@@ -74,8 +74,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
         internal readonly List<Engine.InvokeEntry> m_Invokes = new List<Engine.InvokeEntry>();
-        public bool useGUILayout { get; set; } = true;
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -105,7 +103,6 @@ namespace UnityEngine
         {
             foreach (var c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) Coroutines.Stop(c);
         }
-        public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) Coroutines.Stop(c); }
 
         public void Invoke(string methodName, float time) => m_Invokes.Add(new Engine.InvokeEntry(methodName, Time.time + time, -1));
         public void InvokeRepeating(string methodName, float time, float repeatRate) => m_Invokes.Add(new Engine.InvokeEntry(methodName, Time.time + time, repeatRate));

@@ -37,7 +37,6 @@ namespace UnityEngine
         /// <summary>Sets where the game keeps its files (a fresh folder for each test).</summary>
         public static void SetPersistentDataPath(string path) { Directory.CreateDirectory(path); Application.persistentDataPath = path; }
         public static void SetScreen(int width, int height, float dpi) { Screen.width = width; Screen.height = height; Screen.dpi = dpi; }
-        public static void SetPlatform(RuntimePlatform platform) => Application.platform = platform;
 
         /// <summary>Loads a registered scene by name, or the first one.</summary>
         public static void LoadScene(string name = null)
@@ -64,7 +63,6 @@ namespace UnityEngine
         public static void Button(string name, bool down) => Input.SetButton(name, down);
         public static void Axis(string name, float value) => Input.SetAxis(name, value);
         public static void MousePosition(Vector2 position) => Input.mousePosition = position;
-        public static void MouseScroll(Vector2 delta) => Input.mouseScrollDelta = delta;
         public static void SendApplicationPause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
 
         // ---- reading the world ----
@@ -80,13 +78,6 @@ namespace UnityEngine
                 if (t != null) return t.gameObject;
             }
             return null;
-        }
-        /// <summary>The hierarchy path of an object.</summary>
-        public static string PathOf(GameObject go)
-        {
-            var names = new List<string>();
-            for (var t = go.transform; t != null; t = t.parent) names.Insert(0, t.name);
-            return string.Join("/", names);
         }
         public static IEnumerable<GameObject> Objects() => Engine.LiveObjects();
         public static T[] FindAll<T>() where T : Object => Object.FindObjectsOfType<T>();
@@ -107,7 +98,6 @@ namespace UnityEngine
         public static List<(LogType type, string message)> Log { get { lock (Debug.s_Log) return Debug.s_Log.ToList(); } }
         /// <summary>The exceptions game code threw (Unity logs them and goes on).</summary>
         public static List<Exception> Exceptions => Engine.s_Exceptions.ToList();
-        public static List<string> OpenedURLs => Application.s_OpenedURLs.ToList();
 
         /// <summary>A new, empty world: no objects, no scenes or prefabs registered, time at zero, no input.</summary>
         public static void Reset()
@@ -118,7 +108,7 @@ namespace UnityEngine
             foreach (var p in s_Prefabs.Values) p.m_Destroyed = true;
             s_PrefabBuilders.Clear(); s_Prefabs.Clear();
             Time.Reset(); Input.Reset();
-            Application.s_QuitRequested = false; Application.s_OpenedURLs.Clear();
+            Application.s_QuitRequested = false;
             lock (Debug.s_Log) Debug.s_Log.Clear();
             foreach (var reset in s_ResetHooks) reset();
         }

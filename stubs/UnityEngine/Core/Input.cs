@@ -22,8 +22,6 @@ namespace UnityEngine
         JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19,
     }
 
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
     public static class Input
     {
         // What the host holds now, and what was held in the previous frame.
@@ -37,9 +35,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; internal set; }
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool anyKey => s_Now.Count > 0;
-        public static bool anyKeyDown { get { foreach (var k in s_Now) if (!s_Before.Contains(k)) return true; return false; } }
-        public static int touchCount => 0;
 
         public static bool GetKey(KeyCode key) => s_Now.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Now.Contains(key) && !s_Before.Contains(key);
@@ -53,9 +48,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
-        public static bool GetButton(string name) => s_ButtonsNow.Contains(name);
         public static bool GetButtonDown(string name) => s_ButtonsNow.Contains(name) && !s_ButtonsBefore.Contains(name);
-        public static bool GetButtonUp(string name) => !s_ButtonsNow.Contains(name) && s_ButtonsBefore.Contains(name);
         public static float GetAxis(string name) => s_Axes.TryGetValue(name, out var v) ? v : 0f;
         public static float GetAxisRaw(string name) => GetAxis(name);
         public static void ResetInputAxes() { s_Axes.Clear(); s_Now.Clear(); s_ButtonsNow.Clear(); }

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> m_Waiters = new List<Coroutine>();
         internal float m_Progress;
         internal bool m_IsDone;
-        internal Action m_Activate;
         public bool isDone => m_IsDone;
         public float progress => m_Progress;
         public int priority { get; set; }
@@ -42,9 +41,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => m_Handle == -1 ? -1 : Info?.buildIndex ?? -1;
         public bool isLoaded => m_Handle == -1 || Info != null;
         public int handle => m_Handle;
-        public int rootCount => Engine.RootObjects(this).Count();
         public bool IsValid() => m_Handle != 0;
-        public GameObject[] GetRootGameObjects() => Engine.RootObjects(this).ToArray();
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => m_Handle;
@@ -65,12 +62,10 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static string NameOfHandle(int h) => s_Names.TryGetValue(h, out var n) ? n : "";
 
         public static int sceneCount => s_Loaded.Count;
-        public static int sceneCountInBuildSettings => s_Registered.Count;
 
         public static Scene GetActiveScene()
         {
@@ -82,15 +77,6 @@ namespace UnityEngine.SceneManagement
             }
             return new Scene(s_Active);
         }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || scene.m_Handle == -1) return false;
-            var old = GetActiveScene();
-            s_Active = scene.m_Handle;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(s_Loaded[index].handle);
         public static Scene GetSceneByName(string name)
         {
             var l = s_Loaded.FirstOrDefault(x => x.name == name);
@@ -177,7 +163,7 @@ namespace UnityEngine.SceneManagement
             s_Names[loaded.handle] = loaded.name;
             s_Loaded.Add(loaded);
             var scene = new Scene(loaded.handle);
-            if (mode == LoadSceneMode.Single) { var old = new Scene(s_Active); s_Active = loaded.handle; Time.s_LevelLoadTime = Time.time; }
+            if (mode == LoadSceneMode.Single) { var old = new Scene(s_Active); s_Active = loaded.handle; }
             Engine.s_BuildingScene = scene;
             try { s_Registered[index].build?.Invoke(); }
             finally { Engine.FinishSceneBuild(scene); }
@@ -202,7 +188,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             s_Loaded.Clear(); s_Pending.Clear(); s_Names.Clear(); s_Active = 0;
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            sceneLoaded = null; sceneUnloaded = null;
         }
     }
 }

@@ -67,7 +67,6 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
         public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
@@ -87,12 +86,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
@@ -131,7 +124,6 @@ namespace UnityEngine
             if (wasActive != isActive) Engine.ActiveChanged(gameObject, isActive);
         }
         static float Div(float a, float b) => b == 0 ? a : a / b;
-        public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null, true); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
         public Transform Find(string n)
         {
@@ -150,7 +142,6 @@ namespace UnityEngine
         public Transform FindChild(string n) => Find(n);
 
         List<Transform> Siblings => m_Parent != null ? m_Parent.m_Children : Engine.RootTransforms(gameObject);
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             var s = Siblings;
@@ -159,12 +150,10 @@ namespace UnityEngine
             if (m_Parent == null) Engine.ReorderRoots(gameObject, s);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 
     public class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         public enum Axis { Horizontal = 0, Vertical = 1 }
 
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
@@ -188,11 +177,6 @@ namespace UnityEngine
         {
             get => (Vector2)localPosition - AnchorReference;
             set { var r = AnchorReference; localPosition = new Vector3(r.x + value.x, r.y + value.y, localPosition.z); }
-        }
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
         public Rect rect
         {

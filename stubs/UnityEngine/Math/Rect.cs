@@ -33,18 +33,6 @@ namespace UnityEngine
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
 
-        public bool Overlaps(Rect other) =>
-            other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        public bool Overlaps(Rect other, bool allowInverse) =>
-            allowInverse ? Positive(this).Overlaps(Positive(other)) : Overlaps(other);
-
-        private static Rect Positive(Rect r)
-        {
-            if (r.width < 0f) { r.x += r.width; r.width = -r.width; }
-            if (r.height < 0f) { r.y += r.height; r.height = -r.height; }
-            return r;
-        }
-
         public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
         public static bool operator !=(Rect a, Rect b) => !(a == b);
 

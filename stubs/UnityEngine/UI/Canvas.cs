@@ -27,7 +27,6 @@ namespace UnityEngine
         [SerializeField] Camera m_Camera;
         [SerializeField] float m_PlaneDistance = 100f;
         [SerializeField] bool m_PixelPerfect;
-        [SerializeField] bool m_OverrideSorting;
         [SerializeField] bool m_OverridePixelPerfect;
         [SerializeField] int m_SortingLayerID;
         [SerializeField] string m_SortingLayerName = "Default";
@@ -41,8 +40,6 @@ namespace UnityEngine
 
         public RenderMode renderMode { get => m_RenderMode; set { m_RenderMode = value; UpdateRootRect(); } }
         public Camera worldCamera { get => m_Camera; set { m_Camera = value; UpdateRootRect(); } }
-        /// <summary>For a nested canvas: whether it sorts by its own order instead of its parent's.</summary>
-        public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value ?? "Default"; }
         /// <summary>The UI's scale on the screen (a CanvasScaler sets it). A nested canvas reports its root's.</summary>
@@ -156,7 +153,7 @@ namespace UnityEngine
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => m_BlocksRaycasts;
     }
 
-    /// <summary>The draw state of a UI graphic: its color and alpha (what CrossFade changes), culling, material.</summary>
+    /// <summary>The draw state of a UI graphic: its color and alpha (what CrossFade changes), material.</summary>
     public sealed class CanvasRenderer : Component
     {
         Color m_Color = Color.white;
@@ -164,17 +161,12 @@ namespace UnityEngine
         Texture m_Texture;
         int m_VertexCount;
 
-        public bool cull { get; set; }
-        public bool hasRectClipping { get; private set; }
-
         public Color GetColor() => m_Color;
         public void SetColor(Color color) => m_Color = color;
         public float GetAlpha() => m_Color.a;
         public void SetAlpha(float alpha) { var c = m_Color; c.a = alpha; m_Color = c; }
         public void SetMaterial(Material material, Texture texture) { m_Material = material; m_Texture = texture; }
         public void SetTexture(Texture texture) => m_Texture = texture;
-        public void EnableRectClipping(Rect rect) => hasRectClipping = true;
-        public void DisableRectClipping() => hasRectClipping = false;
         public void Clear() => m_VertexCount = 0;
         internal void SetVertexCount(int count) => m_VertexCount = count;
     }

@@ -18,13 +18,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
         /// <summary>True while the component is enabled on an active object.</summary>
         public virtual bool IsActive() => isActiveAndEnabled;
-        public bool IsDestroyed() => this == null;
-        protected virtual void OnRectTransformDimensionsChange() { }
-        protected virtual void OnBeforeTransformParentChanged() { }
-        protected virtual void OnTransformParentChanged() { }
-        protected virtual void OnDidApplyAnimationProperties() { }
-        protected virtual void OnCanvasGroupChanged() { }
-        protected virtual void OnCanvasHierarchyChanged() { }
     }
 
     public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
@@ -34,7 +27,6 @@ namespace UnityEngine.EventSystems
     {
         protected bool m_Used;
         public virtual void Reset() => m_Used = false;
-        public virtual void Use() => m_Used = true;
         public virtual bool used => m_Used;
     }
 
@@ -63,13 +55,9 @@ namespace UnityEngine.EventSystems
         GameObject m_GameObject;
         public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
         public float distance;
-        public float index;
-        public int depth;
-        public int sortingOrder;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
         public bool isValid => m_GameObject != null;
-        public void Clear() { this = default; }
         public override string ToString() => isValid ? "Name: " + m_GameObject + "\nscreenPosition: " + screenPosition : "";
     }
 
@@ -83,7 +71,7 @@ namespace UnityEngine.EventSystems
         {
             eligibleForClick = false;
             pointerId = -1;
-            position = Vector2.zero; delta = Vector2.zero; pressPosition = Vector2.zero; scrollDelta = Vector2.zero;
+            position = Vector2.zero; delta = Vector2.zero; pressPosition = Vector2.zero;
             clickTime = 0f; clickCount = 0;
             useDragThreshold = true; dragging = false;
             button = InputButton.Left;
@@ -105,7 +93,6 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition { get; set; }
         public float clickTime { get; set; }
         public int clickCount { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
@@ -134,7 +121,6 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
     public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
@@ -231,7 +217,6 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] GameObject m_FirstSelected;
         [SerializeField] bool m_sendNavigationEvents = true;
-        [SerializeField] int m_DragThreshold = 5;
 
         readonly List<BaseInputModule> m_SystemInputModules = new List<BaseInputModule>();
         BaseInputModule m_CurrentInputModule;
@@ -262,8 +247,6 @@ namespace UnityEngine.EventSystems
         public bool sendNavigationEvents { get => m_sendNavigationEvents; set => m_sendNavigationEvents = value; }
         public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public GameObject currentSelectedGameObject => m_CurrentSelected;
-        [Obsolete("lastSelectedGameObject is no longer supported")]
-        public GameObject lastSelectedGameObject => null;
         public bool alreadySelecting => m_SelectionGuard;
 
         BaseEventData baseEventDataCache => m_DummyData ??= new BaseEventData(this);
@@ -356,12 +339,8 @@ namespace UnityEngine.EventSystems
     {
         public virtual bool mousePresent => true;
         public virtual bool touchSupported => false;
-        public virtual int touchCount => Input.touchCount;
         public virtual Vector2 mousePosition => Input.mousePosition;
-        public virtual Vector2 mouseScrollDelta => Input.mouseScrollDelta;
         public virtual bool GetMouseButtonDown(int button) => Input.GetMouseButtonDown(button);
-        public virtual bool GetMouseButtonUp(int button) => Input.GetMouseButtonUp(button);
-        public virtual bool GetMouseButton(int button) => Input.GetMouseButton(button);
         public virtual float GetAxisRaw(string axisName) => string.IsNullOrEmpty(axisName) ? 0f : Input.GetAxisRaw(axisName);
         public virtual bool GetButtonDown(string buttonName) => !string.IsNullOrEmpty(buttonName) && Input.GetButtonDown(buttonName);
     }
@@ -408,7 +387,6 @@ namespace UnityEngine.EventSystems
         /// <summary>Called once a frame by the event system while this module is its current one.</summary>
         public abstract void Process();
 
-        protected static MoveDirection DetermineMoveDirection(float x, float y) => DetermineMoveDirection(x, y, 0.6f);
         /// <summary>The dominant axis of the vector, or None inside the dead zone.</summary>
         protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
         {
@@ -473,7 +451,6 @@ namespace UnityEngine.EventSystems
             return m_BaseEventData;
         }
 
-        public virtual bool IsPointerOverGameObject(int pointerId) => false;
         public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
         public virtual void DeactivateModule() { }
         public virtual void ActivateModule() { }
@@ -486,25 +463,6 @@ namespace UnityEngine.EventSystems
         public const int kMouseLeftId = -1;
 
         protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
-
-        protected bool GetPointerData(int id, out PointerEventData data, bool create)
-        {
-            if (!m_PointerData.TryGetValue(id, out data) && create)
-            {
-                data = new PointerEventData(eventSystem) { pointerId = id };
-                m_PointerData.Add(id, data);
-                return true;
-            }
-            return false;
-        }
-        protected void RemovePointerData(PointerEventData data) => m_PointerData.Remove(data.pointerId);
-        protected PointerEventData GetLastPointerEventData(int id) { GetPointerData(id, out var data, false); return data; }
-
-        public override bool IsPointerOverGameObject(int pointerId)
-        {
-            var last = GetLastPointerEventData(pointerId);
-            return last != null && last.pointerEnter != null;
-        }
 
         /// <summary>Sends exit for every pointer, forgets them and clears the selection.</summary>
         protected void ClearSelection()

@@ -5,21 +5,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
-
-    public interface ICanvasElement
-    {
-        void Rebuild(CanvasUpdate executing);
-        Transform transform { get; }
-        void LayoutComplete();
-        void GraphicUpdateComplete();
-        bool IsDestroyed();
-    }
 
     /// <summary>A component that changes the material a graphic draws with (a mask, for example).</summary>
     public interface IMaterialModifier
@@ -27,25 +17,11 @@ namespace UnityEngine.UI
         Material GetModifiedMaterial(Material baseMaterial);
     }
 
-    public interface IMaskable
-    {
-        void RecalculateMasking();
-    }
-
-    public interface IClippable
-    {
-        GameObject gameObject { get; }
-        void RecalculateClipping();
-        RectTransform rectTransform { get; }
-        void Cull(Rect clipRect, bool validRect);
-        void SetClipRect(Rect value, bool validRect);
-    }
-
     [DisallowMultipleComponent]
     [RequireComponent(typeof(CanvasRenderer))]
     [RequireComponent(typeof(RectTransform))]
     [ExecuteInEditMode]
-    public abstract class Graphic : UIBehaviour, ICanvasElement
+    public abstract class Graphic : UIBehaviour
     {
         static Texture2D s_WhiteTexture;
 
@@ -82,22 +58,6 @@ namespace UnityEngine.UI
                     if (m_CanvasRenderer == null && gameObject != null) m_CanvasRenderer = gameObject.AddComponent<CanvasRenderer>();
                 }
                 return m_CanvasRenderer;
-            }
-        }
-        /// <summary>The graphic's order among the canvas's graphics (hierarchy order); -1 when not under a canvas.</summary>
-        public int depth
-        {
-            get
-            {
-                var c = canvas;
-                if (c == null) return -1;
-                int i = 0;
-                foreach (var g in c.GetComponentsInChildren<Graphic>())
-                {
-                    if (g == this) return i;
-                    i++;
-                }
-                return -1;
             }
         }
 
@@ -147,8 +107,6 @@ namespace UnityEngine.UI
             if (m_VertsDirty) { UpdateGeometry(); m_VertsDirty = false; }
             if (m_MaterialDirty) { UpdateMaterial(); m_MaterialDirty = false; }
         }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
 
         protected virtual void UpdateMaterial()
         {
@@ -202,37 +160,6 @@ namespace UnityEngine.UI
             if (!Object.IsNull(m_CanvasRenderer)) m_CanvasRenderer.Clear();
             base.OnDisable();
         }
-        protected override void OnRectTransformDimensionsChange() { if (gameObject != null) SetVerticesDirty(); }
-        protected override void OnTransformParentChanged() { base.OnTransformParentChanged(); SetAllDirty(); }
-        protected override void OnCanvasHierarchyChanged() { base.OnCanvasHierarchyChanged(); }
-        protected override void OnDidApplyAnimationProperties() { SetAllDirty(); }
-
-        public virtual void SetNativeSize() { }
-
-        /// <summary>Whether a ray at the screen point hits this graphic: the ICanvasRaycastFilters on it and above agree.</summary>
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
-        {
-            if (!isActiveAndEnabled) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (var c in t.GetComponents<Component>())
-                {
-                    if (c is Canvas cv && cv.enabled && t != transform && cv.overrideSorting) stop = true;
-                    if (!(c is ICanvasRaycastFilter filter)) continue;
-                    if (c is Behaviour b && !b.isActiveAndEnabled) continue;
-                    if (c is CanvasGroup g)
-                    {
-                        if (!g.blocksRaycasts) return false;
-                        if (g.ignoreParentGroups) stop = true;
-                        continue;
-                    }
-                    if (!filter.IsRaycastLocationValid(sp, eventCamera)) return false;
-                }
-                if (stop) break;
-            }
-            return true;
-        }
 
         public Rect GetPixelAdjustedRect() => rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
 
@@ -284,52 +211,14 @@ namespace UnityEngine.UI
             CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
-
-        Transform ICanvasElement.transform => transform;
-        bool ICanvasElement.IsDestroyed() => IsDestroyed();
     }
 
     /// <summary>A graphic that a mask can clip. Without masks in the scene it draws with its own material.</summary>
-    public abstract class MaskableGraphic : Graphic, IClippable, IMaskable, IMaterialModifier
+    public abstract class MaskableGraphic : Graphic, IMaterialModifier
     {
-        [Serializable] public class CullStateChangedEvent : UnityEvent<bool> { }
-
-        [SerializeField] bool m_Maskable = true;
-        [SerializeField] CullStateChangedEvent m_OnCullStateChanged = new CullStateChangedEvent();
-        [NonSerialized] protected bool m_ShouldRecalculateStencil = true;
-        [NonSerialized] protected Material m_MaskMaterial;
-        [NonSerialized] protected int m_StencilValue;
-
         protected MaskableGraphic() { }
 
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
-        public virtual void RecalculateMasking() { m_ShouldRecalculateStencil = true; SetMaterialDirty(); }
-        public virtual void RecalculateClipping() { }
-
-        /// <summary>Culls the graphic when its rect lies outside the clip rect; onCullStateChanged tells of a change.</summary>
-        public virtual void Cull(Rect clipRect, bool validRect)
-        {
-            bool cull = false;
-            if (validRect && rectTransform != null)
-            {
-                var corners = new Vector3[4];
-                rectTransform.GetWorldCorners(corners);
-                var r = Rect.MinMaxRect(corners[0].x, corners[0].y, corners[2].x, corners[2].y);
-                cull = !clipRect.Overlaps(r, true);
-            }
-            if (canvasRenderer.cull == cull) return;
-            canvasRenderer.cull = cull;
-            m_OnCullStateChanged.Invoke(cull);
-            SetVerticesDirty();
-        }
-        public virtual void SetClipRect(Rect clipRect, bool validRect)
-        {
-            if (validRect) canvasRenderer.EnableRectClipping(clipRect);
-            else canvasRenderer.DisableRectClipping();
-        }
-
-        GameObject IClippable.gameObject => gameObject;
-        RectTransform IClippable.rectTransform => rectTransform;
     }
 
     /// <summary>A component that changes a graphic's mesh after OnPopulateMesh.</summary>
@@ -349,7 +238,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>The mesh a graphic builds: vertex streams and triangle indices.</summary>
-    public class VertexHelper : IDisposable
+    public class VertexHelper
     {
         readonly List<UIVertex> m_Verts = new List<UIVertex>();
         readonly List<int> m_Indices = new List<int>();
@@ -359,7 +248,6 @@ namespace UnityEngine.UI
         public int currentVertCount => m_Verts.Count;
 
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
-        public void Dispose() => Clear();
 
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0, Vector2 uv1, Vector3 normal, Vector4 tangent) =>
             m_Verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, uv1 = uv1, normal = normal, tangent = tangent });

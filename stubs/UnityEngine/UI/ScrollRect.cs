@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.UI): ScrollRect. The content moves inside the viewport by drags, the scroll
-// wheel, inertia and the normalized positions (0 at the bottom/left end, 1 at the top/right end), measured from the
+// Stand-in for the Unity engine (UnityEngine.UI): ScrollRect. The content moves inside the viewport by drags, inertia
+// and the normalized positions (0 at the bottom/left end, 1 at the top/right end), measured from the
 // real rects of the content and the viewport; onValueChanged reports each change of position at the end of the frame.
 // Without layout, the content's size is what its RectTransform says.
 using System;
@@ -11,7 +11,7 @@ namespace UnityEngine.UI
     [ExecuteInEditMode]
     [DisallowMultipleComponent]
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Elasticity = 0.1f;
         [SerializeField] bool m_Inertia = true;
         [SerializeField] float m_DecelerationRate = 0.135f;
-        [SerializeField] float m_ScrollSensitivity = 1f;
         [SerializeField] RectTransform m_Viewport;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
@@ -187,19 +186,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             m_Dragging = false;
-        }
-
-        public virtual void OnScroll(PointerEventData data)
-        {
-            if (!IsActive() || m_Content == null) return;
-            var delta = data.scrollDelta;
-            delta.y *= -1f;
-            if (m_Vertical && !m_Horizontal) { if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y)) delta.y = delta.x; delta.x = 0f; }
-            if (m_Horizontal && !m_Vertical) { if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y; delta.y = 0f; }
-            var position = m_Content.anchoredPosition + delta * m_ScrollSensitivity;
-            if (m_MovementType == MovementType.Clamped) position += CalculateOffset(position - m_Content.anchoredPosition);
-            SetContentAnchoredPosition(position);
-            m_Moving = true;
         }
 
         protected override void OnEnable()

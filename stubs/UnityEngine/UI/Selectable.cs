@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 {
     /// <summary>How a selectable finds its neighbours for keyboard and pad navigation.</summary>
     [Serializable]
-    public struct Navigation : IEquatable<Navigation>
+    public struct Navigation
     {
         [Flags]
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
@@ -31,9 +31,6 @@ namespace UnityEngine.UI
         public Selectable selectOnRight { get => m_SelectOnRight; set => m_SelectOnRight = value; }
 
         public static Navigation defaultNavigation => new Navigation { m_Mode = Mode.Automatic };
-
-        public bool Equals(Navigation other) => mode == other.mode && selectOnUp == other.selectOnUp && selectOnDown == other.selectOnDown
-            && selectOnLeft == other.selectOnLeft && selectOnRight == other.selectOnRight;
     }
 
     /// <summary>The tints of a selectable's states.</summary>
@@ -74,7 +71,7 @@ namespace UnityEngine.UI
 
     /// <summary>The sprites of a selectable's states (sprite-swap transition).</summary>
     [Serializable]
-    public struct SpriteState : IEquatable<SpriteState>
+    public struct SpriteState
     {
         [SerializeField] Sprite m_HighlightedSprite;
         [SerializeField] Sprite m_PressedSprite;
@@ -82,7 +79,6 @@ namespace UnityEngine.UI
         public Sprite highlightedSprite { get => m_HighlightedSprite; set => m_HighlightedSprite = value; }
         public Sprite pressedSprite { get => m_PressedSprite; set => m_PressedSprite = value; }
         public Sprite disabledSprite { get => m_DisabledSprite; set => m_DisabledSprite = value; }
-        public bool Equals(SpriteState other) => highlightedSprite == other.highlightedSprite && pressedSprite == other.pressedSprite && disabledSprite == other.disabledSprite;
     }
 
     /// <summary>The animator triggers of a selectable's states (animation transition).</summary>
@@ -123,7 +119,6 @@ namespace UnityEngine.UI
         protected Selectable() { }
 
         public Navigation navigation { get => m_Navigation; set { m_Navigation = value; OnSetProperty(); } }
-        public Transition transition { get => m_Transition; set { if (m_Transition == value) return; m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get => m_Colors; set { if (m_Colors == value) return; m_Colors = value; OnSetProperty(); } }
         /// <summary>A control made non-interactable while selected loses the selection.</summary>
         public bool interactable
@@ -141,9 +136,6 @@ namespace UnityEngine.UI
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
         public Animator animator => GetComponent<Animator>();
 
-        protected bool isPointerInside => m_PointerInside;
-        protected bool isPointerDown => m_PointerDown;
-        protected bool hasSelection => m_HasSelection;
         protected SelectionState currentSelectionState => m_State;
 
         /// <summary>Interactable, and no canvas group above forbids interaction.</summary>
@@ -170,9 +162,6 @@ namespace UnityEngine.UI
             InstantClearState();
             base.OnDisable();
         }
-
-        protected override void OnCanvasGroupChanged() => OnSetProperty();
-        protected override void OnDidApplyAnimationProperties() => OnSetProperty();
 
         void OnSetProperty() => InternalEvaluateAndTransitionToSelectionState(false);
 
@@ -231,7 +220,6 @@ namespace UnityEngine.UI
 
         protected bool IsHighlighted(BaseEventData eventData) => IsActive() && (m_HasSelection || (m_PointerInside && !m_PointerDown));
         protected bool IsPressed() => IsActive() && m_PointerDown && m_PointerInside;
-        protected bool IsPressed(BaseEventData eventData) => IsPressed();
 
         protected void UpdateSelectionState(BaseEventData eventData)
         {
@@ -536,7 +524,6 @@ namespace UnityEngine.UI
 
         protected Slider() { }
 
-        public Direction direction { get => m_Direction; set { m_Direction = value; UpdateVisuals(); } }
         /// <summary>Changing a bound clamps the value again (and reports it when that changes it).</summary>
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); UpdateVisuals(); } }

@@ -18,14 +18,10 @@ namespace UnityEngine.UI
 {
     public interface ILayoutElement
     {
-        void CalculateLayoutInputHorizontal();
-        void CalculateLayoutInputVertical();
         float minWidth { get; }
         float preferredWidth { get; }
-        float flexibleWidth { get; }
         float minHeight { get; }
         float preferredHeight { get; }
-        float flexibleHeight { get; }
         int layoutPriority { get; }
     }
 
@@ -137,12 +133,8 @@ namespace UnityEngine.UI
         internal string VisibleText => supportRichText ? s_RichTag.Replace(m_Text ?? "", "") : (m_Text ?? "");
 
         // ---- layout ----
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public virtual float minWidth => 0f;
         public virtual float minHeight => 0f;
-        public virtual float flexibleWidth => -1f;
-        public virtual float flexibleHeight => -1f;
         public virtual int layoutPriority => 0;
 
         float Advance => Math.Max(0, fontSize) * kAdvancePerPoint;
@@ -287,16 +279,6 @@ namespace UnityEngine.UI
             m_FillAmount = Mathf.Clamp01(m_FillAmount);
         }
 
-        /// <summary>Sizes the rect to the sprite's size in UI units.</summary>
-        public override void SetNativeSize()
-        {
-            if (activeSprite == null || rectTransform == null) return;
-            float w = activeSprite.rect.width / pixelsPerUnit, h = activeSprite.rect.height / pixelsPerUnit;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(w, h);
-            SetAllDirty();
-        }
-
         protected override void OnPopulateMesh(VertexHelper toFill)
         {
             if (activeSprite == null || m_Type != Type.Filled) { base.OnPopulateMesh(toFill); return; }
@@ -315,12 +297,8 @@ namespace UnityEngine.UI
             toFill.AddTriangle(2, 3, 0);
         }
 
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public virtual float minWidth => 0f;
         public virtual float minHeight => 0f;
-        public virtual float flexibleWidth => -1f;
-        public virtual float flexibleHeight => -1f;
         public virtual int layoutPriority => 0;
         public virtual float preferredWidth => activeSprite == null ? 0f : activeSprite.rect.width / pixelsPerUnit;
         public virtual float preferredHeight => activeSprite == null ? 0f : activeSprite.rect.height / pixelsPerUnit;
@@ -338,12 +316,10 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         protected RawImage() { }
 
         public Texture texture { get => m_Texture; set { if (m_Texture == value) return; m_Texture = value; SetVerticesDirty(); SetMaterialDirty(); } }
-        public Rect uvRect { get => m_UVRect; set { if (m_UVRect == value) return; m_UVRect = value; SetVerticesDirty(); } }
 
         public override Texture mainTexture
         {
@@ -353,16 +329,6 @@ namespace UnityEngine.UI
                 if (m_Material != null && m_Material.mainTexture != null) return m_Material.mainTexture;
                 return WhiteTexture;
             }
-        }
-
-        /// <summary>Sizes the rect to the texture's pixels over the shown part.</summary>
-        public override void SetNativeSize()
-        {
-            var tex = mainTexture;
-            if (tex == null || rectTransform == null) return;
-            int w = Mathf.RoundToInt(tex.width * uvRect.width), h = Mathf.RoundToInt(tex.height * uvRect.height);
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(w, h);
         }
     }
 }
