@@ -86,15 +86,17 @@ public static class Characters
             d.probes.Add(Probe(S.AIOnly, new Vector3(0, 0, 0.5f), false));
         }), State<OcassionallyTriggerState>(o => o.maxVariation = 2), State<CapLookAtInfluenceState>(c => c.cap = 1f));
         anim.SetRootMotion("Locomotion", blend);
-        anim.AddState("ClimbIn", 0, 0.5f, false, State<SetMatchTargetPosition>(t => { t.offset = new Vector3(0, 0.3f, 0.6f); t.viableSurface = S.Climb; }), State<MatchTargetAnimState>(m => { m.viableSurface = S.Climb; m.targetSurface = S.Climb; m.matchEnd = 0.9f; m.rotationMatchWeight = 1f; m.projectionDir = Vector3.zero; }));
+        // Onto the wall from below, or from the ledge (walking away from the wall's face) to hang below its top edge.
+        foreach (var (state, up) in new[] { ("ClimbIn", 0.3f), ("ClimbDown", -1.5f) })
+            anim.AddState(state, 0, 0.5f, false, State<SetMatchTargetPosition>(t => { t.offset = new Vector3(0, up, 0.6f); t.viableSurface = S.Climb; }), State<MatchTargetAnimState>(m => { m.viableSurface = S.Climb; m.targetSurface = S.Climb; m.matchEnd = 0.9f; m.rotationMatchWeight = 1f; m.projectionDir = Vector3.zero; }));
         anim.AddState("Climb", 0, 1f, true, State<DriveAnimationOnNavMesh>(d =>
         {
             d.viableSurface = S.Climb; d.controlRotation = false; d.enableShadow = false;
             // Off the wall at the top or the bottom, whichever way the player pushes; probes take no push from the AI, so its
-            // second probe looks up too and it leaves at the top only.
+            // lower probe reaches only below where it gets on from the ground.
             d.probes.Add(Probe(S.Normal, new Vector3(0, 0.6f, 0.5f), false));
             d.probes.Add(Probe(S.Normal, new Vector3(0, -0.6f, -0.5f), false));
-            d.probes[1].useAIOffset = true; d.probes[1].aiOffset = d.probes[0].offset;
+            d.probes[1].useAIOffset = true; d.probes[1].aiOffset = new Vector3(0, 0, -0.2f);
             d.probes.ForEach(p => p.requireForward = true);
         }), State<SetClimbingRotation>());
         anim.SetRootMotion("Climb", blend);
@@ -120,8 +122,9 @@ public static class Characters
         anim.AddParameter("Climb", AnimatorControllerParameterType.Bool);
         foreach (var t in new[] { "TurnAround", "AnimTransition", "PersistentAction", "Action", "Sit", "Leave" })
             anim.AddParameter(t, AnimatorControllerParameterType.Trigger);
+        anim.AddTransition("Locomotion", "ClimbDown", "Climb").Less("zDirection", 0f);
         anim.AddTransition("Locomotion", "ClimbIn", "Climb");
-        anim.AddTransition("ClimbIn", "Climb", null, 0, 0f, 1f);
+        foreach (var s in new[] { "ClimbIn", "ClimbDown" }) anim.AddTransition(s, "Climb", null, 0, 0f, 1f);
         anim.AddTransition("Climb", "ClimbOut", "!Climb");
         anim.AddTransition("ClimbOut", "Locomotion", null, 0, 0f, 1f);
         anim.AddTransition("Locomotion", "Jump", "AnimTransition");

@@ -1,6 +1,7 @@
 // The start: Unity's part in running the game. Registers the scenes and prefabs, loads the scene named on the
 // command line (by default the first), then reads the device from standard input until the input ends or the game quits.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -46,12 +47,15 @@ public static class Program
                     Host.PointerUp();
                     Host.Frame();
                     break;
-                case "key": // key <KeyCode> [seconds]: held that long, by default one frame
+                case "key": // key <KeyCode>[+<KeyCode>…] [seconds]: held together that long, by default one frame
                     var parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    if (parts.Length == 0 || !Enum.TryParse(parts[0], true, out KeyCode key)) { output.WriteLine("no key " + arg); break; }
-                    Host.KeyDown(key);
+                    var keys = new List<KeyCode>();
+                    foreach (var name in parts.Length == 0 ? new[] { "" } : parts[0].Split('+'))
+                        if (Enum.TryParse(name, true, out KeyCode key)) keys.Add(key); else { keys = null; break; }
+                    if (keys == null) { output.WriteLine("no key " + arg); break; }
+                    keys.ForEach(Host.KeyDown);
                     if (parts.Length > 1) Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); else Host.Frame();
-                    Host.KeyUp(key);
+                    keys.ForEach(Host.KeyUp);
                     Host.Frame();
                     break;
                 case "wait":

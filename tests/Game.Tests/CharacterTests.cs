@@ -92,7 +92,7 @@ public class CharacterTests : World
     }
 
     [Fact]
-    public void C4_Player_climbs_with_interact_held_jumps_the_gap_and_turns()
+    public void C4_Player_climbs_with_interact_held_companion_climbs_down_jumps_the_gap_and_turns()
     {
         Level();
         player.agentRef.Place(new Vector3(9, 0, 1.5f), NavMeshSurfaceType.Any);
@@ -112,6 +112,11 @@ public class CharacterTests : World
         Host.Run(0.5f);
         Assert.True(In(player, "Locomotion"));
         Assert.Equal(0f, player.transform.position.y, 1);
+
+        companion.agentRef.Place(new Vector3(9, 3, 3.5f), NavMeshSurfaceType.Any);
+        Run(StaticScriptCommands.MoveCharacterTo(CompanionID, Locator(1, 0.5f, Vector3.left)));
+        Assert.True(Within(10f, () => !companion.isMoving));
+        Assert.Equal(0f, companion.transform.position.y, 1);
 
         player.agentRef.Place(new Vector3(10, 0, 0.3f), NavMeshSurfaceType.Any);
         Host.Frame();
