@@ -75,8 +75,9 @@ public class FlipperSaveSaver : MonoBehaviour {
 		foreach (var profile in profiles) {
 			// The marker is written before the profile is checked, so each profile gets one
 			// attempt only, even when it does not apply at that moment.
-			if (PlayerPrefs.GetInt("savesaver_" + profile.thread + profiles.IndexOf(profile), 0) > 0) { continue; }
-			PlayerPrefs.SetInt("savesaver_" + profile.thread + profiles.IndexOf(profile), 1);
+			string marker = "savesaver_" + profile.thread + profiles.IndexOf(profile);
+			if (PlayerPrefs.GetInt(marker, 0) > 0) { continue; }
+			PlayerPrefs.SetInt(marker, 1);
 
 			if (IsProfileApplicable(profile) && profile.scriptToStart != null) {
 				profile.scriptToStart.Run();

@@ -168,9 +168,13 @@ public class Trigger : MonoBehaviour
 				{
 					GlobalVariableManager.main.SetFlag(conditionalFlag, false);
 				}
-				else if (triggerFrequency == TriggerFrequency.OncePerSave && TriggerDatabase.main.GetEntry(_triggerID) != null)
+				else if (triggerFrequency == TriggerFrequency.OncePerSave)
 				{
-					TriggerDatabase.main.GetEntry(_triggerID).SetUsed();
+					TriggerEntry entry = TriggerDatabase.main.GetEntry(_triggerID);
+					if (entry != null)
+					{
+						entry.SetUsed();
+					}
 				}
 			}
 
