@@ -91,6 +91,7 @@ public static class Adventure
 
         Trigger<AreaTrigger>(level, "Area_Ledge", "100000003", TriggerFrequency.Always, 18, 0, 6, 4).triggerable = room;
         Trigger<AreaTrigger>(level, "Area_Start", "100000004", TriggerFrequency.Always, 2, 0, 8, 4).triggerable = main;
+        Trigger<AreaTrigger>(level, "Area_NearGap", "100000012", TriggerFrequency.Always, 9, 0, 6, 4).triggerable = main;
         var door = Trigger<BoxTrigger>(level, "Box_Door", "100000005", TriggerFrequency.OncePerSave, 9, 0, 1, 1);
         door.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         door.transform.localScale = new Vector3(2, 2, 2);

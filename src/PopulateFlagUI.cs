@@ -18,6 +18,7 @@ public class PopulateFlagUI : MonoBehaviour
         // leaves it unchanged.
         first.flag = allKeys[0];
         first.GetComponent<Text>().text = allKeys[0];
+        first.GetComponent<Toggle>().isOn = GlobalVariableManager.main.GetFlag(allKeys[0]);
 
         for (int k = 1; k < allKeys.Count; k++) {
             FlagToggle t = Instantiate<FlagToggle>(first);
@@ -26,6 +27,8 @@ public class PopulateFlagUI : MonoBehaviour
             t.transform.localScale = Vector3.one;
             t.flag = allKeys[k];
             t.GetComponent<Text>().text = allKeys[k];
+            // The copy's OnEnable read the first row's flag: it shows its own.
+            t.GetComponent<Toggle>().isOn = GlobalVariableManager.main.GetFlag(allKeys[k]);
         }
     }
 }

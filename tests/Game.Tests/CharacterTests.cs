@@ -239,6 +239,14 @@ public class CharacterTests : World
     public void C7_Keys_move_the_player_inside_the_frame_and_fast_forward()
     {
         Level();
+        Host.SetScreen(1080, 1920, 401);   // the player's screen: the ledge rig's frame is x 14.6 to 21.4
+        void Hold(KeyCode key, float seconds) { Host.KeyDown(key); Host.Run(seconds); Host.KeyUp(key); Host.Run(0.2f); }
+        // Over the gap and back: the near side gives the camera back to the main rig, so the player walks on.
+        Hold(KeyCode.RightArrow, 4f); Hold(KeyCode.UpArrow, 1f); Hold(KeyCode.RightArrow, 1f);
+        Assert.True(player.transform.position.x > 15f);
+        Hold(KeyCode.LeftArrow, 2f); Host.Run(1f); Hold(KeyCode.LeftArrow, 1f);
+        Assert.True(player.transform.position.x < 9f);
+        Hold(KeyCode.DownArrow, 0.4f);
         Host.KeyDown(KeyCode.LeftArrow);
         Host.Run(2f);
         Host.KeyUp(KeyCode.LeftArrow);
@@ -287,7 +295,7 @@ public class CharacterTests : World
         Assert.True(Host.Tap("PauseMenu(Clone)/OpenDebug"));
         Host.Run(0.5f);
         Assert.Contains("Display settings", Host.ScreenText());
-        Assert.Contains("sign_read", Host.ScreenText());
+        Assert.Contains("[ ] sign_read", Host.ScreenText());
         Assert.True(Host.Tap("PauseMenu(Clone)/Resume"));
         Host.Run(1f);
         Assert.Equal(1f, Time.timeScale);

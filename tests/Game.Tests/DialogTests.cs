@@ -341,13 +341,22 @@ public class DialogTests : World, System.IDisposable
         DebugMenu.main.AddDebugItem(new DebugItem("Skip day"));
         DebugMenu.main.Build();
         Assert.Contains("Skip day", Screen());
-        Assert.Contains("global_isdemo", Screen());
-        Assert.Contains("door_open", Screen());
+        Assert.Contains("[ ] global_isdemo", Screen());   // a toggle's label shows its check mark
+        Assert.Contains("[ ] door_open", Screen());
         Assert.Contains("alpha", Screen());
         Assert.Contains("beta", Screen());
         var door = menu.GetComponentsInChildren<FlagToggle>().Single(f => f.flag == "door_open");
         Assert.True(Host.Tap(door.gameObject));
         Assert.True(GlobalVariableManager.main.GetFlag("door_open"));
+        // Opened again with the flag true, each row shows its own flag, and one tap turns it off.
+        Object.Destroy(menu);
+        Host.Frame();
+        var shown = Object.Instantiate(Host.Prefab("Prefabs/DebugMenu"));
+        Host.Frame();
+        var row = shown.GetComponentsInChildren<FlagToggle>().Single(f => f.flag == "door_open");
+        Assert.Contains("[x] door_open", Screen());
+        Assert.True(Host.Tap(row.gameObject));
+        Assert.False(GlobalVariableManager.main.GetFlag("door_open"));
     }
 
     [Fact]
@@ -371,6 +380,8 @@ public class DialogTests : World, System.IDisposable
         Assert.Equal(1, PlayerPrefs.GetInt("is_windowed"));
         Assert.True(Host.Tap(menu.transform.Find("Subtitles").gameObject));
         Assert.Equal(1, PlayerPrefs.GetInt("subtitles_on"));
+        Restart();   // the next start has the screen's mode and resolution back
+        Assert.Equal(1280, UnityEngine.Screen.width);
         var again = Object.Instantiate(Host.Prefab("Prefabs/Settings"));
         Host.Frame();
         Assert.True(again.transform.Find("Subtitles").GetComponent<Toggle>().isOn);

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): Application, Screen and Cursor, set by the host.
+// Stand-in for the Unity engine (UnityEngine): Application, Screen and Cursor, set by the host; the screen's mode and
+// resolution are kept in PlayerPrefs, so a start on the same data folder has them back.
 using System;
 using System.IO;
 
@@ -44,19 +45,27 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1080;
         public static int height { get; internal set; } = 1920;
         public static float dpi { get; internal set; } = 401f;
-        public static bool fullScreen { get; set; } = true;
+        static bool s_FullScreen = true;
+        public static bool fullScreen { get => s_FullScreen; set { s_FullScreen = value; PlayerPrefs.SetInt("Screen.fullScreen", value ? 1 : 0); } }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions { get; internal set; } =
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; PlayerPrefs.SetInt("Screen.width", w); PlayerPrefs.SetInt("Screen.height", h); }
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
+        /// <summary>The mode and resolution last set with this data folder.</summary>
+        internal static void Load()
+        {
+            width = PlayerPrefs.GetInt("Screen.width", width);
+            height = PlayerPrefs.GetInt("Screen.height", height);
+            s_FullScreen = PlayerPrefs.GetInt("Screen.fullScreen", 1) == 1;
+        }
 
 #pragma warning disable CA2255 // a new world starts on the default device
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Init() => Host.s_ResetHooks.Add(() => { width = 1080; height = 1920; dpi = 401f; fullScreen = true; });
+        internal static void Init() => Host.s_ResetHooks.Add(() => { width = 1080; height = 1920; dpi = 401f; s_FullScreen = true; });
 #pragma warning restore CA2255
     }
 

@@ -34,8 +34,8 @@ namespace UnityEngine
             return s_Prefabs[path] = p;
         }
 
-        /// <summary>Sets where the game keeps its files (a fresh folder for each test).</summary>
-        public static void SetPersistentDataPath(string path) { Directory.CreateDirectory(path); Application.persistentDataPath = path; }
+        /// <summary>Sets where the game keeps its files (a fresh folder for each test); the screen starts as the game left it there.</summary>
+        public static void SetPersistentDataPath(string path) { Directory.CreateDirectory(path); Application.persistentDataPath = path; Screen.Load(); }
         public static void SetScreen(int width, int height, float dpi) { Screen.width = width; Screen.height = height; Screen.dpi = dpi; }
 
         /// <summary>Loads a registered scene by name, or the first one.</summary>

@@ -209,7 +209,16 @@ namespace UnityEngine.UI
         }
 
         // ---- the screen ----
-        string IScreenText.ScreenText => VisibleText;
+        /// <summary>The text; a toggle's label (on the toggle or its child) shows the check mark first: "[x] " on, "[ ] " off.</summary>
+        string IScreenText.ScreenText
+        {
+            get
+            {
+                var toggle = GetComponent<Toggle>() ?? transform.parent?.GetComponent<Toggle>();
+                if (toggle == null || !toggle.isActiveAndEnabled || VisibleText.Length == 0) return VisibleText;
+                return (toggle.isOn ? "[x] " : "[ ] ") + VisibleText;
+            }
+        }
         /// <summary>Visible: enabled, not transparent (color and cross-fade alpha), under an enabled canvas, not faded out by a canvas group.</summary>
         bool IScreenText.OnScreen
         {
