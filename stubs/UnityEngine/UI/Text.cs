@@ -214,9 +214,10 @@ namespace UnityEngine.UI
         {
             get
             {
+                var text = VisibleText;
                 var toggle = GetComponent<Toggle>() ?? transform.parent?.GetComponent<Toggle>();
-                if (toggle == null || !toggle.isActiveAndEnabled || VisibleText.Length == 0) return VisibleText;
-                return (toggle.isOn ? "[x] " : "[ ] ") + VisibleText;
+                if (toggle == null || !toggle.isActiveAndEnabled || text.Length == 0) return text;
+                return (toggle.isOn ? "[x] " : "[ ] ") + text;
             }
         }
         /// <summary>Visible: enabled, not transparent (color and cross-fade alpha), under an enabled canvas, not faded out by a canvas group.</summary>
