@@ -11,6 +11,9 @@ public abstract class DatabaseEntry {
 	[SerializeField, HideInInspector]
 	private string _id;
 
+	// Unity runs the constructor while it deserializes, where its own Random may not be called.
+	static readonly System.Random _random = new System.Random();
+
 	public DatabaseEntry() {
 		if (_id == null || _id == "") {
 			_id = ReassignID();
@@ -20,7 +23,7 @@ public abstract class DatabaseEntry {
 	public string ReassignID() {
 		// The id has nine random digits. Uniqueness within a database is enforced by its Add, not
 		// here.
-		_id = UnityEngine.Random.Range(100000000, 999999999).ToString();
+		lock (_random) _id = _random.Next(100000000, 999999999).ToString();
 
 		return _id;
 	}
