@@ -9,8 +9,8 @@ public class LevelLoader : SingletonBehaviour, ISaveable
 { // This script is placed in the very first scene, SplashScreen, and remains persistent throughout the entire game.
 
     /// <summary>
-    /// Callbacks queued while a load runs. They are invoked once at the end of LoadSceneSequence
-    /// and then cleared.
+    /// Callbacks queued while a load runs. At the end of LoadSceneSequence they are cleared and
+    /// then invoked once.
     /// </summary>
     private static event MessageDelegate onAfterLoad;
 
@@ -60,7 +60,8 @@ public class LevelLoader : SingletonBehaviour, ISaveable
     }
 
     /// <summary>
-    /// True from the start of a load sequence until just before the queued callbacks run.
+    /// True from the start of a load sequence until just before the queued callbacks run, or until
+    /// StopCurrentLoad stops it.
     /// </summary>
     public bool isLoading
     {
@@ -308,8 +309,10 @@ public class LevelLoader : SingletonBehaviour, ISaveable
 
         if (onAfterLoad != null)
         {
-            onAfterLoad();
+            // Cleared before the calls, so a callback queued by a load one of them starts stays queued.
+            MessageDelegate afterLoad = onAfterLoad;
             onAfterLoad = null;
+            afterLoad();
         }
 
         Debug.Log("DONE LOADING!");
@@ -321,6 +324,7 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         {
             StopCoroutine(_currentLoad);
             _currentLoad = null;
+            _blockLoadCalls = false;   // callbacks already queued run after the next load
         }
     }
 

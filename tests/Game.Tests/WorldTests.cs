@@ -93,6 +93,13 @@ public class WorldTests : World
 
         Place(new Vector3(11.5f, 0, 1));
         Assert.True(Flag("compound_entered"));
+
+        // Reading an entry back draws nothing from the engine's generator, which the engine forbids there.
+        UnityEngine.Random.InitState(3);
+        float next = UnityEngine.Random.value;
+        UnityEngine.Random.InitState(3);
+        Assert.Equal("7", JsonUtility.FromJson<TriggerEntry>("{\"_id\":\"7\"}").id);
+        Assert.Equal(next, UnityEngine.Random.value);
     }
 
     [Fact]
@@ -141,6 +148,16 @@ public class WorldTests : World
         Assert.True(Vector3.Distance(new Vector3(18, 0, 1), PlayerCharacter.main.transform.position) < 0.01f);
         var save = File.ReadAllText(SaveUtility.GetSaveFilePath("_velvezo_default"));
         Assert.Contains("Ledge", save);
+
+        // A load stopped halfway is no longer loading: pause works, and later after-load calls run at once.
+        LevelLoader.main.LoadLevel("Level1", "default");
+        Host.Run(1);
+        Assert.True(LevelLoader.main.isLoading);
+        LevelLoader.main.StopCurrentLoad();
+        Assert.False(LevelLoader.main.isLoading);
+        bool ran = false;
+        LevelLoader.ExecuteAfterLoad(() => ran = true);
+        Assert.True(ran);
     }
 
     [Fact]
