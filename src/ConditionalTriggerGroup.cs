@@ -18,7 +18,7 @@ public class ConditionalTriggerGroup : MonoBehaviour
 	/// </summary>
 	void Awake()
 	{
-		bool isTrue = condition.isTrue;
+		bool isTrue = testMode == TestMode.None ? condition.isTrue : testMode == TestMode.ForceOn;
 
 		gameObject.SetActive(isTrue);
 	}

@@ -71,7 +71,7 @@ public abstract class SingletonBehaviour : MonoBehaviour {
 		gameObject.hideFlags = HideFlags.None;
 	}
 	protected void Hide() {
-		gameObject.hideFlags = HideFlags.None;
+		gameObject.hideFlags = HideFlags.HideInHierarchy;
 	}
 
 }
