@@ -196,9 +196,12 @@ namespace VelveZo.Navigation2D
         #endregion
 
         #region Interpolation Data
+        /// <summary>
+        /// Three linked nodes with no face over them are no surface: Blocked.
+        /// </summary>
         public NavMeshSurfaceType EvaluateFaceSurfaceType(NavMesh2DNode node1, NavMesh2DNode node2, NavMesh2DNode node3)
         {
-            return GetFaceForNodes(node1, node2, node3).surfaceType;
+            return GetFaceForNodes(node1, node2, node3)?.surfaceType ?? NavMeshSurfaceType.Blocked;
         }
 
         /// <summary>
