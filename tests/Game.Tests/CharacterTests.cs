@@ -50,6 +50,10 @@ public class CharacterTests : World
         // Three linked nodes with no face over them match no surface filter.
         nav.GetNode(0).AddLink(nav.GetNode(16), NavMeshSurfaceType.Normal);
         Assert.Equal(nav.GetNode(1), nav.FindThirdNode(nav.GetNode(0), nav.GetNode(2), new Vector3(0, 0, 1), Vector3.left, NavMeshSurfaceType.Normal));
+        // Without transitions the agent stays on the ground at the gap, not on the jump link.
+        player.agentRef.Place(new Vector3(1, 0, 0.5f), NavMeshSurfaceType.Any, true);
+        player.agentRef.SetPositionFromCurrent(new Vector3(14, 0, 0), NavMeshSurfaceType.Any, true, false);
+        Assert.Equal(12f, player.agentRef.currentPos.x, 2);
         var gate = Object.FindObjectOfType<NavMeshTypeSwitch>();
         StaticScriptCommands.SetNavType(gate, NavMeshSurfaceType.Blocked);
         StaticScriptCommands.SetNavJumpType(gate, 5, 6);

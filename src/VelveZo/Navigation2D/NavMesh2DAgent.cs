@@ -179,8 +179,9 @@ namespace VelveZo.Navigation2D
         {
             if (navMesh != null)
             {
-                // Allows one retry stage when the target leaves the current link or face.
-                var newPos = navMesh.SamplePositionFromOldPosition(_currentPosData, position, surfaceAllowed, _projectionDir, true, allowAdjust);
+                // With transitions allowed, one retry stage when the target leaves the current link
+                // or face; without, the position stays clamped to it.
+                var newPos = navMesh.SamplePositionFromOldPosition(_currentPosData, position, surfaceAllowed, _projectionDir, allowTransitions, allowAdjust);
 
                 _currentPosData = newPos;
 
