@@ -47,6 +47,9 @@ public class CharacterTests : World
         var navigator = new NavMesh2DNavigator(nav);
         navigator.SetPathFromTo(nav.SamplePosition(new Vector3(1, 0, 1)), nav.SamplePosition(new Vector3(11, 0, 1)));
         Assert.True(navigator.isPathSet);
+        navigator.ClearPath();
+        navigator.UpdatePathHead(nav.SamplePosition(new Vector3(2, 0, 1)));
+        Assert.False(navigator.isPathSet);
         // Three linked nodes with no face over them match no surface filter.
         nav.GetNode(0).AddLink(nav.GetNode(16), NavMeshSurfaceType.Normal);
         Assert.Equal(nav.GetNode(1), nav.FindThirdNode(nav.GetNode(0), nav.GetNode(2), new Vector3(0, 0, 1), Vector3.left, NavMeshSurfaceType.Normal));

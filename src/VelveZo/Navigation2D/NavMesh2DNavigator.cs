@@ -172,8 +172,7 @@ namespace VelveZo.Navigation2D
 
 		public void UpdatePathHead(NavMeshPositionData position)
 		{
-			// This sets the flag to true, so the check below always passes.
-			_isPathSet = true;
+			// After ClearPath the flag stays false and the head is left as it is.
 			if (_isPathSet)
 			{
 				if (position.IsSameConstructAs(_targetPos))
@@ -247,6 +246,7 @@ namespace VelveZo.Navigation2D
 				{
 					_targetPos = target;
 					_rawPath.Clear();
+					UpdateDistance();
 				}
 				else if (_rawPath.Count > 1 && target.IsSameConstructAs(_rawPath[_rawPath.Count - 2]))
 				{
