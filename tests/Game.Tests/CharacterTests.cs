@@ -50,7 +50,7 @@ public class CharacterTests : World
         navigator.ClearPath();
         navigator.UpdatePathHead(nav.SamplePosition(new Vector3(2, 0, 1)));
         Assert.False(navigator.isPathSet);
-        // Three linked nodes with no face over them match no surface filter.
+        // Three linked nodes with no face over them are no Normal surface.
         nav.GetNode(0).AddLink(nav.GetNode(16), NavMeshSurfaceType.Normal);
         Assert.Equal(nav.GetNode(1), nav.FindThirdNode(nav.GetNode(0), nav.GetNode(2), new Vector3(0, 0, 1), Vector3.left, NavMeshSurfaceType.Normal));
         // Without transitions the agent stays on the ground at the gap, not on the jump link.
