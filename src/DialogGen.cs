@@ -46,8 +46,8 @@ public class DialogGen : MonoBehaviour
 		// Only the first IGoogle2uDB component on this object is read; any others are ignored.
 		sdb = this.gameObject.GetComponents<IGoogle2uDB>()[0];
 
-		// Only QueueNode, QueueChoiceAndWait and SetFlag command nodes are removed here. If and
-		// GetFlag nodes made by earlier builds stay in the graph.
+		// The QueueNode, QueueChoiceAndWait, SetFlag and GetFlag command nodes and the If nodes of
+		// earlier builds are removed here.
 		ClearScript(script);		// Clears the ONLY work we've written
 
 		//clear reference lists for multi-row build up
@@ -87,8 +87,8 @@ public class DialogGen : MonoBehaviour
 
 			GetJumps(rowTracker);											// store all valid jumps so GenerateChoiceConnections
 			
-			// A Response row that has no Choice row adds nothing to choNodes or setFlagNodes, so
-			// later rows would be indexed out of step with rowTracker.
+			// A Response row that has no Choice row adds empty rows to choNodes and setFlagNodes, so
+			// later rows stay in step with rowTracker.
 			if( sdb.GetGenRow("Choice_" + rowTracker) != null )	// IF THERE IS A CHOICE ROW
 			{
 				GetChoices(rowTracker);										// store all valid Choices
@@ -99,6 +99,7 @@ public class DialogGen : MonoBehaviour
 				
 				GenerateSetFlags();											// create setflag nodes
 			}
+			else { choNodes.Add( new List<GraphNode>() ); setFlagNodes.Add( new List<GraphNode>() ); }
 
 			rowTracker++;
 		}
@@ -113,9 +114,10 @@ public class DialogGen : MonoBehaviour
 
 		_set = sdb.GetGenRow("Response_" + i);							// copies the row of attributes into _set
 
-		// Columns are read from Set_1 upward until the first empty list, so a gap ends the row. A
-		// blank cell has to be written as "X" to keep the columns after it.
-		for( int a = 1; _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
+		// Columns are read from Set_1 upward until the first empty list or the missing column after
+		// the last, so a gap ends the row. A blank cell has to be written as "X" to keep the columns
+		// after it.
+		for( int a = 1; _set.GetStringList("Set_" + a) != null && _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
 		{
 			// The "X" is swapped for an empty string in the row data itself, and later code treats
 			// empty messages and keys as placeholders that get no links.
@@ -137,7 +139,7 @@ public class DialogGen : MonoBehaviour
 
 		// The loop runs as many times as the current Response row has Set_ columns, so the Jump
 		// row needs at least that many columns. It uses _set, so it must run after GetResponses.
-		for( int a = 1; _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
+		for( int a = 1; _set.GetStringList("Set_" + a) != null && _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
 		{
 			Jumps[i - 1].Add( _jumps.GetStringList("Set_" + a)[0] );	// adds string to the Jumps so we can use the Jump data on Choice nodes
 		}
@@ -170,7 +172,7 @@ public class DialogGen : MonoBehaviour
 
 		_set = sdb.GetGenRow("SetFlag_" + i);							// copies the row of attributes into _set
 
-		for( int a = 1; _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
+		for( int a = 1; _set.GetStringList("Set_" + a) != null && _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
 		{
 			if( _set.GetStringList("Set_" + a)[0] == "X" )				// if the Set is "X", as agreed upon in GoogleSDB
 			{
@@ -252,6 +254,7 @@ public class DialogGen : MonoBehaviour
 	{
 		for( int a = 0; a < resNodes.Count; a++ )						// iterates through rows
 		{
+			if( choNodes[a].Count == 0 ) continue;						// no choice node leads into this row
 
 			
 			for( int b = 0; b < resNodes[a].Count; b++ )				// iterates through every response in row
@@ -312,7 +315,8 @@ public class DialogGen : MonoBehaviour
 				{
 					// connect the choice node to the response's next port
 					
-					choNodes[i][0].GetPort("Last").AddConnection( resNodes[i - 1][a].GetPort("Next") );
+					if( choNodes[i].Count > 0 )					// a row without a Choice row ends here
+						choNodes[i][0].GetPort("Last").AddConnection( resNodes[i - 1][a].GetPort("Next") );
 					
 					// goal here is that if.last points to response[1].next
 				}
@@ -582,11 +586,13 @@ public class DialogGen : MonoBehaviour
 				ScriptCommandNodeContent scn = (gn.content as ScriptCommandNodeContent);
 				if( scn.commandName == "QueueNode" || 
 				   scn.commandName == "QueueChoiceAndWait" ||
-				   scn.commandName == "SetFlag")
+				   scn.commandName == "SetFlag" ||
+				   scn.commandName == "GetFlag")
 				{
 					deletes.Add(gn);
 				}
 			}
+			else if( gn.content.GetType() == typeof( IfNodeContent ) ) deletes.Add(gn);
 			
 		}
 		

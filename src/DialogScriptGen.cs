@@ -255,6 +255,7 @@ public class DialogScriptGen : MonoBehaviour
         lastPos = script.entryNode.position;
         nextPos.Set(300, 100);
         idleCounter = 0;
+        inIdle = false;
     }
 
     void CreateIdle(DialogScriptLine dsl)
@@ -495,7 +496,7 @@ public class DialogScriptGen : MonoBehaviour
             if (g.content.GetType() == typeof(ScriptCommandNodeContent))
             {
                 ScriptCommandNodeContent c = g.content as ScriptCommandNodeContent;
-                if (c.commandName == "QueueNode" || c.commandName == "QueueChoiceAndWait" || c.commandName == "RunScript" || c.commandName == "SetFlag" || c.commandName == "GetFlag" || c.commandName == "RunScript")
+                if (c.commandName == "QueueNode" || c.commandName == "QueueChoiceAndWait" || c.commandName == "RunScript" || c.commandName == "SetFlag" || c.commandName == "GetFlag" || c.commandName == "RunScript" || c.commandName == "QueuePhotoRequestAndWait")
                 {
                     nodesToRemove.Add(g);
                 }

@@ -581,6 +581,38 @@ public class DialogTests : World, System.IDisposable
         go.AddComponent<DialogGen>().CreateScript();
         var flag = script.graph.Cast<GraphNode>().Select(n => n.content).OfType<ScriptCommandNodeContent>().Single(c => c.commandName == "SetFlag");
         Assert.Equal("Next_B", flag.nodeRef.GetPort("Last").mainConnection.name);
+
+        // Rows filling every column (the plug-in gives null past the last) and a Response row without a Choice row.
+        var full = new GameObject("Full");
+        full.AddComponent<Script>().CreateEntryNode();
+        full.AddComponent<NarrowSheet>().csv = new TextAsset("Name,Set_1,Set_2,Set_3\nResponse_1,Hi,,\nJump_1,X,,\nResponse_2,A,B,C\nJump_2,X,X,X\n"
+            + "Choice_2,Yes,No,Maybe\nSetFlag_2,a,b,c\nResponse_3,Great!,Oh.,Hmm.\nJump_3,X,X,X\n");
+        full.AddComponent<DialogGen>().CreateScript();
+        var nodes = full.GetComponent<Script>().graph.Cast<GraphNode>().Select(n => n.content).OfType<ScriptCommandNodeContent>().ToList();
+        var choice = nodes.Single(c => c.commandName == "QueueChoiceAndWait").nodeRef;
+        var hmm = nodes.Single(c => c.command.GetParameter("message")?.value as string == "Hmm.").nodeRef;
+        var flagC = nodes.Single(c => c.command.GetParameter("key")?.value as string == "Ben-c").nodeRef;
+        Assert.Equal((7, 3, 3), (nodes.Count(c => c.commandName == "QueueNode"), nodes.Count(c => c.commandName == "SetFlag"), choice.GetPort("Last").connectionCount));
+        Assert.Equal((choice, "Next_C", "Next_C"), (hmm.GetPort("Last").mainConnection.selfNode, hmm.GetPort("Last").mainConnection.name, flagC.GetPort("Last").mainConnection.name));
+    }
+
+    // A sheet as the plug-in reads it: a column past Set_3 does not exist.
+    class NarrowSheet : MonoBehaviour, IGoogle2uDB
+    {
+        public TextAsset csv;
+        Google2uCsvSheet sheet;
+        public IGoogle2uRow GetGenRow(string name)
+        {
+            if (sheet == null) sheet = new GameObject("Csv").AddComponent<Google2uCsvSheet>();
+            sheet.csv = csv;
+            var row = sheet.GetGenRow(name);
+            return row == null ? null : new Row { row = row };
+        }
+        class Row : IGoogle2uRow
+        {
+            public IGoogle2uRow row;
+            public List<string> GetStringList(string col) => int.Parse(col.Substring(4)) > 3 ? null : row.GetStringList(col);
+        }
     }
 
     [Fact]
@@ -605,5 +637,11 @@ public class DialogTests : World, System.IDisposable
         Assert.False(Logged("Hello!"));
         Reply("Option3");
         Until(() => GlobalVariableManager.main.GetFlag("met_ben") && !opening.isBusy);
+
+        // After an idle section, a jump-in line moves the choice that follows into the jumped-in script.
+        go.GetComponent<DialogScript>().ParseLines("BEN: Hi\nIDLE-\nBEN: Still there?\nJUMP IN-Later\n1) Yes\n2) No\n3) Hm\n");
+        gen.CreateScript(go);
+        var later = go.transform.Find("Ben_Later").GetComponent<Script>().graph.Cast<GraphNode>().Select(n => n.content);
+        Assert.Single(later.OfType<ScriptCommandNodeContent>(), c => c.commandName == "QueueChoiceAndWait");
     }
 }
