@@ -21,6 +21,12 @@ public class SerializableGraph : IEnumerable, ISerializationCallbackReceiver
 	/// </summary>
 	private Dictionary<int, GraphNode> _nodeLibrary = new Dictionary<int, GraphNode>();
 
+	/// <summary>
+	/// Set while the last OnAfterDeserialize failed, so the saved list is not overwritten with the
+	/// nodes loaded before the failure.
+	/// </summary>
+	private bool _loadFailed;
+
 
 	public SerializableGraph() {
 		//pass
@@ -48,9 +54,10 @@ public class SerializableGraph : IEnumerable, ISerializationCallbackReceiver
 
 	/// <summary>
 	/// Unity calls this before saving. Each node becomes one JSON string, in dictionary enumeration
-	/// order.
+	/// order. A graph that failed to load keeps its saved list.
 	/// </summary>
 	public void OnBeforeSerialize() {
+		if (_loadFailed) return;
 		var serializableNodes = new List<String>();
 		foreach (var node in _nodeLibrary.Values)
 		{
@@ -65,6 +72,7 @@ public class SerializableGraph : IEnumerable, ISerializationCallbackReceiver
 			// Two passes: every node is added first, then connections are resolved, since a link
 			// may point to a node later in the list.
 			_nodeLibrary.Clear();
+			_loadFailed = false;
 		
 			foreach (String serializedNode in _serializedGraphList) {
 				GraphNode node = new GraphNode(this);
@@ -80,7 +88,8 @@ public class SerializableGraph : IEnumerable, ISerializationCallbackReceiver
 
 		} catch(Exception e) {
 			// An exception stops the remaining nodes and connections, and the nodes already added
-			// stay in the library.
+			// stay in the library; the saved list is kept until a load succeeds.
+			_loadFailed = true;
 			UnityEngine.Debug.LogError("Error deserializing graph. Graph will not be saved until correctly deserialized.\n\n" +
 			e.Message + "\n\n" + e.StackTrace);
 		}

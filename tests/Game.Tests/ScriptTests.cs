@@ -327,6 +327,12 @@ public class ScriptTests : World
         var loaded = Assert.IsType<CameraNodeParallax>(Assert.Single(rigCopy.nodes));
         Assert.Equal((2f, 1f, false), (loaded.scaleX, loaded.scaleY, loaded.enabled));
         Assert.Same(rigCopy.transform.Find("Center"), loaded.centerPoint);
+
+        // A graph that fails to load keeps its saved nodes when it is saved again.
+        var json = JsonUtility.ToJson(s.graph);
+        json = json.Insert(json.IndexOf('[') + 1, "\"{\",");
+        var broken = JsonUtility.FromJson<SerializableGraph>(json);
+        Assert.Equal(json, JsonUtility.ToJson(broken));
     }
 
     [Fact]
@@ -386,6 +392,7 @@ public class ScriptTests : World
         Assert.Equal("Return", Ports(Cmd(s, "Integer", 2)));
         Assert.Equal("Last,Next,a,b,Return", Ports(Cmd(s, "DistanceBetween")));
         Assert.Equal("Last,Next,channel,soft", Ports(Cmd(s, "StopScriptsOnChannel")));
+        Assert.Equal(typeof(List<int>), Parameter.CreateDefaultParameter("ids", typeof(int[])).rawValueType);
         Assert.Throws<System.ArgumentException>(() => new ScriptCommandNodeContent().InitWithCommand("NoSuchCommand", s.serializedObjects));
     }
 
@@ -421,6 +428,7 @@ public class ScriptTests : World
         Chain(shortWait, Cmd(s, "IncrementInteger", "visits", 1));
         s.RunParallelFromNode(longWait.id);
         s.RunParallelFromNode(shortWait.id);
+        Assert.Equal(longWait.id + "," + shortWait.id + ",", s.SaveState());
         Host.Run(1.1f);
         Assert.True(s.isBusy);
         Host.Run(1f);

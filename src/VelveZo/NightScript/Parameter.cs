@@ -51,9 +51,9 @@ namespace VelveZo.NightScript
 			}
 			set
 			{
-				// Values not assignable to rawValueType are ignored without notice. Setting null
-				// throws from value.GetType().
-				if(rawValueType.IsAssignableFrom(value.GetType())) {
+				// Values not assignable to rawValueType are ignored without notice. Null clears a
+				// value of a reference type.
+				if(value == null ? !rawValueType.IsValueType : rawValueType.IsAssignableFrom(value.GetType())) {
 					_value = value;
 				}
 			}
@@ -136,9 +136,9 @@ namespace VelveZo.NightScript
 			}
 			else if (typeof(System.Collections.IList).IsAssignableFrom(paramType))
 			{
-				// Expects a generic list type; the element type is the first generic argument,
-				// e.g. int for List<int>.
-				ListParameter par = new ListParameter(pName, null, paramType.GetGenericArguments()[0]);
+				// The element type is an array's element type or a generic list's first generic
+				// argument, e.g. int for int[] and List<int>.
+				ListParameter par = new ListParameter(pName, null, paramType.IsArray ? paramType.GetElementType() : paramType.GetGenericArguments()[0]);
 				return par;
 			}
 			else if (typeof(System.Enum).IsAssignableFrom(paramType))

@@ -120,7 +120,7 @@ namespace VelveZo.NightScript {
         }
 
         private void OnDestroy () {
-            _allScripts.Remove(scriptID);
+            if (GetScript(scriptID) == this) _allScripts.Remove(scriptID);
         }
 
         private void OnValidate () {
@@ -200,12 +200,12 @@ namespace VelveZo.NightScript {
             RunFromNode(entryNode);
         }
 
-        // Returns a comma separated list of the queued node ids
+        // Returns a comma separated list of the running command node ids
         public string SaveState () {
             var state = string.Empty;
-            foreach (var t in _threadQueue) {
-                // Writes each id followed by a comma, e.g. "12,40,". Only threads still in
-                // _threadQueue are written, meaning loaded but not yet run.
+            foreach (var t in _currentThreads) {
+                // Writes each id followed by a comma, e.g. "12,40,". Every thread still in
+                // _currentThreads is written, running or paused.
                 state += t.nodeContentRef.nodeRef.id + ",";
             }
             return state;
