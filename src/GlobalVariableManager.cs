@@ -110,7 +110,7 @@ public class GlobalVariableManager : SingletonAsset, ISerializationCallbackRecei
 
         // When the name is missing or the type does not match, an error is logged and def is
         // returned.
-        if (param != null && param.value.GetType().IsAssignableFrom(typeof(T)))
+        if (param != null && typeof(T).IsAssignableFrom(param.value.GetType()))
         {
             return (T)param.value;
         }

@@ -247,12 +247,12 @@ public class GraphNode
 			_position = new Vector2(posX, posY);
 
 			// The lookup order is: "VelveZo.NightScript." plus the name, then
-			// "VelveZo.NightScript.Editor" joined with no dot, then the bare stored name. A plain
+			// "VelveZo.NightScript.Editor." plus the name, then the bare stored name. A plain
 			// name passed to Type.GetType is only searched in the calling assembly and mscorlib.
 			Type nodeContentType = System.Type.GetType("VelveZo.NightScript." + (string)dict["_type"]);
 
 			if(nodeContentType == null) {
-				nodeContentType = System.Type.GetType("VelveZo.NightScript.Editor" + (string)dict["_type"]);
+				nodeContentType = System.Type.GetType("VelveZo.NightScript.Editor." + (string)dict["_type"]);
 			}
 
 			//Because nightscript now treats events and vars like normal nodes,
@@ -300,7 +300,8 @@ public class GraphNode
 		Dictionary<string, object> dict =
 			(Dictionary<string, object>)MiniJSON.Json.Deserialize(_serializedJSON);
 
-		List<object> portList = (List<object>)dict["_ports"];
+		// A node loaded from empty JSON has no saved ports.
+		List<object> portList = dict.ContainsKey("_ports") ? (List<object>)dict["_ports"] : new List<object>();
 		foreach(object p in portList) {
 			Dictionary<string, object> portDict = (Dictionary<string, object>)p;
 			string portName = (string)portDict["name"];

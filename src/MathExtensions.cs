@@ -128,7 +128,7 @@ public static class MathExtensions
 		}
 		else if(obj.GetType() == typeof(int) || obj.GetType() == typeof(long))
 		{
-			return (int)((long)obj);
+			return (long)obj;
 		}
 		else if(obj.GetType() == typeof(double))
 		{
