@@ -105,9 +105,10 @@ public class Actor : MonoBehaviour
 
     void OnDestroy()
     {
-        // Removes by name, which also removes a different actor registered later under the same
-        // name.
-        _allActors.Remove(actorName);
+        // Removes by name only while this actor is the one registered, so a later actor under the
+        // same name stays reachable.
+        if (_allActors.TryGetValue(actorName, out Actor registered) && (object)registered == this)
+            _allActors.Remove(actorName);
     }
 
     protected virtual void LateUpdate()
@@ -181,9 +182,9 @@ public class Actor : MonoBehaviour
             _currentLookAt = LookAtLerp(_head, _currentLookAt, _head.position + transform.forward.normalized * 3f, Time.deltaTime * Mathf.Clamp(distToLookPos / 4f, .1f, 1f));
         }
 
-        // This runs after the block above, so a target beyond the look limits but past the
-        // one-unit floor still gets its position and weight set here.
-        if (_targetLookAt != null && ShouldUpdateLookPos(_head, _targetLookAt.position))
+        // A target within the look limits and past the one-unit floor also gets its look
+        // position moved toward it here.
+        if (_targetLookAt != null && ShouldLookAt(_head, _targetLookAt.position) && ShouldUpdateLookPos(_head, _targetLookAt.position))
         {
             float distToTarget = (_targetLookAt.position - _head.position).magnitude;
 

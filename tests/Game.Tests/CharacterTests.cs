@@ -176,6 +176,15 @@ public class CharacterTests : World
         StaticScriptCommands.UnparentCharacter(CompanionID);
         Host.Frame();
         Assert.True(spawned.transform.parent == null && spawned.agentRef.enabled);
+
+        // A target beyond ten units is not looked at; a later actor of the same name outlives the earlier.
+        StaticScriptCommands.LookAt(CompanionID, Locator(30, 1, Vector3.left));
+        Host.Run(1f);
+        Assert.Equal(0f, Host.AnimatorLookAt(Anim(spawned)).weight);
+        var twin = Object.Instantiate(spawned.gameObject).GetComponent<Actor>();
+        Object.Destroy(spawned.gameObject);
+        Host.Frame();
+        Assert.Same(twin, Actor.GetActorWithName("Companion"));
     }
 
     [Fact]
