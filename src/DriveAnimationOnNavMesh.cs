@@ -276,8 +276,9 @@ public class DriveAnimationOnNavMesh : StateMachineBehaviour
                 else
                 {
                     // Slope angle scaled so 45 degrees maps to 1; e.g. rise 0.5 over move 1 gives
-                    // asin(0.5)/pi*4 ≈ 0.67, then clamped to ±1.
-                    float horInclineTarget = Mathf.Asin(difference.y / testMove.magnitude) / Mathf.PI * 4f;
+                    // asin(0.5)/pi*4 ≈ 0.67, then clamped to ±1. A rise larger than the move counts
+                    // as vertical.
+                    float horInclineTarget = Mathf.Asin(Mathf.Clamp(difference.y / testMove.magnitude, -1f, 1f)) / Mathf.PI * 4f;
                     float horInclineDamp = Mathf.Lerp(animator.GetFloat("Incline"), horInclineTarget, Time.deltaTime * 12f);
                     animator.SetFloat("Incline", Mathf.Clamp(horInclineDamp, -1f, 1f));
                 }

@@ -133,6 +133,15 @@ public class CharacterTests : World
         Assert.True(In(player, "TurnAround"));
         Host.Run(0.6f);
         Assert.True(player.transform.forward.x > 0.9f && In(player, "Locomotion"));
+
+        // Stopping halfway up the wall: the root motion still rises more than the slowing move.
+        Host.KeyUp(KeyCode.RightArrow);
+        player.agentRef.Place(new Vector3(9, 0, 1.5f), NavMeshSurfaceType.Any);
+        Host.KeyDown(KeyCode.Space); Host.KeyDown(KeyCode.W);
+        Assert.True(Within(3f, () => player.transform.position.y > 0.8f));
+        Host.KeyUp(KeyCode.W);
+        Host.Run(0.5f);
+        Assert.False(float.IsNaN(Anim(player).GetFloat("Incline")));
     }
 
     [Fact]
