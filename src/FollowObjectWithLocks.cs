@@ -25,11 +25,11 @@ public class FollowObjectWithLocks : MonoBehaviour
             {
                 followPos = new Vector3(0, followPos.y, followPos.z);
             }
-            else if(lockY == true)
+            if(lockY == true)
             {
                 followPos = new Vector3(followPos.x, 0, followPos.z);
             }
-            else if(lockZ == true)
+            if(lockZ == true)
             {
                 followPos = new Vector3(followPos.x, followPos.y, 0);
             }

@@ -106,12 +106,12 @@ public class GlowingObject : MonoBehaviour {
     }
 
     /// <summary>
-    /// When constantUpdate is on, the value is written again whenever it differs from the last one
-    /// pushed, so objects that reactivate pick up the current glow.
+    /// When constantUpdate is on, the value is written again every frame, so objects that
+    /// reactivate pick up the current glow.
     /// </summary>
     void LateUpdate()
     {
-        if (constantUpdate && _intensity != _internalIntensity)
+        if (constantUpdate)
         {
             _internalIntensity = _intensity;
             SetIntesity(_intensity, true);

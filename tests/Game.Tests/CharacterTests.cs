@@ -413,6 +413,19 @@ public class CharacterTests : World
         Run(StaticScriptCommands.FadeGlowingObject(glow, 1f, 0.5f));
         Host.Run(1f);
         Assert.Equal(1f, box.GetComponent<MeshRenderer>().material.GetFloat("_Intensity"));
+        // With constantUpdate, a child off while the glow changed takes it up when it comes back.
+        var bulb = new GameObject("Bulb").AddComponent<MeshRenderer>();
+        bulb.sharedMaterial = new Material(Shader.Find("Glow"));
+        var lamp = new GameObject("Lamp");
+        bulb.transform.SetParent(lamp.transform);
+        var lampGlow = lamp.AddComponent<GlowingObject>();
+        lampGlow.constantUpdate = true;
+        bulb.gameObject.SetActive(false);
+        lampGlow.intensity = 2f;
+        Host.Frame();
+        bulb.gameObject.SetActive(true);
+        Host.Frame();
+        Assert.Equal(2f, bulb.material.GetFloat("_Intensity"));
         Host.AddPersistentListener(mouse.onHoverEnd, light, "set_enabled", true);
         StaticScriptCommands.EnableCollider(box, false);
         Host.Frame();
@@ -438,10 +451,14 @@ public class CharacterTests : World
         var locked = new GameObject("Locked").AddComponent<FollowObjectWithLocks>();
         locked.obj = head;
         locked.lockY = true;
+        var twoLocks = new GameObject("TwoLocks").AddComponent<FollowObjectWithLocks>();
+        twoLocks.obj = head;
+        twoLocks.lockX = twoLocks.lockZ = true;
         Host.Frame();
         Assert.Equal(companion.transform.position + Vector3.up, follower.transform.position);
         Assert.Equal(head.position, byId.transform.position);
         Assert.Equal(0f, (new Vector3(head.position.x, 0, head.position.z) - locked.transform.position).magnitude, 3);
+        Assert.Equal(new Vector3(0, head.position.y, 0), twoLocks.transform.position);
 
         var sign = Host.Find("Level/Sign").GetComponent<Interactable>();
         player.transform.position = sign.transform.position + Vector3.left;
