@@ -87,8 +87,8 @@ public class StateMachine
 	public void Update(float delta)
 	{
 		// A Stack enumerates from the top, so updates run downward until they reach a state that
-		// pauses the ones beneath it.
-		foreach (var state in _states)
+		// pauses the ones beneath it. A copy is walked, so a state may push or remove states here.
+		foreach (var state in _states.ToArray())
 		{
 			if (state.isActive)
 			{

@@ -441,6 +441,18 @@ public class ScriptTests : World
         Assert.True(Logged("Entry node 'nowhere' was not found!", LogType.Error));
         Assert.True(Logged("Tried setting bookmark to 'here' but the script is not assigned to a channel!", LogType.Error));
         Assert.Empty(Host.Exceptions);
+
+        // A state machine's state may push another while it updates.
+        var machine = new StateMachine();
+        machine.PushState(new Pusher());
+        machine.Update(0.1f);
+        Assert.IsNotType<Pusher>(machine.currentTopState);
+    }
+
+    sealed class Pusher : State
+    {
+        public override bool pausePrevious => false;
+        protected override void OnUpdate(float delta) => _stateMachine.PushState(new State());
     }
 
     [Fact]
