@@ -71,7 +71,7 @@ public class MatchTargetAnimState : StateMachineBehaviour
         
         foreach (MatchTiming matchTiming in altTimings)
         {
-            // A timing entry whose prefab equals the animator's Actor overrides defaults; the last
+            // A timing entry whose scene actor is the animator's Actor overrides defaults; the last
             // match wins.
             Actor actor = CharacterDatabase.main.GetEntry(matchTiming.characterID).runtimeActor;
             if (actor != null)
