@@ -143,6 +143,15 @@ public class CharacterTests : World
         Assert.True(In(player, "TurnAround"));
         Host.Run(0.6f);
         Assert.True(player.transform.forward.x > 0.9f && In(player, "Locomotion"));
+
+        // Stopping halfway up the wall: the root motion still rises more than the slowing move.
+        Host.KeyUp(KeyCode.RightArrow);
+        player.agentRef.Place(new Vector3(9, 0, 1.5f), NavMeshSurfaceType.Any);
+        Host.KeyDown(KeyCode.Space); Host.KeyDown(KeyCode.W);
+        Assert.True(Within(3f, () => player.transform.position.y > 0.8f));
+        Host.KeyUp(KeyCode.W);
+        Host.Run(0.5f);
+        Assert.False(float.IsNaN(Anim(player).GetFloat("Incline")));
     }
 
     [Fact]
@@ -186,6 +195,15 @@ public class CharacterTests : World
         StaticScriptCommands.UnparentCharacter(CompanionID);
         Host.Frame();
         Assert.True(spawned.transform.parent == null && spawned.agentRef.enabled);
+
+        // A target beyond ten units is not looked at; a later actor of the same name outlives the earlier.
+        StaticScriptCommands.LookAt(CompanionID, Locator(30, 1, Vector3.left));
+        Host.Run(1f);
+        Assert.Equal(0f, Host.AnimatorLookAt(Anim(spawned)).weight);
+        var twin = Object.Instantiate(spawned.gameObject).GetComponent<Actor>();
+        Object.Destroy(spawned.gameObject);
+        Host.Frame();
+        Assert.Same(twin, Actor.GetActorWithName("Companion"));
     }
 
     [Fact]
@@ -405,6 +423,19 @@ public class CharacterTests : World
         Run(StaticScriptCommands.FadeGlowingObject(glow, 1f, 0.5f));
         Host.Run(1f);
         Assert.Equal(1f, box.GetComponent<MeshRenderer>().material.GetFloat("_Intensity"));
+        // With constantUpdate, a child off while the glow changed takes it up when it comes back.
+        var bulb = new GameObject("Bulb").AddComponent<MeshRenderer>();
+        bulb.sharedMaterial = new Material(Shader.Find("Glow"));
+        var lamp = new GameObject("Lamp");
+        bulb.transform.SetParent(lamp.transform);
+        var lampGlow = lamp.AddComponent<GlowingObject>();
+        lampGlow.constantUpdate = true;
+        bulb.gameObject.SetActive(false);
+        lampGlow.intensity = 2f;
+        Host.Frame();
+        bulb.gameObject.SetActive(true);
+        Host.Frame();
+        Assert.Equal(2f, bulb.material.GetFloat("_Intensity"));
         Host.AddPersistentListener(mouse.onHoverEnd, light, "set_enabled", true);
         StaticScriptCommands.EnableCollider(box, false);
         Host.Frame();
@@ -430,10 +461,14 @@ public class CharacterTests : World
         var locked = new GameObject("Locked").AddComponent<FollowObjectWithLocks>();
         locked.obj = head;
         locked.lockY = true;
+        var twoLocks = new GameObject("TwoLocks").AddComponent<FollowObjectWithLocks>();
+        twoLocks.obj = head;
+        twoLocks.lockX = twoLocks.lockZ = true;
         Host.Frame();
         Assert.Equal(companion.transform.position + Vector3.up, follower.transform.position);
         Assert.Equal(head.position, byId.transform.position);
         Assert.Equal(0f, (new Vector3(head.position.x, 0, head.position.z) - locked.transform.position).magnitude, 3);
+        Assert.Equal(new Vector3(0, head.position.y, 0), twoLocks.transform.position);
 
         var sign = Host.Find("Level/Sign").GetComponent<Interactable>();
         player.transform.position = sign.transform.position + Vector3.left;
