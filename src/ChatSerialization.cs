@@ -25,13 +25,13 @@ public class RecordedChatMessage : ISerializationCallbackReceiver
     //sets values we can't serialize directly
     public void OnBeforeSerialize()
     {
-        datestring = timestamp.ToString();
+        datestring = timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     //DeSerializes what we need
     public void OnAfterDeserialize()
     {
-        timestamp = DateTime.Parse(datestring);
+        timestamp = DateTime.Parse(datestring, System.Globalization.CultureInfo.InvariantCulture);
     }
 }
 

@@ -909,8 +909,9 @@ public class FlipperGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This runs synchronously despite its name. FileMode.Create truncates any existing save, so an
-	/// exception from Serialize can leave a partial file.
+	/// This runs synchronously despite its name. The state is written to a temporary file that
+	/// replaces the save only once it is complete, so an exception from Serialize leaves the last
+	/// save whole.
 	/// </summary>
 	void SaveAsync(string path, System.Action<bool> callback)
 	{
@@ -922,19 +923,26 @@ public class FlipperGameManager : MonoBehaviour
 		}
 
 	        BinaryFormatter bf = new BinaryFormatter();
-	        FileStream file = File.Open(path, FileMode.Create);
-	        // Global variables are stored as JSON inside the game state, so one file holds all
-	        // progress.
-	        _gameState.globalVariables = GlobalVariableManager.main.SaveStateToJSON();
-	        bf.Serialize(file, _gameState);
-	        file.Close();
+	        FileStream file = File.Open(path + ".tmp", FileMode.Create);
+	        try
+	        {
+	            // Global variables are stored as JSON inside the game state, so one file holds all
+	            // progress.
+	            _gameState.globalVariables = GlobalVariableManager.main.SaveStateToJSON();
+	            bf.Serialize(file, _gameState);
+	        }
+	        finally
+	        {
+	            file.Close();
+	        }
+	        File.Move(path + ".tmp", path, true);
 	        
 	        callback.Invoke(true);
 	}
 
 	/// <summary>
-	/// This also runs synchronously. A missing or zero-length file yields an empty state and
-	/// reports failure, which OnLoad handles by starting the intro.
+	/// This also runs synchronously. A missing, zero-length, corrupt or incompatible file yields an
+	/// empty state and reports failure, which OnLoad handles by starting the intro.
 	/// </summary>
 	void LoadAsync(string path, System.Action<bool> callback)
 	{
@@ -943,10 +951,25 @@ public class FlipperGameManager : MonoBehaviour
 	        {
 	            BinaryFormatter bf = new BinaryFormatter();
 	            FileStream aFile = File.Open(path, FileMode.Open);
-				if (aFile.Length > 0)
+				FlipperGameState loaded = null;
+				try
 				{
-		            _gameState = (FlipperGameState)bf.Deserialize(aFile);
-		            aFile.Close();
+					if (aFile.Length > 0)
+					{
+						loaded = (FlipperGameState)bf.Deserialize(aFile);
+					}
+				}
+				catch (System.Runtime.Serialization.SerializationException)
+				{
+					loaded = null;
+				}
+				finally
+				{
+					aFile.Close();
+				}
+				if (loaded != null)
+				{
+		            _gameState = loaded;
 					
 					GlobalVariableManager.main.LoadStateFromJSON(_gameState.globalVariables);
 					
@@ -954,7 +977,6 @@ public class FlipperGameManager : MonoBehaviour
 				}
 				else
 				{
-					aFile.Close();
 					_gameState = FlipperGameState.Empty();
 		            callback.Invoke(false);
 				}

@@ -258,16 +258,17 @@ public class FlipperGameState
 
     public void ClearNotifications()
     {
+        // SetAndroidNotification schedules one notification, id 8, for the earliest of these.
         foreach (CharacterChatQueue queue in chatQueues)
         {
             foreach (ScheduledChatMessage scm in queue.queue)
             {
-                AndroidLocalNotification.CancelNotification(scm.GetHashCode());
+                AndroidLocalNotification.CancelNotification(8);
             }
         }
         foreach (ScheduledAlerts alert in alertQueue.queue)
         {
-            AndroidLocalNotification.CancelNotification(alert.GetHashCode());
+            AndroidLocalNotification.CancelNotification(8);
         }
         
     }

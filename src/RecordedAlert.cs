@@ -23,12 +23,13 @@ public class RecordedAlert : ISerializationCallbackReceiver
     
     public void OnBeforeSerialize()
     {
-        datestring = timestamp.ToString();
+        datestring = timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public void OnAfterDeserialize()
     {
-        // Parse uses the current culture, the same one ToString used when saving.
-        timestamp = System.DateTime.Parse(datestring);
+        // Parse uses the invariant culture, the same one ToString used when saving, whatever the
+        // device's regional format.
+        timestamp = System.DateTime.Parse(datestring, System.Globalization.CultureInfo.InvariantCulture);
     }
 }

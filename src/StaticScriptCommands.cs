@@ -44,18 +44,20 @@ public static class StaticScriptCommands {
         DateTime now = DateTime.Now;
         DateTime time = now.AddHours(minHours);
         time = time.AddMinutes(minMinutes);
-        // Both bounds are built from today's date, so the window runs from tonight at 22:00 to
-        // tomorrow at 07:00.
-        DateTime sleepTimeStart = new DateTime(now.Year, now.Month, now.Day, 22, 0, 0);
-        DateTime sleepTimeEnd = new DateTime(now.Year, now.Month, now.Day, 7, 0, 0);
+        // Both bounds are built from the date of the night the send time falls in (the day before
+        // for a time before 07:00), so the window runs from that night at 22:00 to 07:00 the next
+        // morning.
+        DateTime night = time.Hour < 7 ? time.AddDays(-1) : time;
+        DateTime sleepTimeStart = new DateTime(night.Year, night.Month, night.Day, 22, 0, 0);
+        DateTime sleepTimeEnd = new DateTime(night.Year, night.Month, night.Day, 7, 0, 0);
         sleepTimeEnd = sleepTimeEnd.AddDays(1);
-        // Only a send time between 22:00 today and 07:00 tomorrow is moved. It is then replaced by
-        // hour:minute on the following day, and otherwise hour and minute are ignored. Example: at
-        // 21:30 with minHours 1, the time becomes 22:30, falls in the window, and the message goes
-        // out tomorrow at hour:minute.
+        // Only a send time in that window is moved. It is then replaced by hour:minute on the
+        // morning that ends it, and otherwise hour and minute are ignored. Example: at 21:30 with
+        // minHours 1, the time becomes 22:30, falls in the window, and the message goes out
+        // tomorrow at hour:minute; at 02:00 it goes out that morning at hour:minute.
         if(time > sleepTimeStart && time < sleepTimeEnd)
         {
-            time = new DateTime(now.Year, now.Month, now.Day, hour, minute, 0);
+            time = new DateTime(night.Year, night.Month, night.Day, hour, minute, 0);
             time=time.AddDays(1);
         }
         bool type=ContactDatabase.main.GetEntryByName(character).typesMessages;

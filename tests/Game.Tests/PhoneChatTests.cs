@@ -2,6 +2,7 @@
 // and Host frames. The chat runs on DateTime.Now, so the tests skip wait times (each message then lands a second
 // after the one before) and step frames for at most a few seconds of wall-clock time.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -162,6 +163,11 @@ public class PhoneChatTests : World, IDisposable
         // Senders go on the contact page, except those excluded from it.
         Assert.Equal(new[] { "Ava", "Ben" }, Fgm.gameState.additionalContacts.OrderBy(c => c));
         Assert.Null(Fgm.contactPageManager.GetContactButton("ECorp"));
+
+        // A send time in the small hours, of whichever night, waits for hour:minute that morning.
+        Fgm.skipWaitTimes = false;
+        SSC.QueueNodeAtTime("Ben", "Ben", "Coffee?", 9, 30, 50 - DateTime.Now.Hour);
+        Assert.Equal(DateTime.Today.AddDays(2).AddHours(9.5), Fgm.GetControllerForCharacter("Ben").queue.last.time, TimeSpan.FromMinutes(1));
     }
 
     [Fact]
@@ -364,6 +370,10 @@ public class PhoneChatTests : World, IDisposable
         SSC.QueueAlert("Bank", "Payment due", 60f);
         GlobalVariableManager.main.SetInt("visits", 3);
         Until(() => Logged("Ava", "Are you there?"));
+        // On a phone, the pause schedules one notification (id 8) for the first pending message or alert.
+        AndroidLocalNotification.scheduled.Clear();
+        typeof(FlipperGameState).GetMethod("SetAndroidNotification", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Fgm.gameState, null);
+        Assert.Single(AndroidLocalNotification.scheduled);
         Host.SendApplicationPause(true);
 
         Host.Reset();
@@ -379,11 +389,24 @@ public class PhoneChatTests : World, IDisposable
         Assert.Equal(new[] { "200000002" }, Fgm.gameState.photoKnowledgeID);
         Assert.Equal("Payment due", Fgm.gameState.alertQueue.first.message);
         Assert.Equal(3, GlobalVariableManager.main.GetInt("visits"));
+        Assert.Empty(AndroidLocalNotification.scheduled);
         Assert.True(Fgm.GetControllerForCharacter("Ava").currentChoiceReached);
         OpenThread("Ava");
         Tap("Canvas/Messaging/Input/Replies/Option1");
         Tap("Canvas/Messaging/Input/Replies/Send");
         Until(() => GlobalVariableManager.main.GetFlag("door_open") && !story.isBusy);
+
+        // A message kept by Unity's serializer reads back its time under another regional format.
+        var culture = CultureInfo.CurrentCulture;
+        var sent = new RecordedChatMessage("Hi", "Ava", false, "Ava", false, new DateTime(2026, 1, 2, 15, 4, 5));
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            string json = JsonUtility.ToJson(sent);
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            Assert.Equal(sent.timestamp, JsonUtility.FromJson<RecordedChatMessage>(json).timestamp);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -480,5 +503,13 @@ public class PhoneChatTests : World, IDisposable
         Assert.False(File.Exists(SavePath));
         Assert.True(Fgm.introStoryboards.gameObject.activeSelf);
         Assert.Empty(Fgm.gameState.chatLogs.SelectMany(l => l.messages));
+
+        // A corrupt save is read as none: the intro starts, and the autosave writes a whole save over it.
+        File.WriteAllText(SavePath, "not a save");
+        Host.LoadScene("Phone");
+        Host.Run(1.1f);
+        Assert.True(Fgm.introStoryboards.gameObject.activeSelf);
+        Host.Run(30f);
+        Assert.False(ReadSave().finishedSignUp);
     }
 }
