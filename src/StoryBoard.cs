@@ -32,6 +32,8 @@ public class StoryBoard : MonoBehaviour
     public void OnEnter()
     {
         gameObject.SetActive(true);
+        // A screen entered again before the delayed disable of its exit ran stays up.
+        StopCoroutine("DisableAfterDelay");
         
         if(continueButton != null)
         {
@@ -67,7 +69,7 @@ public class StoryBoard : MonoBehaviour
         {
             return;
         }
-        StartCoroutine(DisableAfterDelay(1.0f));
+        StartCoroutine("DisableAfterDelay", 1.0f);
     }
 
     IEnumerator DoPlayMovie()

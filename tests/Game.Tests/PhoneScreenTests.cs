@@ -34,6 +34,13 @@ public class PhoneScreenTests : World
         Host.Run(1.1f);
         Assert.Contains("Welcome to Flipper", Host.ScreenText());
         Assert.True(At<MPMP>("Canvas/Intro/Welcome").IsPlaying());
+        // Left and entered again within a second, the welcome screen stays up with its movie on.
+        var welcome = At<StoryBoard>("Canvas/Intro/Welcome");
+        welcome.OnExit();
+        welcome.OnEnter();
+        Host.Run(1.2f);
+        Assert.True(welcome.gameObject.activeSelf);
+        Assert.True(At<MPMP>("Canvas/Intro/Welcome").IsPlaying());
         bool kicked = false;
         Game.kickOffScript.onStarted += () => kicked = true;
         Tap("Canvas/Intro/Welcome/Continue");
