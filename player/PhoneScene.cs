@@ -52,7 +52,7 @@ public static class PhoneScene
         fgm.saveSaver = fgm.gameObject.AddComponent<FlipperSaveSaver>();
         // A save whose Ava thread holds only the story's first line, with nothing queued or open (as the one-line
         // kickoff of older builds left it), starts the story again.
-        fgm.saveSaver.profiles.Add(new FlipperSaveSaver.RecoveryProfile { thread = "Ava", mustBeFewerMsgsThan = 1, mustHaveTexts = { "Hey, welcome aboard." }, scriptToStart = fgm.kickOffScript });
+        fgm.saveSaver.profiles.Add(new FlipperSaveSaver.RecoveryProfile { thread = "Ava", mustBeFewerMsgsThan = 2, mustHaveTexts = { "Hey, welcome aboard." }, scriptToStart = fgm.kickOffScript });
         var canvas = Comp<Canvas>("Canvas", null);
         var root = canvas.gameObject;
         fgm.mainCanvas = canvas;

@@ -44,9 +44,9 @@ public class FlipperSaveSaver : MonoBehaviour {
 			if (profile.choiceMustBeEmpty && charController.currentChoice != null) { return false; }
 			// At the default of -1 this check never fails, since a message count cannot be
 			// negative.
-			if (charController.log.messages.Count < profile.mustBeMoreMsgsThan) { return false; }
+			if (charController.log.messages.Count <= profile.mustBeMoreMsgsThan) { return false; }
 			// A limit of zero or less turns this check off.
-			if (profile.mustBeFewerMsgsThan > 0 && charController.log.messages.Count > profile.mustBeFewerMsgsThan) { return false; }
+			if (profile.mustBeFewerMsgsThan > 0 && charController.log.messages.Count >= profile.mustBeFewerMsgsThan) { return false; }
 			// Each required text has to match a logged message exactly, with no partial or
 			// case-insensitive match.
 			foreach (var text in profile.mustHaveTexts) {

@@ -54,6 +54,7 @@ public class ScrollingCredits : MonoBehaviour {
     public void Skip() {
         if (_skippable) {
             _time = duration;
+            _moving = false;
             stopMusic.Run();
         }
     }
