@@ -162,17 +162,18 @@ public class DialogPackage : ScriptableObject, IEnumerable
 			yield break;
 
 		// State is set to Loading before the first yield, so a second call during loading exits
-		// early.
+		// early; an unload during loading ends the load.
 		_loadingState = LoadingState.Loading;
 
 		_loadedLanguage = lang;
 
-		for (int i = 0; i < _lines.Count; i++)
+		for (int i = 0; i < _lines.Count && _loadingState == LoadingState.Loading; i++)
 		{
 			yield return _lines[i].Load(lang, true, false);
 		}
 
-		_loadingState = LoadingState.Loaded;
+		if (_loadingState == LoadingState.Loading)
+			_loadingState = LoadingState.Loaded;
 	}
 
 	public void Unload()

@@ -91,6 +91,14 @@ public class DialogTests : World, System.IDisposable
         Assert.Equal(LoadingState.None, dp.loadingState);
         Assert.False(l1.isLoaded);
         Assert.Equal(0, Dialog.totalLoadedClips);
+        // An unload while the lines still load ends that load: the package stays unloaded.
+        foreach (var unload in new System.Action[] { () => dp.Unload(), () => dp.UnloadAsync() })
+        {
+            dp.LoadAsync(SystemLanguage.English);
+            unload();
+            Host.Run(0.2f);
+            Assert.Equal((LoadingState.None, 0), (dp.loadingState, dp.loadedLineCount));
+        }
 
         var m = NewScript("Missing");
         Cmd(m, m.entryNode, "LoadDlgPack", "packageName", "Nope");
