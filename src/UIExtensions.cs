@@ -36,11 +36,11 @@ public static class UIExtensions
 		}
 		float start = rend.alpha;
 		float t = 0;
-		while(t < time)
+		while(t < time && rend != null)
 		{
 			t = Mathf.MoveTowards(t,time,Time.deltaTime);
-			// The group can be destroyed mid-fade. The yield sits inside this check, so after
-			// destruction t keeps advancing within the same frame until the loop ends.
+			// The group can be destroyed mid-fade; the loop then ends, even while time stands
+			// still.
 			if(rend != null)
 			{
 				rend.alpha = Mathf.Lerp(start,targetAlpha,t/time);

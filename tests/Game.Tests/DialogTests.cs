@@ -505,6 +505,14 @@ public class DialogTests : World, System.IDisposable
         Assert.InRange(group.alpha, 0.3f, 0.7f);
         Host.Run(0.4f);
         Assert.Equal(0f, group.alpha);
+        // A group destroyed mid-fade while time stands still ends its fade: the next frame comes.
+        var paused = new GameObject("G2").AddComponent<CanvasGroup>();
+        YieldHelper.StartCoroutine(paused.Fade(0f, 0.5f));
+        Time.timeScale = 0f;
+        Object.Destroy(paused.gameObject);
+        Host.Frame();
+        Assert.True(System.Threading.Tasks.Task.Run(() => Host.Frame()).Wait(5000), "the fade loops without end");
+        Time.timeScale = 1f;
 
         var ps = new GameObject("Smoke").AddComponent<ParticleSystem>();
         var em = ps.emission;
