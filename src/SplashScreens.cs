@@ -39,7 +39,8 @@ public class SplashScreens : MonoBehaviour
 		// Every splash starts hidden so that SplashSequence can show them one at a time.
 		foreach (var screen in screens)
 		{
-			screen.splashObject.SetActive(false);
+			if (screen.splashObject != null)
+				screen.splashObject.SetActive(false);
 		}
 
 		yield return StartCoroutine(SplashSequence());

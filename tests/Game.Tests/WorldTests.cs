@@ -287,6 +287,10 @@ public class WorldTests : World
         Assert.Equal("SplashScreen", SceneManager.GetActiveScene().name);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(SaveUtility.isGameLoaded);
+        // A splash with no object only takes its time; the game starts after it.
+        Host.FindAll<SplashScreens>().Single().screens.Add(new SplashScreens.SplashScreenImage { duration = 0.5f });
+        Host.Run(10);
+        Assert.Contains("Continue", Host.ScreenText());
         Assert.Empty(Host.Exceptions);
     }
 
