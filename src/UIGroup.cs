@@ -19,6 +19,8 @@ public class UIGroup : MonoBehaviour {
 		_cGroup = GetComponent<CanvasGroup>();
 	}
 	public void Enable(bool on){
+		// A fade, a pending disable or a pending default selection from the last call gives way.
+		StopAllCoroutines();
 		if( on ){
 			// Alpha is zeroed before activation so the panel never shows at full opacity for a
 			// frame before the fade starts.

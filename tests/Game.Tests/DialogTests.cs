@@ -317,6 +317,12 @@ public class DialogTests : World, System.IDisposable
         Assert.Equal(group.defaultButton, EventSystem.current.currentSelectedGameObject);
         Assert.True(audio.onSelect.isPlaying);
         group.Enable(false);
+        Host.Run(0.1f);
+        group.Enable(true);     // opened again while it fades out: it stays open
+        Host.Run(0.4f);
+        Assert.True(group.gameObject.activeSelf);
+        Assert.Equal(1f, group.GetComponent<CanvasGroup>().alpha);
+        group.Enable(false);
         Host.Run(0.4f);
         Assert.False(group.gameObject.activeSelf);
         // A button prompt follows its target, sized by the camera.

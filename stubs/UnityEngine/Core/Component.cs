@@ -103,6 +103,10 @@ namespace UnityEngine
         {
             foreach (var c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) Coroutines.Stop(c);
         }
+        public void StopAllCoroutines()
+        {
+            foreach (var c in m_Coroutines.ToArray()) Coroutines.Stop(c);
+        }
 
         public void Invoke(string methodName, float time) => m_Invokes.Add(new Engine.InvokeEntry(methodName, Time.time + time, -1));
         public void InvokeRepeating(string methodName, float time, float repeatRate) => m_Invokes.Add(new Engine.InvokeEntry(methodName, Time.time + time, repeatRate));
