@@ -29,6 +29,11 @@ public class TalkOption : MonoBehaviour
 
     Vector3 _inPos = Vector3.zero; Vector3 _outPos = Vector3.zero;
 
+    void Awake()
+    {
+        _inPos = transform.localPosition;
+    }
+
     #region Optional
 
     public void Highlight(bool on)
@@ -53,6 +58,8 @@ public class TalkOption : MonoBehaviour
     /// </summary>
     public void EnableWithText(string text, float delay)
     {
+        // A button hidden with DeactivateNow is active again before its coroutine starts.
+        gameObject.SetActive(true);
         StartCoroutine(DoEnableWithText(text, delay));
     }
 
@@ -63,10 +70,9 @@ public class TalkOption : MonoBehaviour
         background.gameObject.SetActive(false);
         optionText.gameObject.SetActive(false);
         buttonImage.CrossFadeAlpha(0f, 0f, false);
-        // Both resting positions are taken from wherever the button sits when enabled, so the
-        // scene layout sets the inward spot and pushedOutOffset sets the outward one.
-        _inPos = transform.localPosition;
-        _outPos = transform.localPosition + pushedOutOffset;
+        // The inward resting spot is where the layout put the button when it woke, before any
+        // slide or drop moved it; pushedOutOffset sets the outward one.
+        _outPos = _inPos + pushedOutOffset;
         yield return new WaitForSeconds(delay);
         background.gameObject.SetActive(true);
         optionText.gameObject.SetActive(true);

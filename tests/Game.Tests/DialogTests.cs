@@ -197,6 +197,20 @@ public class DialogTests : World, System.IDisposable
         Host.Run(4.5f);
         Assert.True(sel == null);
 
+        // A menu used again: a button hidden at once comes back, a dropped one rises to its own spot.
+        var again = Object.Instantiate(Host.Prefab("Prefabs/TalkSelection")).GetComponent<TalkSelection>();
+        again.InitiateChoice("Run", "Hide", "");
+        Host.Run(0.8f);
+        again.SelectLeft();
+        Host.Run(1.2f);
+        again.rightButton.EnableWithText("Wait", 0f);
+        again.topButton.EnableWithText("Climb", 0f);
+        Host.Run(0.8f);
+        Assert.InRange(Vector3.Distance(new Vector3(80, 0, 0), again.rightButton.transform.localPosition), 0f, 0.01f);
+        Assert.True(again.topButton.isReady);
+        Assert.Contains("Climb", Screen());
+        Object.Destroy(again.gameObject);
+
         // Time runs out: Else, the group fading as it goes.
         s.Run();
         Host.Run(4f);
