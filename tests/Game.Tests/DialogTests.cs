@@ -347,6 +347,10 @@ public class DialogTests : World, System.IDisposable
         Host.Frame();
         Assert.Equal(new Vector3(4, 2, -3), prompt.transform.position);
         Assert.Equal(0.0125f, prompt.transform.localScale.x, 4);
+        Object.Destroy(prompt.gameObject);     // a destroyed prompt no longer hears the camera rigs
+        Host.Frame();
+        var rigEvent = (System.Delegate)typeof(VelveZo.CameraChain.CameraRig).GetField("onAfterCameraUpdate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.DoesNotContain(prompt, rigEvent?.GetInvocationList().Select(d => d.Target) ?? new object[0]);
         // The main canvas comes from its prefab and holds UI made under it.
         var box = (GameObject)MainCanvas.main.InstantiateUI(Host.Prefab("Prefabs/DialogueBox"));
         Assert.Same(MainCanvas.main.transform, box.transform.parent);
