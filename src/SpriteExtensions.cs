@@ -22,13 +22,15 @@ public static class SpriteExtensions {
 		float startT = Time.time;
 		float currentT = 0;
 		// The fade stops early when the renderer is destroyed. A time of 0 never enters the loop,
-		// so the colour is left unchanged.
+		// so the colour is set at once after it.
 		while(currentT < time && renderer != null)
 		{
 			currentT = Time.time - startT;
 			renderer.material.color = Color.Lerp(startCol, color, Mathf.Clamp01(currentT/time));
 			yield return null;
 		}
+		if(renderer != null)
+			renderer.material.color = color;
 	}
 	//sprites
 	public static Coroutine Fade(this SpriteRenderer renderer, Color color, float time)
@@ -52,5 +54,7 @@ public static class SpriteExtensions {
 			renderer.color = Color.Lerp(startCol, color, Mathf.Clamp01(currentT/time));
 			yield return null;
 		}
+		if(renderer != null)
+			renderer.color = color;
 	}
 }

@@ -553,6 +553,10 @@ public class DialogTests : World, System.IDisposable
         sr.Fade(0f, 0.5f);
         Host.Run(0.7f);
         Assert.Equal(0f, sr.GetAlpha(), 3);
+        sr.Fade(Color.red, 0f);     // a time of 0 sets the colour at once
+        screenR.Fade(0.5f, 0f);
+        Assert.Equal(Color.red, sr.color);
+        Assert.Equal(0.5f, screenR.material.color.a);
     }
 
     // The phone, signed up, with chat wait times skipped (each message lands a second after the one before).
