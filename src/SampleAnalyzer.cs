@@ -70,8 +70,8 @@ public class SampleAnalyzer:MonoBehaviour{
 		}
 	
 		// delaySamples looks behind the playhead. Until the clip has advanced that far, the output
-		// is zero.
-		int targetSample = _audio.timeSamples - delaySamples;
+		// is zero. The playhead counts samples per channel; the data holds them interleaved.
+		int targetSample = (_audio.timeSamples - delaySamples) * _currentClip.channels;
 		if(targetSample < 0 || targetSample >= _data.Length){
 			return 0.0f;
 		}

@@ -460,6 +460,13 @@ public class DialogTests : World, System.IDisposable
         Assert.InRange(mouth.GetComponent<Animator>().GetFloat("MouthOpen"), 0.45f, 0.55f);
         Host.Run(1f);
         Assert.InRange(mouth.GetComponent<Animator>().GetFloat("MouthOpen"), 0.1f, 0.15f);
+        // A stereo clip is read at its playhead: loud for its first half second, then quiet.
+        var stereo = AudioClip.Create("Stereo", 44100, 2, 44100, false);
+        stereo.SetData(Enumerable.Range(0, 88200).Select(i => i < 44100 ? 0.5f : 0f).ToArray(), 0);
+        voice.clip = stereo;
+        voice.Play();
+        Host.Run(0.8f);
+        Assert.InRange(mouth.GetComponent<Animator>().GetFloat("MouthOpen"), 0.1f, 0.2f);
 
         // Music kept across levels fades out and goes when a menu level loads.
         var music = new GameObject("Music");
