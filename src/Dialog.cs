@@ -78,7 +78,7 @@ public class Dialog
 		}
 
 		// don't try to load twice
-		if (_loadedPackages.ContainsKey(dp.name))
+		if (_loadedPackages.ContainsKey(name))
 			yield break;
 
 		if (async)

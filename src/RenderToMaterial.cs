@@ -47,6 +47,11 @@ public class RenderToMaterial : MonoBehaviour
 			Debug.LogWarning("'destination' not set on RenderToMaterial!");
 		}
 	}
+	void OnDestroy()
+	{
+		// The texture was made for this camera, so it goes with it.
+		Destroy(_rendTex);
+	}
 	void Update()
 	{
 		if(destination != null)

@@ -176,6 +176,7 @@ public class Speaker : MonoBehaviour
 		if (GlobalVariableManager.main.GetFlag("global_isdemo"))
 		return;
 
+		HideThoughtBubble();
 		_currentThoughtBubble = GameObject.Instantiate<ThoughtBubble>(thoughtBubblePrefab);
 		_currentThoughtBubble.SetImage(sprite);
 

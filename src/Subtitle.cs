@@ -49,7 +49,8 @@ public class Subtitle : MonoBehaviour
 		GetComponent<CanvasGroup>().alpha = 0;
 		YieldHelper.StartCoroutine(GetComponent<CanvasGroup>().Fade(1f, 0.15f));
 		text.text = str;
-		_subList.Add(this);
+		if (!_subList.Contains(this))
+			_subList.Add(this);
 
 		if (_subList.Count > 0)
 		{
