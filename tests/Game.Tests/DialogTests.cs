@@ -91,6 +91,14 @@ public class DialogTests : World, System.IDisposable
         Assert.Equal(LoadingState.None, dp.loadingState);
         Assert.False(l1.isLoaded);
         Assert.Equal(0, Dialog.totalLoadedClips);
+        // An unload while the lines still load ends that load: the package stays unloaded.
+        foreach (var unload in new System.Action[] { () => dp.Unload(), () => dp.UnloadAsync() })
+        {
+            dp.LoadAsync(SystemLanguage.English);
+            unload();
+            Host.Run(0.2f);
+            Assert.Equal((LoadingState.None, 0), (dp.loadingState, dp.loadedLineCount));
+        }
 
         var m = NewScript("Missing");
         Cmd(m, m.entryNode, "LoadDlgPack", "packageName", "Nope");
@@ -188,6 +196,20 @@ public class DialogTests : World, System.IDisposable
         Assert.False(GlobalVariableManager.main.GetFlag("global_isdemo"));
         Host.Run(4.5f);
         Assert.True(sel == null);
+
+        // A menu used again: a button hidden at once comes back, a dropped one rises to its own spot.
+        var again = Object.Instantiate(Host.Prefab("Prefabs/TalkSelection")).GetComponent<TalkSelection>();
+        again.InitiateChoice("Run", "Hide", "");
+        Host.Run(0.8f);
+        again.SelectLeft();
+        Host.Run(1.2f);
+        again.rightButton.EnableWithText("Wait", 0f);
+        again.topButton.EnableWithText("Climb", 0f);
+        Host.Run(0.8f);
+        Assert.InRange(Vector3.Distance(new Vector3(80, 0, 0), again.rightButton.transform.localPosition), 0f, 0.01f);
+        Assert.True(again.topButton.isReady);
+        Assert.Contains("Climb", Screen());
+        Object.Destroy(again.gameObject);
 
         // Time runs out: Else, the group fading as it goes.
         s.Run();
@@ -309,6 +331,12 @@ public class DialogTests : World, System.IDisposable
         Assert.Equal(group.defaultButton, EventSystem.current.currentSelectedGameObject);
         Assert.True(audio.onSelect.isPlaying);
         group.Enable(false);
+        Host.Run(0.1f);
+        group.Enable(true);     // opened again while it fades out: it stays open
+        Host.Run(0.4f);
+        Assert.True(group.gameObject.activeSelf);
+        Assert.Equal(1f, group.GetComponent<CanvasGroup>().alpha);
+        group.Enable(false);
         Host.Run(0.4f);
         Assert.False(group.gameObject.activeSelf);
         // A button prompt follows its target, sized by the camera.
@@ -319,6 +347,10 @@ public class DialogTests : World, System.IDisposable
         Host.Frame();
         Assert.Equal(new Vector3(4, 2, -3), prompt.transform.position);
         Assert.Equal(0.0125f, prompt.transform.localScale.x, 4);
+        Object.Destroy(prompt.gameObject);     // a destroyed prompt no longer hears the camera rigs
+        Host.Frame();
+        var rigEvent = (System.Delegate)typeof(VelveZo.CameraChain.CameraRig).GetField("onAfterCameraUpdate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.DoesNotContain(prompt, rigEvent?.GetInvocationList().Select(d => d.Target) ?? new object[0]);
         // The main canvas comes from its prefab and holds UI made under it.
         var box = (GameObject)MainCanvas.main.InstantiateUI(Host.Prefab("Prefabs/DialogueBox"));
         Assert.Same(MainCanvas.main.transform, box.transform.parent);
@@ -428,6 +460,13 @@ public class DialogTests : World, System.IDisposable
         Assert.InRange(mouth.GetComponent<Animator>().GetFloat("MouthOpen"), 0.45f, 0.55f);
         Host.Run(1f);
         Assert.InRange(mouth.GetComponent<Animator>().GetFloat("MouthOpen"), 0.1f, 0.15f);
+        // A stereo clip is read at its playhead: loud for its first half second, then quiet.
+        var stereo = AudioClip.Create("Stereo", 44100, 2, 44100, false);
+        stereo.SetData(Enumerable.Range(0, 88200).Select(i => i < 44100 ? 0.5f : 0f).ToArray(), 0);
+        voice.clip = stereo;
+        voice.Play();
+        Host.Run(0.8f);
+        Assert.InRange(mouth.GetComponent<Animator>().GetFloat("MouthOpen"), 0.1f, 0.2f);
 
         // Music kept across levels fades out and goes when a menu level loads.
         var music = new GameObject("Music");
@@ -497,6 +536,14 @@ public class DialogTests : World, System.IDisposable
         Assert.InRange(group.alpha, 0.3f, 0.7f);
         Host.Run(0.4f);
         Assert.Equal(0f, group.alpha);
+        // A group destroyed mid-fade while time stands still ends its fade: the next frame comes.
+        var paused = new GameObject("G2").AddComponent<CanvasGroup>();
+        YieldHelper.StartCoroutine(paused.Fade(0f, 0.5f));
+        Time.timeScale = 0f;
+        Object.Destroy(paused.gameObject);
+        Host.Frame();
+        Assert.True(System.Threading.Tasks.Task.Run(() => Host.Frame()).Wait(5000), "the fade loops without end");
+        Time.timeScale = 1f;
 
         var ps = new GameObject("Smoke").AddComponent<ParticleSystem>();
         var em = ps.emission;
@@ -513,6 +560,10 @@ public class DialogTests : World, System.IDisposable
         sr.Fade(0f, 0.5f);
         Host.Run(0.7f);
         Assert.Equal(0f, sr.GetAlpha(), 3);
+        sr.Fade(Color.red, 0f);     // a time of 0 sets the colour at once
+        screenR.Fade(0.5f, 0f);
+        Assert.Equal(Color.red, sr.color);
+        Assert.Equal(0.5f, screenR.material.color.a);
     }
 
     // The phone, signed up, with chat wait times skipped (each message lands a second after the one before).
