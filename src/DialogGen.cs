@@ -117,7 +117,7 @@ public class DialogGen : MonoBehaviour
 		// Columns are read from Set_1 upward until the first empty list or the missing column after
 		// the last, so a gap ends the row. A blank cell has to be written as "X" to keep the columns
 		// after it.
-		for( int a = 1; _set.GetStringList("Set_" + a) != null && _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
+		for( int a = 1; _set.GetStringList("Set_" + a)?.Count > 0; a++ )	// counts how many Set_'s there are
 		{
 			// The "X" is swapped for an empty string in the row data itself, and later code treats
 			// empty messages and keys as placeholders that get no links.
@@ -139,7 +139,7 @@ public class DialogGen : MonoBehaviour
 
 		// The loop runs as many times as the current Response row has Set_ columns, so the Jump
 		// row needs at least that many columns. It uses _set, so it must run after GetResponses.
-		for( int a = 1; _set.GetStringList("Set_" + a) != null && _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
+		for( int a = 1; _set.GetStringList("Set_" + a)?.Count > 0; a++ )	// counts how many Set_'s there are
 		{
 			Jumps[i - 1].Add( _jumps.GetStringList("Set_" + a)[0] );	// adds string to the Jumps so we can use the Jump data on Choice nodes
 		}
@@ -172,7 +172,7 @@ public class DialogGen : MonoBehaviour
 
 		_set = sdb.GetGenRow("SetFlag_" + i);							// copies the row of attributes into _set
 
-		for( int a = 1; _set.GetStringList("Set_" + a) != null && _set.GetStringList("Set_" + a).Count > 0; a++ )	// counts how many Set_'s there are
+		for( int a = 1; _set.GetStringList("Set_" + a)?.Count > 0; a++ )	// counts how many Set_'s there are
 		{
 			if( _set.GetStringList("Set_" + a)[0] == "X" )				// if the Set is "X", as agreed upon in GoogleSDB
 			{
