@@ -19,11 +19,11 @@ namespace VelveZo.Triggers
 
 		public override List<VelveZoBaseEventReceiver> GetAllReceivers()
 		{
-			List<VelveZoBaseEventReceiver> genaricReciverList = new List<VelveZoBaseEventReceiver>();
+			List<VelveZoBaseEventReceiver> receivers = new List<VelveZoBaseEventReceiver>();
 			foreach(MessageReceiver mr in targets) {
-				genaricReciverList.Add(mr);
+				receivers.Add(mr);
 			}
-			return genaricReciverList;
+			return receivers;
 		}
 
 		public override void Connect(VelveZoBaseEventReceiver receiver)
