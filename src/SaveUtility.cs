@@ -184,7 +184,7 @@ public class SaveUtility
         SaveProfile profile = new SaveProfile(profileName);
 
         TouchDirectory();
-        Dictionary<string, object> saveVersion = new Dictionary<string, object>();
+        Dictionary<string, object> savedEntries = new Dictionary<string, object>();
 
         // A missing, empty or unparseable file, or one whose root is not a JSON object, gives an
         // empty profile.
@@ -200,7 +200,7 @@ public class SaveUtility
                 {
                     Dictionary<string, object> parsedDictionary = parsedData as Dictionary<string, object>;
                     if (parsedDictionary != null)
-                        saveVersion = parsedDictionary;
+                        savedEntries = parsedDictionary;
                 }
             }
             reader.Close();
@@ -208,11 +208,11 @@ public class SaveUtility
 
         }
 
-        foreach (var key in saveVersion.Keys)
+        foreach (var key in savedEntries.Keys)
         {
             // Each value must be a string, as SaveGameAs writes them; any other JSON value makes
             // this cast throw.
-            profile.UpdateEntry(key, (string)saveVersion[key]);
+            profile.UpdateEntry(key, (string)savedEntries[key]);
         }
 
         return profile;
