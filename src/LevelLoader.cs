@@ -19,8 +19,8 @@ public class LevelLoader : SingletonBehaviour, ISaveable
     public bool showMenuOnLoad = false;
 
     /// <summary>
-    /// Setting this enabled means the scene will become visible (if set to true).
-    /// Otherwise the the loaded scene will sit behind the staging scene without activating.
+    /// When true, the player is spawned once the scene is loaded and play begins. Otherwise the
+    /// scene still activates, and the main menu is shown over it instead.
     /// </summary>
     public bool beginSceneOnLoad = true;
 
@@ -30,7 +30,7 @@ public class LevelLoader : SingletonBehaviour, ISaveable
     public bool autosaveEnabled = true;
 
     /// <summary>
-    /// Determines whether a timed 'buffer' should be used when loading a new level (typically a second afterwards)
+    /// Determines whether a timed 'buffer' should be used when loading a new level (a few frames and 0.15 s after the scene activates)
     /// </summary>
     public static bool useBuffer = true;
 
@@ -200,11 +200,11 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         // Low background priority favours smooth frames on the loading screen over load speed.
         Application.backgroundLoadingPriority = ThreadPriority.Low;
 
-        AsyncOperation asyn = SceneManager.LoadSceneAsync(sceneName);
+        AsyncOperation sceneLoad = SceneManager.LoadSceneAsync(sceneName);
         // With activation held, Unity stops progress at 0.9, so the loop waits for 0.9 rather than
         // 1.
-        asyn.allowSceneActivation = false;
-        while (asyn.progress < 0.9f)
+        sceneLoad.allowSceneActivation = false;
+        while (sceneLoad.progress < 0.9f)
         {
             yield return null;
         }
@@ -226,14 +226,14 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         yield return StartCoroutine(loadSequence.OnFinishLoad());
         Debug.Log("OnFinishLoad Complete, ACTIVATING SCENE");
         // Activation waits for the finish transition so the new scene appears behind it.
-        asyn.allowSceneActivation = true;
+        sceneLoad.allowSceneActivation = true;
         Debug.Log("SCENE ACTIVATED");
 
         if (useBuffer)
         {
             yield return null;
             // Progress reaches 1 once activation completes.
-            while (asyn != null && asyn.progress < 1f)
+            while (sceneLoad != null && sceneLoad.progress < 1f)
             {
                 yield return null;
             }
@@ -241,7 +241,7 @@ public class LevelLoader : SingletonBehaviour, ISaveable
         }
         else
         {
-            while (asyn != null && asyn.progress < 1f)
+            while (sceneLoad != null && sceneLoad.progress < 1f)
             {
                 yield return null;
             }
