@@ -21,8 +21,7 @@ public abstract class SingletonBehaviour : MonoBehaviour {
 		}
 		if (main_obj == null) {
 			GameObject obj = new GameObject(typeof(T).ToString());
-			T obj_new = obj.AddComponent<T>();
-			main_obj = obj_new;
+			main_obj = obj.AddComponent<T>();
 			// Only new instances record onlyInPlay, which OnValidate uses to log when such an
 			// object exists in edit mode.
 			main_obj._onlyInPlayMode = onlyInPlay;
