@@ -15,20 +15,20 @@ namespace VelveZo.CameraChain
 			// Axes that are not followed keep this node's previous output, not the incoming
 			// position. With no target, followed axes take the input.
 			Vector3 pos = recordedPosition;
-			Vector3 target;
+			Vector3 targetPosition;
 
-			if(this.target != null)
+			if(target != null)
 			{
-				target = this.target.transform.position;
+				targetPosition = target.transform.position;
 			}
 			else
 			{
-				target = inputPosition;
+				targetPosition = inputPosition;
 			}
 
-			if(followX) pos.x = target.x;
-			if(followY) pos.y = target.y;
-			if(followZ) pos.z = target.z;
+			if(followX) pos.x = targetPosition.x;
+			if(followY) pos.y = targetPosition.y;
+			if(followZ) pos.z = targetPosition.z;
 			return pos;
 		}
 	}
