@@ -230,10 +230,10 @@ public class FlipperGameManager : MonoBehaviour
 				{
 					string label = state.scriptName + " (" + state.scriptID + ")" + " - nodeID: " + state.nodeID;
 				
-					Script foo = Script.GetScript(state.scriptID);
-					if (foo != null)
+					Script script = Script.GetScript(state.scriptID);
+					if (script != null)
 					{
-						GraphNode node = foo.graph.GetNode(state.nodeID);
+						GraphNode node = script.graph.GetNode(state.nodeID);
 						if (node.content.GetType() == typeof(ScriptCommandNodeContent))
 						{
 							ScriptCommandNodeContent pendingContent = (ScriptCommandNodeContent)node.content;
@@ -291,9 +291,7 @@ public class FlipperGameManager : MonoBehaviour
 
 		
         Vector3 oldPosition = _currentScreen.transform.localPosition;
-        float xSize;
-        Vector2 sizeDelta = mainCanvas.GetComponent<RectTransform>().sizeDelta;
-        xSize = sizeDelta.x;
+        float xSize = mainCanvas.GetComponent<RectTransform>().sizeDelta.x;
 
         // Places the incoming screen one canvas width off to the side it will enter from: the
         // right when left is true, the left otherwise.
@@ -371,11 +369,11 @@ public class FlipperGameManager : MonoBehaviour
 	{
 		// Iterates over a copy of the button list, so adding contacts to the contact page cannot
 		// disturb the loop.
-		List<ContactObject> _contacts = new List<ContactObject>(contactsView.contactButtons);
+		List<ContactObject> contacts = new List<ContactObject>(contactsView.contactButtons);
 
-		contactPageManager.AlphabetizeCheck(_contacts);
+		contactPageManager.AlphabetizeCheck(contacts);
 		
-		foreach(ContactObject contact in _contacts)
+		foreach(ContactObject contact in contacts)
 		{
 			if (!contactsView.doNotShowExcludedContacts)
 			{
@@ -873,12 +871,12 @@ public class FlipperGameManager : MonoBehaviour
 	
 	public void LoadGame()
 	{
-		LoadAsync(Application.persistentDataPath + SAVE_FILE, OnLoad);
+		LoadFromFile(Application.persistentDataPath + SAVE_FILE, OnLoad);
 	}
 	
 	public void SaveGame()
 	{
-		SaveAsync(Application.persistentDataPath + SAVE_FILE, OnSave);
+		SaveToFile(Application.persistentDataPath + SAVE_FILE, OnSave);
 	}
 
 	/// <summary>
@@ -909,11 +907,11 @@ public class FlipperGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This runs synchronously despite its name. The state is written to a temporary file that
+	/// This runs synchronously. The state is written to a temporary file that
 	/// replaces the save only once it is complete, so an exception from Serialize leaves the last
 	/// save whole.
 	/// </summary>
-	void SaveAsync(string path, System.Action<bool> callback)
+	void SaveToFile(string path, System.Action<bool> callback)
 	{
 		foreach(CharacterChatController chatcontrol in _characterControllers)
 		{
@@ -944,7 +942,7 @@ public class FlipperGameManager : MonoBehaviour
 	/// This also runs synchronously. A missing, zero-length, corrupt or incompatible file yields an
 	/// empty state and reports failure, which OnLoad handles by starting the intro.
 	/// </summary>
-	void LoadAsync(string path, System.Action<bool> callback)
+	void LoadFromFile(string path, System.Action<bool> callback)
 	{
 	        //Check File System
 	        if (File.Exists(path))
@@ -1122,9 +1120,9 @@ public class FlipperGameManager : MonoBehaviour
 	public void AdjustScreenSizes()
 	{
 		messagingScreen.transform.localPosition = new Vector3(contactsScreen.sizeDelta.x/2, 0, 0);
-		float _messagingScreenWidth = mainCanvas.GetComponent<RectTransform>().sizeDelta.x - contactsScreen.sizeDelta.x;
-		messagingScreen.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, _messagingScreenWidth);
-		infoScreen.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (_messagingScreenWidth));
+		float messagingScreenWidth = mainCanvas.GetComponent<RectTransform>().sizeDelta.x - contactsScreen.sizeDelta.x;
+		messagingScreen.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, messagingScreenWidth);
+		infoScreen.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, messagingScreenWidth);
 		chatViewManager.contactsText.transform.parent.gameObject.SetActive(false);
 	}
 	
@@ -1150,10 +1148,10 @@ public class FlipperGameManager : MonoBehaviour
 			return false;
 		}
 		
-		float cmX = (float)Screen.width / Screen.dpi;
-		float cmY = (float)Screen.height / Screen.dpi;
+		float inchesX = Screen.width / Screen.dpi;
+		float inchesY = Screen.height / Screen.dpi;
 		
-		float screenInch = Mathf.Sqrt(Mathf.Pow(cmX, 2) + Mathf.Pow(cmY, 2));
+		float screenInch = Mathf.Sqrt(Mathf.Pow(inchesX, 2) + Mathf.Pow(inchesY, 2));
 		
 		return (screenInch >= 6);
 	}
