@@ -49,7 +49,7 @@ public class FlipperGameState
             ScriptState newState = new ScriptState();
             newState.scriptName = scr.name;
             newState.nodeID = id;
-            newState.scriptID = ((VelveZo.NightScript.Script) obj).GetID();
+            newState.scriptID = scr.GetID();
             if(!scriptStates.Exists((ScriptState s) => {
                 return (s.scriptID == scr.GetID()) && (s.nodeID == id);
             }))
@@ -150,9 +150,9 @@ public class FlipperGameState
                 return knowledge;
             }
         }
-        ContactKnowledge obj = new ContactKnowledge(character);
-        knowledgeList.Add(obj);
-        return obj;
+        ContactKnowledge newKnowledge = new ContactKnowledge(character);
+        knowledgeList.Add(newKnowledge);
+        return newKnowledge;
     }
     
     public void SetNotifications()
@@ -226,14 +226,14 @@ public class FlipperGameState
     
     private void SetAndroidNotification()
     {
-        System.DateTime lastNotif = System.DateTime.Now.AddYears(100);
+        System.DateTime earliestTime = System.DateTime.Now.AddYears(100);
         bool needsNotif = false;
         foreach (ScheduledAlerts alert in alertQueue.queue)
         {
             needsNotif = true;
-            if(alert.time < lastNotif)
+            if(alert.time < earliestTime)
             {
-                lastNotif = alert.time;   
+                earliestTime = alert.time;   
             }    
         }
         foreach (CharacterChatQueue queue in chatQueues)
@@ -241,9 +241,9 @@ public class FlipperGameState
             if(queue.first != null)
             {
                 needsNotif = true;
-                if(queue.first.time < lastNotif)
+                if(queue.first.time < earliestTime)
                 {
-                    lastNotif = queue.first.time;   
+                    earliestTime = queue.first.time;   
                 }
             }
         }
@@ -252,7 +252,7 @@ public class FlipperGameState
             return;
         }
         
-        long sec = System.Convert.ToInt64((lastNotif - System.DateTime.Now).TotalSeconds);
+        long sec = System.Convert.ToInt64((earliestTime - System.DateTime.Now).TotalSeconds);
         AndroidLocalNotification.SendNotification(8, sec, "ECorp Messaging", "You have new message(s)", Color.black, true, true, true, string.Empty, AndroidLocalNotification.NotificationExecuteMode.ExactAndAllowWhileIdle);
     }
 
