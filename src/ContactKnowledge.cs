@@ -53,7 +53,7 @@ public class ContactKnowledgeManager {
 
 		foreach (var name in nameList) {
 			if (name == character) {
-				ContactKnowledge know = _state.GetOrCreateKnowledgeList(character);
+				ContactKnowledge know = _state.GetOrCreateKnowledge(character);
 				ContactInfo info = _info.GetEntryByName(name);
 				if (know.nameKnown) {
 					return string.IsNullOrEmpty(info.displayName) ? info.name : info.displayName;
@@ -71,7 +71,7 @@ public class ContactKnowledgeManager {
 
 		foreach (var name in nameList) {
 			if (name == character) {
-				ContactKnowledge know = _state.GetOrCreateKnowledgeList(character);
+				ContactKnowledge know = _state.GetOrCreateKnowledge(character);
 
 				// A contact without an image falls back to the "Party" entry's image even when
 				// imageKnown is set.
@@ -103,7 +103,7 @@ public class ContactKnowledgeManager {
 
 	public ContactKnowledge GetCharacterFlags(string character) {
 
-		var know = _state.GetOrCreateKnowledgeList(character);
+		var know = _state.GetOrCreateKnowledge(character);
 
 		// The returned record is the stored one only when its charName matches; otherwise a fresh,
 		// unsaved copy comes back and changes to it are lost.
@@ -114,7 +114,7 @@ public class ContactKnowledgeManager {
 		var newKnow = new ContactKnowledge(character);
 		newKnow.charName = character;
 
-		_state.GetOrCreateKnowledgeList(newKnow.charName);
+		_state.GetOrCreateKnowledge(newKnow.charName);
 		return newKnow;
 	}
 

@@ -141,7 +141,7 @@ public class FlipperGameState
         return newQueue;
     }
     
-    public ContactKnowledge GetOrCreateKnowledgeList(string character)
+    public ContactKnowledge GetOrCreateKnowledge(string character)
     {
         foreach (ContactKnowledge knowledge in knowledgeList)
         {

@@ -101,7 +101,7 @@ public class PhoneChatTests : World, IDisposable
         var save = SignedUp(("Ben", "Ben", "Parcel is at the door", 60), ("Ava", "Ava", "See you at eight", 5));
         save.unreadMessageNames.Add("Ava");
         save.additionalContacts.AddRange(new[] { "Ava", "Ben" });
-        save.GetOrCreateKnowledgeList("Ava").nameKnown = true;
+        save.GetOrCreateKnowledge("Ava").nameKnown = true;
         var story = NewScript(20000001);
         UnityEngine.Object.DontDestroyOnLoad(story.gameObject);
         var wait = Node(Start(story), "QueueChoiceAndWait", "thread", "Ava", "choice1", "On my way", "choice2", "Late", "choice3", "Can't", "delay", 0f);
