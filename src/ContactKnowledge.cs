@@ -21,11 +21,11 @@ public class ContactKnowledgeManager {
 	private FlipperGameState _state;
 
 	private ContactInfoView _view;
-	private ContactDatabase _info;
+	private ContactDatabase _database;
 
-	public ContactKnowledgeManager(ContactInfoView view, ContactDatabase info, FlipperGameState state) {
+	public ContactKnowledgeManager(ContactInfoView view, ContactDatabase database, FlipperGameState state) {
 		_view = view;
-		_info = info;
+		_database = database;
 		_state = state;
 	}
 
@@ -35,11 +35,11 @@ public class ContactKnowledgeManager {
 	/// nothing.
 	/// </summary>
 	public void UpdateContactInfo(string character) {
-		string[] nameList = _info.GetEntryNames();
+		string[] nameList = _database.GetEntryNames();
 
 		foreach (var name in nameList) {
 			if (name == character) {
-				_view.UpdateInfo(_info.GetEntryByName(name));
+				_view.UpdateInfo(_database.GetEntryByName(name));
 			}
 		}
 	}
@@ -49,12 +49,12 @@ public class ContactKnowledgeManager {
 	/// there is no entry.
 	/// </summary>
 	public string CheckForName(string character) {
-		string[] nameList = _info.GetEntryNames();
+		string[] nameList = _database.GetEntryNames();
 
 		foreach (var name in nameList) {
 			if (name == character) {
 				ContactKnowledge know = _state.GetOrCreateKnowledge(character);
-				ContactInfo info = _info.GetEntryByName(name);
+				ContactInfo info = _database.GetEntryByName(name);
 				if (know.nameKnown) {
 					return string.IsNullOrEmpty(info.displayName) ? info.name : info.displayName;
 				} else {
@@ -67,7 +67,7 @@ public class ContactKnowledgeManager {
 	}
 
 	public Sprite CheckForImage (string character) {
-		string[] nameList = _info.GetEntryNames();
+		string[] nameList = _database.GetEntryNames();
 
 		foreach (var name in nameList) {
 			if (name == character) {
@@ -75,13 +75,13 @@ public class ContactKnowledgeManager {
 
 				// A contact without an image falls back to the "Party" entry's image even when
 				// imageKnown is set.
-				if (name == know.charName && know.imageKnown == true && _info.GetEntryByName(name).image != null) {
-					return _info.GetEntryByName(name).image;
+				if (name == know.charName && know.imageKnown == true && _database.GetEntryByName(name).image != null) {
+					return _database.GetEntryByName(name).image;
 				}
 			}
 		}
 		// This is also the fallback for unknown characters, so a "Party" entry has to exist.
-		return _info.GetEntryByName("Party").image;
+		return _database.GetEntryByName("Party").image;
 
 	}
 
