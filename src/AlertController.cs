@@ -13,11 +13,11 @@ public class AlertController
     public AlertQueue queue;
     public AlertListView view;
     
-    public AlertController(AlertLog sLog, AlertQueue sQueue, AlertListView aView)
+    public AlertController(AlertLog alertLog, AlertQueue alertQueue, AlertListView listView)
     {
-        log = sLog;
-        queue = sQueue;
-        view = aView;
+        log = alertLog;
+        queue = alertQueue;
+        view = listView;
     }
     
     public void OnEnter()
@@ -55,11 +55,11 @@ public class AlertController
     {
         GUILayout.Label("CURRENT TIME: " + DateTime.Now.ToString());
         
-        foreach (ScheduledAlerts scml in queue.queue)
+        foreach (ScheduledAlerts alert in queue.queue)
         {
             GUILayout.BeginHorizontal();
-            GUILayout.Label(scml.time.ToString(), GUILayout.Width(120));
-            GUILayout.Label(scml.message.ToString());
+            GUILayout.Label(alert.time.ToString(), GUILayout.Width(120));
+            GUILayout.Label(alert.message.ToString());
             GUILayout.EndHorizontal();
         }
     }

@@ -43,16 +43,16 @@ public class AlertListView : MonoBehaviour, IBeginDragHandler, IEventSystemHandl
         }
     }
     
-    public void AddMessage(string hdr, string msg, DateTime time)
+    public void AddMessage(string header, string message, DateTime time)
     {
         AlertView newView = Instantiate<AlertView>(alertViewPrefab);
         // The timestamp is turned into relative text once, so it does not refresh while the row
         // stays on screen.
-        newView.Setup(hdr.ToUpper(), msg, Utilities.TimeSince(time));
-        RectTransform rtf = newView.GetComponent<RectTransform>();
-        rtf.SetParent(gameObject.transform);
-        rtf.SetAsFirstSibling();
-        rtf.localScale = Vector3.one;
+        newView.Setup(header.ToUpper(), message, Utilities.TimeSince(time));
+        RectTransform rowTransform = newView.GetComponent<RectTransform>();
+        rowTransform.SetParent(gameObject.transform);
+        rowTransform.SetAsFirstSibling();
+        rowTransform.localScale = Vector3.one;
         alerts.Add(newView);
     }
     

@@ -28,14 +28,14 @@ public class AlertQueue
     /// </summary>
     public void Sort()
     {
-        queue.Sort((ScheduledAlerts scml, ScheduledAlerts scmr)=>
+        queue.Sort((ScheduledAlerts left, ScheduledAlerts right)=>
         {
-            if (scml.time < scmr.time)
+            if (left.time < right.time)
             {
                 //left goes before right
                 return -1;
             }
-            if (scml.time > scmr.time)
+            if (left.time > right.time)
             {
                 //right goes before left
                 return 1;
@@ -61,8 +61,8 @@ public class AlertQueue
         {
             time = latest.AddSeconds(1);
         }
-        ScheduledAlerts scml = new ScheduledAlerts(header, message, time);
-        queue.Add(scml);
+        ScheduledAlerts alert = new ScheduledAlerts(header, message, time);
+        queue.Add(alert);
     }
     public void PushAlert(string header, string message, float delay)
     {
@@ -73,8 +73,8 @@ public class AlertQueue
     /// </summary>
     public void PushAlert(string header, string message, DateTime time)
     {
-        ScheduledAlerts scml = new ScheduledAlerts(header, message, time);
-        queue.Insert(0, scml);
+        ScheduledAlerts alert = new ScheduledAlerts(header, message, time);
+        queue.Insert(0, alert);
     }
 
     
@@ -101,9 +101,9 @@ public class AlertQueue
     {
         if (queue.Count > 0)
         {
-            ScheduledAlerts scml = queue[0];
+            ScheduledAlerts alert = queue[0];
             queue.RemoveAt(0);
-            return scml;
+            return alert;
         }
         return null;
     }
