@@ -47,8 +47,7 @@ public class ContactManager : MonoBehaviour {
 	void ResetContacts () {
 		foreach (Transform child in gameObject.transform)
         {
-            var childTransform = child as Transform;
-            Destroy(childTransform.gameObject);
+            Destroy(child.gameObject);
         }
         DynamicHeight.contactHeight = 0;
 	}
