@@ -73,9 +73,9 @@ public class ContactObject : MonoBehaviour
         }
     }
 
-    public void SetCharacterName(string nam)
+    public void SetCharacterName(string character)
     {
-        _characterName = nam;
+        _characterName = character;
     }
 
     public string GetDisplayName()
@@ -83,9 +83,9 @@ public class ContactObject : MonoBehaviour
         return nameText.text;
     }
 
-    public void SetDisplayName(string nam)
+    public void SetDisplayName(string displayName)
     {
-        nameText.text = nam;
+        nameText.text = displayName;
     }
 
     public void SelectContact()
