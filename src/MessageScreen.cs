@@ -13,13 +13,13 @@ public class MessageScreen : MonoBehaviour {
     private ReturnBoolDelegate _onNo;
     private ReturnBoolDelegate _onYes;
 
-    private EventSystem _old;
+    private EventSystem _previousEventSystem;
     /// <summary>
     /// Takes input from the current EventSystem until Destroy hands it back.
     /// </summary>
     void Awake()
     {
-        _old = EventSystem.current;
+        _previousEventSystem = EventSystem.current;
         EventSystem.current = GetComponent<EventSystem>();
         GetComponent<UIGroup>().Enable(true);
         // Measured in real time, so the one-second guard also works while the game is paused.
@@ -67,7 +67,7 @@ public class MessageScreen : MonoBehaviour {
 
     public void Destroy()
     {
-        EventSystem.current = _old;
+        EventSystem.current = _previousEventSystem;
         GetComponent<UIGroup>().Enable(false);
         // The object goes one second later; input is already restored by then.
         GameObject.Destroy(gameObject,1f);
@@ -75,7 +75,7 @@ public class MessageScreen : MonoBehaviour {
 
     public static MessageScreen ShowOKScreen(MessageScreen screenPrefab, string header, string message, string ok, ReturnBoolDelegate onOK)
     {
-        MessageScreen ret = (MessageScreen)GameObject.Instantiate(screenPrefab);
+        MessageScreen ret = GameObject.Instantiate(screenPrefab);
         // Both buttons run onOK, and the no text is left empty.
         ret.Setup(header,message,ok,string.Empty,onOK,onOK);
 
@@ -84,7 +84,7 @@ public class MessageScreen : MonoBehaviour {
 
     public static MessageScreen ShowYesNoScreen(MessageScreen screenPrefab, string header, string message, string yes, string no, ReturnBoolDelegate onYes, ReturnBoolDelegate onNo)
     {
-        MessageScreen ret = (MessageScreen)GameObject.Instantiate(screenPrefab);
+        MessageScreen ret = GameObject.Instantiate(screenPrefab);
         ret.Setup(header,message,yes,no,onYes,onNo);
 
         return ret;
