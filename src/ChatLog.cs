@@ -11,7 +11,7 @@ public class ChatLog : MonoBehaviour {
     public static bool hasUserChanged = false;
     public static bool hasCpuChanged = false;
     public static int conversationTracker = 1;
-    public static int userChoiceTraker = 1;
+    public static int userChoiceTracker = 1;
 
     public static GameObject responses;
     public static GameObject choices;
@@ -95,8 +95,8 @@ public class ChatLog : MonoBehaviour {
     }
 
 	void ResetUserText () {
-		var cpuT = gameObject.transform.GetChild (0).gameObject;
-        foreach (var child in cpuT.transform)
+		var userT = gameObject.transform.GetChild (0).gameObject;
+        foreach (var child in userT.transform)
         {
             var childTransform = child as Transform;
             Destroy(childTransform.gameObject);
