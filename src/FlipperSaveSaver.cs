@@ -51,8 +51,8 @@ public class FlipperSaveSaver : MonoBehaviour {
 			// case-insensitive match.
 			foreach (var text in profile.mustHaveTexts) {
 				bool foundMessage = false;
-				foreach (var log in charController.log.messages) {
-					if (log.message == text) {
+				foreach (var message in charController.log.messages) {
+					if (message.message == text) {
 						foundMessage = true;
 						break;
 					}
@@ -60,8 +60,8 @@ public class FlipperSaveSaver : MonoBehaviour {
 				if (!foundMessage) { return false; }
 			}
 			foreach (var text in profile.mustNotHaveTexts) {
-				foreach (var log in charController.log.messages) {
-					if (log.message == text) {
+				foreach (var message in charController.log.messages) {
+					if (message.message == text) {
 						return false;
 					}
 				}
