@@ -17,9 +17,9 @@ public class CapLookAtInfluenceState : StateMachineBehaviour
         if (!isMachine && animator.GetLayerWeight(layerIndex) > 0.1f && !_entered)
         {
             _entered = true;
-            Actor debugActor = animator.GetComponent<Actor>();
-            if (debugActor != null)
-                debugActor.LerpLookAtCap(cap);
+            Actor actor = animator.GetComponent<Actor>();
+            if (actor != null)
+                actor.LerpLookAtCap(cap);
         }
     }
 
@@ -30,9 +30,9 @@ public class CapLookAtInfluenceState : StateMachineBehaviour
         {
             // Cleared before restoring so a second exit without a new enter does nothing.
             _entered = false;
-            Actor debugActor = animator.GetComponent<Actor>();
-            if (debugActor != null)
-                debugActor.LerpLookAtCap(1f);
+            Actor actor = animator.GetComponent<Actor>();
+            if (actor != null)
+                actor.LerpLookAtCap(1f);
         }
     }
 
@@ -43,9 +43,9 @@ public class CapLookAtInfluenceState : StateMachineBehaviour
         if (isMachine && !_entered)
         {
             _entered = true;
-            Actor debugActor = animator.GetComponent<Actor>();
-            if (debugActor != null)
-                debugActor.LerpLookAtCap(cap);
+            Actor actor = animator.GetComponent<Actor>();
+            if (actor != null)
+                actor.LerpLookAtCap(cap);
         }
     }
 
@@ -55,9 +55,9 @@ public class CapLookAtInfluenceState : StateMachineBehaviour
         if (isMachine && _entered)
         {
             _entered = false;
-            Actor debugActor = animator.GetComponent<Actor>();
-            if (debugActor != null)
-                debugActor.LerpLookAtCap(1f);
+            Actor actor = animator.GetComponent<Actor>();
+            if (actor != null)
+                actor.LerpLookAtCap(1f);
         }
     }
 }

@@ -397,9 +397,9 @@ public class DriveAnimationOnNavMesh : StateMachineBehaviour
                 _currentValidSurface = NavMeshSurfaceType.Normal;
             if (_currentValidSurface == NavMeshSurfaceType.Climb)
             {
-                MatchTargetAnimState[] sb = _animator.GetBehaviours<MatchTargetAnimState>();
-                foreach (MatchTargetAnimState matchTargetSBValue in sb)
-                    matchTargetSBValue.SetTargetPos(transition.newPos);
+                MatchTargetAnimState[] matchStates = _animator.GetBehaviours<MatchTargetAnimState>();
+                foreach (MatchTargetAnimState matchState in matchStates)
+                    matchState.SetTargetPos(transition.newPos);
                 if (crawl)
                     _currentValidSurface = transition.newSurface;
             }
@@ -433,9 +433,9 @@ public class DriveAnimationOnNavMesh : StateMachineBehaviour
 
             // Match Target
             Quaternion targetRot = Quaternion.LookRotation((newConstruct.position - _actorRef.transform.position).xz3());
-            MatchTargetAnimState[] sbDriverArray = _animator.GetBehaviours<MatchTargetAnimState>();
-            foreach (MatchTargetAnimState sbDriverValue in sbDriverArray)
-                sbDriverValue.SetTargetRot(targetRot);
+            MatchTargetAnimState[] matchStates = _animator.GetBehaviours<MatchTargetAnimState>();
+            foreach (MatchTargetAnimState matchState in matchStates)
+                matchState.SetTargetRot(targetRot);
 
             _actorRef.agentRef.SetPositionFromCurrent(transition.newPos, NavMeshSurfaceType.Climb, true, false);
         }
@@ -484,9 +484,9 @@ public class DriveAnimationOnNavMesh : StateMachineBehaviour
 
             if (selectIndex > -1)
             {
-                MatchTargetAnimState[] sbDriverArray = _animator.GetBehaviours<MatchTargetAnimState>();
-                foreach (MatchTargetAnimState sbDriverValue in sbDriverArray)
-                    sbDriverValue.SetTargetPosRot(transitionRot, transitionRotQuat);
+                MatchTargetAnimState[] matchStates = _animator.GetBehaviours<MatchTargetAnimState>();
+                foreach (MatchTargetAnimState matchState in matchStates)
+                    matchState.SetTargetPosRot(transitionRot, transitionRotQuat);
 
                 _animator.SetInteger("AnimIndex", selectIndex);
                 _animator.SetTrigger("AnimTransition");

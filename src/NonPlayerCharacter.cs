@@ -228,15 +228,15 @@ public class NonPlayerCharacter : Actor {
                     _navigator.UpdateDestination(objDestination);
                 }
 
-                float distLeader = (pointAhead - transform.position).magnitude;
+                float distAhead = (pointAhead - transform.position).magnitude;
                 float distNext = (objDestination - transform.position).magnitude;
                 // Moves only when both the ahead point and the chosen waypoint are far enough
                 // away. It stops if either is close, and keeps its state in between.
-                if (distLeader > _maxDist && distNext > WAYPOINT_DEAD_ZONE)
+                if (distAhead > _maxDist && distNext > WAYPOINT_DEAD_ZONE)
                 {
                     _isMoving = true;
                 }
-                else if (distLeader < _minDist || distNext < WAYPOINT_DEAD_ZONE)
+                else if (distAhead < _minDist || distNext < WAYPOINT_DEAD_ZONE)
                 {
                     _isMoving = false;
                 }
