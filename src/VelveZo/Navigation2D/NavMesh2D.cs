@@ -366,10 +366,10 @@ namespace VelveZo.Navigation2D
             // Tries the faces cached on the first node first, then scans all faces as a fallback.
             if (nodes.Count > 2)
             {
-                var checkLinks = nodes[0];
-                for (int i = 0; i < checkLinks.bakedFaces.Count; i++)
+                var firstNode = nodes[0];
+                for (int i = 0; i < firstNode.bakedFaces.Count; i++)
                 {
-                    var face = checkLinks.bakedFaces[i];
+                    var face = firstNode.bakedFaces[i];
                     if (face != null && nodes.Contains(face.node1) && nodes.Contains(face.node2) && nodes.Contains(face.node3))
                     {
                         return face;

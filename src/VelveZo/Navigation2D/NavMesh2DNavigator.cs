@@ -316,14 +316,14 @@ namespace VelveZo.Navigation2D
 
 
 			//Add nodes of interest
-			var targetNodes = _navRef.GetConstructForNodes(target.interpNodes);
-			var start2 = _navRef.GetConstructForNodes(start.interpNodes);
-			if (start2 == null)
+			var targetConstruct = _navRef.GetConstructForNodes(target.interpNodes);
+			var startConstruct = _navRef.GetConstructForNodes(start.interpNodes);
+			if (startConstruct == null)
 			{
 				Debug.LogWarning("Starting NavMesh construct is null!");
 				return new List<NavMesh2DConstruct>();
 			}
-			openSet.Add(start2);
+			openSet.Add(startConstruct);
 			foreach (NavMesh2DConstruct node in openSet)
 			{
 				gScore[node] = Heuristic(start.position, node.position);
@@ -336,7 +336,7 @@ namespace VelveZo.Navigation2D
 				NavMesh2DConstruct current = FindBestOptionConstruct(openSet, target.position);
 				// The goal is matched by reference with the construct found for the target's
 				// nodes.
-				if (current == targetNodes) // Target Node reached
+				if (current == targetConstruct) // Target Node reached
 				{
 					List<NavMesh2DConstruct> reverse = new List<NavMesh2DConstruct>();
 					reverse.Add(current);

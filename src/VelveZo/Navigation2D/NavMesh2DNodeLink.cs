@@ -134,14 +134,14 @@ namespace VelveZo.Navigation2D
 			NavMesh2DNode node1 = navRef.GetNode(index1);
 			NavMesh2DNode node2 = navRef.GetNode(index2);
 
-			var fac = node1.AddLink(node2, (NavMeshSurfaceType)(int)dict["nodeLinkType"]);
+			var link = node1.AddLink(node2, (NavMeshSurfaceType)(int)dict["nodeLinkType"]);
 			if (dict.ContainsKey("animUp"))
 			{
-				fac.transitionAnimationIndexIn = (int)dict["animUp"];
-				fac.transitionAnimationIndexOut = (int)dict["animDown"];
+				link.transitionAnimationIndexIn = (int)dict["animUp"];
+				link.transitionAnimationIndexOut = (int)dict["animDown"];
 			}
 			if (dict.ContainsKey("isStairs"))
-				fac.isStairs = (bool)dict["isStairs"];
+				link.isStairs = (bool)dict["isStairs"];
 		}
 	}
 }

@@ -28,15 +28,15 @@ namespace VelveZo.Navigation2D
 			return true;
 		}
 
-		public bool IsSameConstructAs(NavMesh2DConstruct otherPos)
+		public bool IsSameConstructAs(NavMesh2DConstruct construct)
 		{
-			if (otherPos.nodes.Count != interpNodes.Count || interpNodes.Count == 0)
+			if (construct.nodes.Count != interpNodes.Count || interpNodes.Count == 0)
 			{
 				return false;
 			}
 
 			for (int i = 0; i < interpNodes.Count; i++)
-				if (!otherPos.nodes.Contains(interpNodes[i]))
+				if (!construct.nodes.Contains(interpNodes[i]))
 					return false;
 
 			return true;
