@@ -144,7 +144,7 @@ public class CharacterProps : MonoBehaviour
         {
             // The clone is unparented and outside the count, so it does not hide the character
             // mesh.
-            GameObject o = Instantiate(propObj, propObj.transform.position, propObj.transform.rotation) as GameObject;
+            GameObject o = Instantiate(propObj, propObj.transform.position, propObj.transform.rotation);
             o.SetActive(true);
         }
     }

@@ -62,7 +62,7 @@ public class PlayerSpawnPoint : Trigger
             {
                 spawnedPosition = enterFrom.position;
             }
-            _characterRef = (PlayerCharacter)Instantiate(characterPrefab, spawnedPosition, transform.rotation);
+            _characterRef = Instantiate(characterPrefab, spawnedPosition, transform.rotation);
             _characterRef.FaceDirection(transform.forward);
 
             TriggerUsed(TriggerState.Entered);

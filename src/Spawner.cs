@@ -114,7 +114,7 @@ public class Spawner : MonoBehaviour
 			// At the cap, or with no prefab, nothing is spawned and null is returned.
 			if (_spawnedObjects.Count < maxSimultaneousSpawns)
 			{
-				GameObject spawned = (GameObject)(Instantiate(spawnPrefab, transform.position, transform.rotation));
+				GameObject spawned = Instantiate(spawnPrefab, transform.position, transform.rotation);
 				_spawnedObjects.Add(spawned);
 
 				_hasSpawned = true;

@@ -181,9 +181,7 @@ namespace VelveZo.Navigation2D
             {
                 // With transitions allowed, one retry stage when the target leaves the current link
                 // or face; without, the position stays clamped to it.
-                var newPos = navMesh.SamplePositionFromOldPosition(_currentPosData, position, surfaceAllowed, _projectionDir, allowTransitions, allowAdjust);
-
-                _currentPosData = newPos;
+                _currentPosData = navMesh.SamplePositionFromOldPosition(_currentPosData, position, surfaceAllowed, _projectionDir, allowTransitions, allowAdjust);
 
                 if (!soft)
                 {

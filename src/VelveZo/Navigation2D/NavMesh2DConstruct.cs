@@ -41,7 +41,7 @@ namespace VelveZo.Navigation2D
 						_cachedPos += nodes[i].position;
 					}
 					// With no nodes this divides zero by zero and yields NaN components.
-					_cachedPos /= (float)nodes.Count;
+					_cachedPos /= nodes.Count;
 				}
 				return _cachedPos;
 			}

@@ -214,7 +214,7 @@ namespace VelveZo.Navigation2D
 			{
 				if (i == -1) //first node
 				{
-					if (_rawPath.Count > 0f)
+					if (_rawPath.Count > 0)
 					{
 						_approxDistance += (_currentPos.position - _rawPath[0].position).magnitude;
 					}

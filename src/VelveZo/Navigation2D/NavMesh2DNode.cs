@@ -142,8 +142,7 @@ namespace VelveZo.Navigation2D
 		{
 			// Returns the first link of that exact type, or null; Any is not treated as a wildcard
 			// here.
-			NavMesh2DNodeLink res = _links.Find((NavMesh2DNodeLink l) => {  return l.surfaceType == type; });
-			return res;
+			return _links.Find((NavMesh2DNodeLink l) => {  return l.surfaceType == type; });
 		}
 
 		public NavMesh2DNodeLink GetLinkTo(NavMesh2DNode node)

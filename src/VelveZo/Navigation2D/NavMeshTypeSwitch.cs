@@ -33,8 +33,7 @@ namespace VelveZo.Navigation2D
                 if (!isSet)
                     Deserialize();
 
-                NavMesh2DConstruct construct = navMesh.GetConstructForNodes(_nodes);
-                return construct;
+                return navMesh.GetConstructForNodes(_nodes);
             }
         }
 
