@@ -63,14 +63,14 @@ namespace VelveZo.Navigation2D
             get { return _currentPosData.position; }
         }
 
+        /// <summary>
+        /// Returned by reference: callers of currentInterp share this list with the agent.
+        /// </summary>
         public List<NavMesh2DNode> currentInterp
         {
             get { return _currentPosData.interpNodes; }
         }
 
-        /// <summary>
-        /// Returned by reference: callers of currentInterp share this list with the agent.
-        /// </summary>
         private NavMeshSurfaceType _currentSurfaceType;
         private Rigidbody _rigidbody;
         private NavMeshPositionData _currentPosData = new NavMeshPositionData();
