@@ -63,14 +63,14 @@ namespace VelveZo.Navigation2D
             get { return _currentPosData.position; }
         }
 
+        /// <summary>
+        /// Returned by reference: callers of currentInterp share this list with the agent.
+        /// </summary>
         public List<NavMesh2DNode> currentInterp
         {
             get { return _currentPosData.interpNodes; }
         }
 
-        /// <summary>
-        /// Returned by reference: callers of currentInterp share this list with the agent.
-        /// </summary>
         private NavMeshSurfaceType _currentSurfaceType;
         private Rigidbody _rigidbody;
         private NavMeshPositionData _currentPosData = new NavMeshPositionData();
@@ -181,9 +181,7 @@ namespace VelveZo.Navigation2D
             {
                 // With transitions allowed, one retry stage when the target leaves the current link
                 // or face; without, the position stays clamped to it.
-                var newPos = navMesh.SamplePositionFromOldPosition(_currentPosData, position, surfaceAllowed, _projectionDir, allowTransitions, allowAdjust);
-
-                _currentPosData = newPos;
+                _currentPosData = navMesh.SamplePositionFromOldPosition(_currentPosData, position, surfaceAllowed, _projectionDir, allowTransitions, allowAdjust);
 
                 if (!soft)
                 {
