@@ -29,14 +29,14 @@ public class ControllerButtonSprite : MonoBehaviour
                 if (device != null) {
                     // Matched by exact profile type, so subclasses and unlisted profiles fall
                     // through to the generic sprite.
-                    System.Type d = device.Profile.GetType();
-                    if (d == typeof(XboxOneWinProfile) || d == typeof(XboxOneWin10Profile) || d == typeof(XboxOneProfile) || d == typeof(XboxOneMacProfile)) {
+                    System.Type profileType = device.Profile.GetType();
+                    if (profileType == typeof(XboxOneWinProfile) || profileType == typeof(XboxOneWin10Profile) || profileType == typeof(XboxOneProfile) || profileType == typeof(XboxOneMacProfile)) {
                         newSprite = entry.xboxOneSprite;
-                    } else if (d == typeof(Xbox360WinProfile) || d == typeof(Xbox360MacProfile) || d == typeof(Xbox360LinuxProfile) || d == typeof(Xbox360AndroidProfile) || d == typeof(Xbox360AmazonProfile) || d == typeof(Xbox360RockCandyAndroidProfile)) {
+                    } else if (profileType == typeof(Xbox360WinProfile) || profileType == typeof(Xbox360MacProfile) || profileType == typeof(Xbox360LinuxProfile) || profileType == typeof(Xbox360AndroidProfile) || profileType == typeof(Xbox360AmazonProfile) || profileType == typeof(Xbox360RockCandyAndroidProfile)) {
                         newSprite = entry.xbox360Sprite;
-                    } else if (d == typeof(PlayStation4Profile) || d == typeof(PlayStation4WinProfile) || d == typeof(PlayStation4MacUSBProfile) || d == typeof(PlayStation4MacBTProfile) || d == typeof(PlayStation4LinuxProfile) || d == typeof(PlayStation4AndroidProfile)) {
+                    } else if (profileType == typeof(PlayStation4Profile) || profileType == typeof(PlayStation4WinProfile) || profileType == typeof(PlayStation4MacUSBProfile) || profileType == typeof(PlayStation4MacBTProfile) || profileType == typeof(PlayStation4LinuxProfile) || profileType == typeof(PlayStation4AndroidProfile)) {
                         newSprite = entry.ps4Sprite;
-                    } else if (d == typeof(PlayStation3WinProfile) || d == typeof(PlayStation3ShenghicWinProfile) || d == typeof(PlayStation3BWinProfile) || d == typeof(PlayStation3MacProfile) || d == typeof(PlayStation3LinuxProfile) || d == typeof(PlayStation3AndroidProfile)) {
+                    } else if (profileType == typeof(PlayStation3WinProfile) || profileType == typeof(PlayStation3ShenghicWinProfile) || profileType == typeof(PlayStation3BWinProfile) || profileType == typeof(PlayStation3MacProfile) || profileType == typeof(PlayStation3LinuxProfile) || profileType == typeof(PlayStation3AndroidProfile)) {
                         newSprite = entry.ps3Sprite;
                     } else {
                         newSprite = entry.genericSprite;
