@@ -2,10 +2,10 @@ using UnityEngine;
 using InControl;
 
 /// <summary>
-/// Single entry point for controller rumble; amt is the vibration amount.
+/// Single entry point for controller rumble.
 /// </summary>
 public static class ControllerVibration {
-    public static void SetVibration(float amt) {
-        InputManager.ActiveDevice.Vibrate(amt);
+    public static void SetVibration(float amount) {
+        InputManager.ActiveDevice.Vibrate(amount);
     }
 }
