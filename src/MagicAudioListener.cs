@@ -16,8 +16,7 @@ public class MagicAudioListener : MonoBehaviour
 			target.z = PlayerCharacter.main.transform.position.z; //our z is PLAYER's z
 			// With a ratio of 0.2, the listener sits one fifth of the way from the player towards
 			// the camera.
-			var place = Vector3.Lerp(PlayerCharacter.main.transform.position, target, playerToCamRatio);
-			transform.position = place;
+			transform.position = Vector3.Lerp(PlayerCharacter.main.transform.position, target, playerToCamRatio);
 		}
 	}
 }

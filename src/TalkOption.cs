@@ -76,8 +76,6 @@ public class TalkOption : MonoBehaviour
         yield return new WaitForSeconds(delay);
         background.gameObject.SetActive(true);
         optionText.gameObject.SetActive(true);
-        var c = buttonImage.color;
-        c.a = 0f;
         buttonImage.CrossFadeAlpha(1f, 0.25F, false);
         background.GetComponent<CanvasGroup>().alpha = 0f;
         StartCoroutine(background.GetComponent<CanvasGroup>().Fade(1f, 0.3F));

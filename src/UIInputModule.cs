@@ -40,10 +40,9 @@ public class UIInputModule : BaseInputModule
 				//above dead zone; trigger events
 				if(movement.sqrMagnitude > (DEAD_ZONE + 0.1f) * (DEAD_ZONE + 0.1f))
 				{
-					Vector2 nicified = movement;
 					// Passing the raw vector lets GetAxisEventData choose the move direction from
 					// the dominant axis, using the 0.1 dead zone.
-					var data = GetAxisEventData(nicified.x,nicified.y, 0.1f);
+					var data = GetAxisEventData(movement.x,movement.y, 0.1f);
 					ExecuteEvents.Execute<IMoveHandler>(base.eventSystem.currentSelectedGameObject, data, ExecuteEvents.moveHandler);
 					_axisReadyForInput = false;
 				}
