@@ -98,17 +98,17 @@ public class Speaker : MonoBehaviour
 		}
 
 
-		float calcVolume = dlg[dlg.loadedLanguage].volumeMultiplier;
+		float volumeMultiplier = dlg[dlg.loadedLanguage].volumeMultiplier;
 
 		// A multiplier at or below 0.009 is treated as unset and plays at full base volume.
-		if (calcVolume <= 0.009f)
+		if (volumeMultiplier <= 0.009f)
 		{
-			calcVolume = 1f;
+			volumeMultiplier = 1f;
 		}
 
 		GetComponent<AudioSource>().Stop();
 		GetComponent<AudioSource>().clip = dlg.audioClip;
-		GetComponent<AudioSource>().volume = _baseVolume * calcVolume;
+		GetComponent<AudioSource>().volume = _baseVolume * volumeMultiplier;
 		GetComponent<AudioSource>().Play();
 
 		// A duration at or below 0.01 means derive it from the clip length or the text.

@@ -68,8 +68,8 @@ public class SplashScreens : MonoBehaviour
 			yield return ColorCard.FadeToPicture(0.5f);
 
 			// This wait uses Time.time, so duration is measured in scaled seconds.
-			float st = Time.time;
-			while (Time.time - st < splash.duration)
+			float startTime = Time.time;
+			while (Time.time - startTime < splash.duration)
 			{
 				yield return null;
 			}

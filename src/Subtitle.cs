@@ -26,11 +26,11 @@ public class Subtitle : MonoBehaviour
 	{
 		 Subtitle lower = null;
 
-			int nextIndex = _subList.IndexOf(this);
+			int index = _subList.IndexOf(this);
 
-			if (nextIndex > 0)
+			if (index > 0)
 			{
-				lower = _subList[nextIndex - 1];				
+				lower = _subList[index - 1];				
 			}
 		
 		if (lower != null)
