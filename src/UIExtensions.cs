@@ -28,35 +28,35 @@ public static class UIExtensions
 			yield return null;
 		}
 	}
-	public static IEnumerator Fade(this CanvasGroup rend, float targetAlpha, float time)
+	public static IEnumerator Fade(this CanvasGroup group, float targetAlpha, float time)
 	{
-		if(rend == null)
+		if(group == null)
 		{
 			yield break;
 		}
-		float start = rend.alpha;
+		float start = group.alpha;
 		float t = 0;
-		while(t < time && rend != null)
+		while(t < time && group != null)
 		{
 			t = Mathf.MoveTowards(t,time,Time.deltaTime);
 			// The group can be destroyed mid-fade; the loop then ends, even while time stands
 			// still.
-			if(rend != null)
+			if(group != null)
 			{
-				rend.alpha = Mathf.Lerp(start,targetAlpha,t/time);
+				group.alpha = Mathf.Lerp(start,targetAlpha,t/time);
 				yield return null;
 			}
 		}
 	}
-	public static IEnumerator FadeUnscaled(this CanvasGroup rend, float targetAlpha, float time)
+	public static IEnumerator FadeUnscaled(this CanvasGroup group, float targetAlpha, float time)
 	{
-		float start = rend.alpha;
+		float start = group.alpha;
 		float t = 0;
 		while(t < time)
 		{
 			// Unscaled delta lets the fade progress while the game is paused.
 			t = Mathf.MoveTowards(t,time,Time.unscaledDeltaTime);
-			rend.alpha = Mathf.Lerp(start,targetAlpha,t/time);
+			group.alpha = Mathf.Lerp(start,targetAlpha,t/time);
 			yield return null;
 		}
 	}
