@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class SampleAnalyzer:MonoBehaviour{
 	public AudioSource source;
-	public int delaySamples = new int();
+	public int delaySamples = 0;
 
 	[Range(100, 4000)]
 	public int smoothness = 500;
