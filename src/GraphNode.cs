@@ -212,8 +212,7 @@ public class GraphNode
 		}
 		dict.Add("_ports", portList);
 
-		String json = MiniJSON.Json.Serialize(dict);
-		return json;
+		return MiniJSON.Json.Serialize(dict);
 
 	}
 

@@ -84,9 +84,7 @@ public class GraphNodePort
 	/// Rejects ports on the same node, the port itself, and ports that are already connected.
 	/// </summary>
 	private bool IsConnectionEverValidTo(GraphNodePort port) {
-		bool valid = (port._selfNode != _selfNode) && (port != this) && !_connections.Contains(port);
-
-		return valid;
+		return (port._selfNode != _selfNode) && (port != this) && !_connections.Contains(port);
 	}
 
 	/// <summary>

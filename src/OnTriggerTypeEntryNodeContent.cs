@@ -25,7 +25,7 @@ using UnityEngine;
         }
         public override Dictionary<string, object> ToDict() {
             Dictionary<string, object> d = base.ToDict();
-            d.Add("entryType", (int)entryType);
+            d.Add("entryType", entryType);
             return d;
         }
 

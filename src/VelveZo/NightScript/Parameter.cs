@@ -138,8 +138,7 @@ namespace VelveZo.NightScript
 			{
 				// The element type is an array's element type or a generic list's first generic
 				// argument, e.g. int for int[] and List<int>.
-				ListParameter par = new ListParameter(pName, null, paramType.IsArray ? paramType.GetElementType() : paramType.GetGenericArguments()[0]);
-				return par;
+				return new ListParameter(pName, null, paramType.IsArray ? paramType.GetElementType() : paramType.GetGenericArguments()[0]);
 			}
 			else if (typeof(System.Enum).IsAssignableFrom(paramType))
 			{
@@ -147,8 +146,7 @@ namespace VelveZo.NightScript
 			}
 			else if (typeof(ScriptThreadMetaData).IsAssignableFrom(paramType))
 			{
-				MetaDataParameter par = new MetaDataParameter(pName);
-				return par;
+				return new MetaDataParameter(pName);
 			}
 
 			// Any type not matched above keeps its default here.

@@ -113,7 +113,7 @@ namespace VelveZo.NightScript {
 			var atts = (T[])_methodInfo.GetCustomAttributes(typeof(T), true);
 			var result = new List<T>();
 			foreach (var att in atts) {
-				result.Add((T)att);
+				result.Add(att);
 			}
 			return result;
 		}
@@ -121,7 +121,7 @@ namespace VelveZo.NightScript {
 		public T GetAttribute<T> () where T : System.Attribute {
 			var list = GetAttributes<T>();
 			if (list.Count > 0) return list[0];
-			return (T)null;
+			return null;
 		}
 	}
 }

@@ -82,8 +82,7 @@ namespace VelveZo.NightScript {
         #endregion
         
         private IEnumerator RunCoroutine () {
-            object returnVal = null;
-            returnVal = _nodeContentRef.command.Execute();
+            object returnVal = _nodeContentRef.command.Execute();
             // An IEnumerator result runs as a nested coroutine that the thread waits for. Only
             // results of any other type are stored on the return port.
             if (returnVal != null && returnVal is System.Collections.IEnumerator) {
