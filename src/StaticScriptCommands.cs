@@ -23,7 +23,7 @@ public static class StaticScriptCommands {
         bool type=ContactDatabase.main.GetEntryByName(character).typesMessages;
         // Typing time is the message length divided by the typing modifier. Example: 40 characters
         // with a modifier of 20 gives 2 s. It is zero for characters that don't type.
-        float typeTime=type ? (float)message.Length/(float)FlipperGameManager.main.defaultTypingModifier : 0;
+        float typeTime=type ? (float)message.Length/FlipperGameManager.main.defaultTypingModifier : 0;
         // The total delay is the requested delay plus the typing time (2 + 2 = 4 s in the example
         // above). The typing time is also passed on separately.
         delay+=typeTime;
@@ -61,7 +61,7 @@ public static class StaticScriptCommands {
             time=time.AddDays(1);
         }
         bool type=ContactDatabase.main.GetEntryByName(character).typesMessages;
-        float typeTime=type ? (float)message.Length/(float)FlipperGameManager.main.defaultTypingModifier : 0;
+        float typeTime=type ? (float)message.Length/FlipperGameManager.main.defaultTypingModifier : 0;
         ////if type, I wanna change delay by the type delay
         time=time.AddSeconds(typeTime);
         FlipperGameManager.main.QueueMessage(thread, character, message, time, typeTime);
@@ -80,7 +80,7 @@ public static class StaticScriptCommands {
         // A negative total offset that lands in the past is pushed forward by one day, once only.
         if(time < now) time=time.AddDays(1);
         bool type=ContactDatabase.main.GetEntryByName(character).typesMessages;
-        float typeTime=type ? (float)message.Length/(float)FlipperGameManager.main.defaultTypingModifier : 0;
+        float typeTime=type ? (float)message.Length/FlipperGameManager.main.defaultTypingModifier : 0;
         ////if type, I wanna change delay by the type delay
         time=time.AddSeconds(typeTime);
         FlipperGameManager.main.QueueMessage(thread, character, message, time, typeTime);
@@ -94,7 +94,7 @@ public static class StaticScriptCommands {
         CharacterChatController controller = FlipperGameManager.main.GetControllerForCharacter(thread);
         // The choice is timed from the last item already in this thread's queue, so it appears
         // delay seconds after any pending messages. With an empty queue it is timed from now.
-        DateTime time = controller.queue.last == null ? DateTime.Now.AddSeconds((double)delay) : controller.queue.last.time.AddSeconds((double)delay);
+        DateTime time = controller.queue.last == null ? DateTime.Now.AddSeconds(delay) : controller.queue.last.time.AddSeconds(delay);
         choice1=FlipperGameManager.main.ReplaceUsername(choice1);
         choice2=FlipperGameManager.main.ReplaceUsername(choice2);
         choice3=FlipperGameManager.main.ReplaceUsername(choice3);
@@ -133,7 +133,7 @@ public static class StaticScriptCommands {
     [HideDefaultNextNode]
     public static IEnumerator QueuePhotoRequestAndWait(string thread, string id = "", ScriptThreadMetaData data = null, float delay = 2) {
         CharacterChatController controller = FlipperGameManager.main.GetControllerForCharacter(thread);
-        DateTime time = controller.queue.last == null ? DateTime.Now.AddSeconds((double)delay) : controller.queue.last.time.AddSeconds((double)delay);
+        DateTime time = controller.queue.last == null ? DateTime.Now.AddSeconds(delay) : controller.queue.last.time.AddSeconds(delay);
         AttachmentRequest request = new AttachmentRequest(AttachmentButton.AttachmentType.Photo, id, time);
         controller.ScheduleAttachmentRequest(request);
         data.TriggerParallelThread("Now");
@@ -344,15 +344,15 @@ public static class StaticScriptCommands {
             Debug.LogError($"AnimateCharacter: Could not find character with ID: {characterID}");
             yield break;
         }
-        int l = animator.GetLayerIndex(layer);
+        int layerIndex = animator.GetLayerIndex(layer);
         // An unknown layer name gives -1. It is logged and replaced by the base layer, 0.
-        if (l < 0) {
+        if (layerIndex < 0) {
             Debug.LogWarning($"WARNING: Animation layer '{layer}' was not found on '{animator.gameObject.name}");
-            l = 0;
+            layerIndex = 0;
         }
         // Animator.CrossFade takes a normalized duration: 0.5 is half the length of the target
         // state, not half a second.
-        animator.CrossFade(animState, fadeTime, l);
+        animator.CrossFade(animState, fadeTime, layerIndex);
         // With waitTime 0 the node finishes in the same frame as the crossfade.
         if (waitTime > 0.0f) {
             yield return new WaitForSeconds(waitTime); }
@@ -952,12 +952,12 @@ public static class StaticScriptCommands {
             return;
         }
         Actor actor = entry.runtimeActor;
-        CharacterProps script = actor.GetComponent<CharacterProps>();
+        CharacterProps props = actor.GetComponent<CharacterProps>();
         if(on) {
-            script.EnableProp(prop);
+            props.EnableProp(prop);
         }
         else {
-            script.DisableProp(prop);
+            props.DisableProp(prop);
         }
     }
 
@@ -968,8 +968,8 @@ public static class StaticScriptCommands {
     [ParamDisplayName("characterID", "Character")]
     public static void CloneProp(string characterID, string prop) {
         Actor actor = CharacterDatabase.main.GetEntry(characterID).runtimeActor;
-        CharacterProps script = actor.GetComponent<CharacterProps>();
-        script.CloneProp(prop);
+        CharacterProps props = actor.GetComponent<CharacterProps>();
+        props.CloneProp(prop);
     }
 
     [ParameterClassType("characterID", "CharacterSelectionParameter")]
@@ -979,8 +979,8 @@ public static class StaticScriptCommands {
     [ParamDisplayName("characterID", "Character")]
     public static GameObject GetProp(string characterID, string prop) {
         Actor actor = CharacterDatabase.main.GetEntry(characterID).runtimeActor;
-        CharacterProps script = actor.GetComponent<CharacterProps>();
-        return script.GetProp(prop);
+        CharacterProps props = actor.GetComponent<CharacterProps>();
+        return props.GetProp(prop);
     }
 
     [ParameterClassType("characterID", "CharacterSelectionParameter")]
@@ -990,8 +990,8 @@ public static class StaticScriptCommands {
     [ParamDisplayName("characterID", "Character")]
     public static Triggerable GetPropTriggerable(string characterID, string prop) {
         Actor actor = CharacterDatabase.main.GetEntry(characterID).runtimeActor;
-        CharacterProps script = actor.GetComponent<CharacterProps>();
-        return script.GetProp(prop).GetComponent<Triggerable>();
+        CharacterProps props = actor.GetComponent<CharacterProps>();
+        return props.GetProp(prop).GetComponent<Triggerable>();
     }
 
     [Depricated]
