@@ -466,8 +466,8 @@ public class DialogGen : MonoBehaviour
 		ScriptCommandNodeContent cn = new ScriptCommandNodeContent();
 		cn.InitWithCommand("QueueChoiceAndWait", s.serializedObjects);
 
-		var paramChar = cn.command.GetParameter("thread") as StringParameter;
-		paramChar.stringValue = CharacterName;
+		var paramThread = cn.command.GetParameter("thread") as StringParameter;
+		paramThread.stringValue = CharacterName;
 
 		GraphNode node = new GraphNode(s.graph, cn);
 		node.position = nextPos;

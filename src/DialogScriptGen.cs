@@ -344,15 +344,15 @@ public class DialogScriptGen : MonoBehaviour
         if (dsl.character == "IF")
         {
 
-            IfNodeContent node = new IfNodeContent();
+            IfNodeContent content = new IfNodeContent();
 
-            GraphNode currentNode = new GraphNode(script.graph, node);
+            GraphNode currentNode = new GraphNode(script.graph, content);
 
             lastPos = nextPos;
             currentNode.position = nextPos;
 
             // Moves left, so the GetFlag node generated next lands left of and below the If node.
-            nextPos.Set(lastPos.x - (node.nodeSize.x + 125), lastPos.y + node.nodeSize.y + 75);
+            nextPos.Set(lastPos.x - (content.nodeSize.x + 125), lastPos.y + content.nodeSize.y + 75);
 
             script.graph.AddNode(currentNode);
             script.graph.Serialize();

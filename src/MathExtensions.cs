@@ -149,7 +149,7 @@ public static class MathExtensions
 		var size = new Vector2(cam.orthographicSize * cam.aspect * 2, cam.orthographicSize * 2);
 		// The camera position is the view centre, so half the size is subtracted to get the
 		// bottom-left corner of the Rect.
-		var scale = pos.xy() - size/2f;
-		return new Rect(scale.x, scale.y, size.x, size.y);
+		var corner = pos.xy() - size/2f;
+		return new Rect(corner.x, corner.y, size.x, size.y);
 	}
 }

@@ -213,17 +213,17 @@ namespace VelveZo.NightScript {
 
         // Pass in a string from SaveState to run the program from the saved state
         public void RunFromState (string scriptState) {
-            string[] nodes = scriptState.Split(new char[] { ',' });
-            foreach (var node in nodes) {
-                int i = 0;
-                if (int.TryParse(node, out i)) {
+            string[] ids = scriptState.Split(new char[] { ',' });
+            foreach (var idText in ids) {
+                int nodeId = 0;
+                if (int.TryParse(idText, out nodeId)) {
                     // Ids of 0 or below are skipped.
-                    if (i > 0) {
-                        var n = graph.GetNode(i);
+                    if (nodeId > 0) {
+                        var node = graph.GetNode(nodeId);
                         // Goes around the busy check, so every saved node starts even while the
                         // script is running.
-                        if (n != null) RunFromNodeInternal(n);
-                        else Debug.Log("Could not find node with id '" + i + "'.");
+                        if (node != null) RunFromNodeInternal(node);
+                        else Debug.Log("Could not find node with id '" + nodeId + "'.");
                     }
                 }
                 else Debug.LogError("Could not parse node!");
