@@ -73,8 +73,8 @@ using System.Collections.Generic;
         public override void InitializePorts() {
             _returnPort = new ReturnPort(nodeRef, "Return", new UnityEngine.Vector2(nodeSize.x + 4, nodeSize.y-10), typeof(bool));
             _leftInputPort = new ParameterPort(nodeRef, "LeftInput", new UnityEngine.Vector2(-4, 24), typeof(float));
-            // The right input sits on the right edge at x 104, not on the left like the other
-            // nodes.
+            // The right input sits on the right edge at x 104, as in ArithmeticNodeContent, not on
+            // the left as in BooleanOpNodeContent.
             _rightInputPort = new ParameterPort(nodeRef, "RightInput", new UnityEngine.Vector2(nodeSize.x + 4, 24), typeof(float));
 
             nodeRef.RegisterPort(_returnPort);
