@@ -15,7 +15,7 @@ public static class UIExtensions
 		yield return WaitForUnscaledSeconds.Wait(time);
 		behaviour.Invoke(methodName,0);
 	}
-	public static IEnumerator FadeCanvasGroup(this CanvasRenderer rend, float targetAlpha, float time)
+	public static IEnumerator Fade(this CanvasRenderer rend, float targetAlpha, float time)
 	{
 		float start = rend.GetAlpha();
 		float t = 0;
